@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares no fields or methods, so instances carry no state or behaviour.
+/// </summary>
+public class GUIFps2 {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GarnoVik.Loading;
+
+public class GUITreasureDialog : GUIElement
+{
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class GameStateParseIDsZero
+{
+    public GameStateParseIDsZero(JSONNode mapNode)
+    {
+    }
+
+    public void parse(JSONNode mapNode)
+    {
+    }
+
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members.
+/// </summary>
+public class PreComputedBuildingTargets
+{
+}
