@@ -1,6 +1,4 @@
 using Cocos2D;
-using TexturePacker;
-using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 
 public static class ActionAnimLibrary {

@@ -1,4 +1,3 @@
-using U2D;
 using GarnoVik.Loading;
 using UnityEngine;
 

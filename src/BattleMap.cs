@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using System.Linq;
-using TexturePacker_SpriteCaching;
 using GarnoVik.MemStream;
 public class BattleMap : SingletonMono<BattleMap>, ITMemoryStream
 {

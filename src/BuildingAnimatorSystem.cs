@@ -1,5 +1,4 @@
 using UnityEngine;
-using TexturePacker;
 using System.Collections.Generic;
 using System.Collections;
 using Cocos2D;

@@ -1,5 +1,4 @@
 using System;
-using SmartLocalization;
 using Warlanders.Networking;
 using SocketIO;
 using GarnoVik.Loading;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System;
-using Base;
 using SimpleJSON;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.AppDelegate;
-using Framework.Audio;
 using Cocos2D;
 using GarnoVik.MemStream;
 

@@ -1,4 +1,3 @@
-using Assets.AppDelegate;
 using GarnoVik;
 using System;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Assets.AppDelegate;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using ClientServerCommands;
-using Data;
 
 /// <summary>
 /// Keeps the spell house id and level, and the mana values stored before a battle.

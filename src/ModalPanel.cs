@@ -1,4 +1,3 @@
-using Assets.Scripts.GUI.Services;
 using Facebook.Unity;
 using TMPro;
 using UnityEngine;

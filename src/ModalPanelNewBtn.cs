@@ -1,4 +1,3 @@
-using Assets.Scripts.GUI.Services;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

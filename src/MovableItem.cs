@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using treeModels;
 using GarnoVik.Loading;
 
 public class MovableItem : BaseGameEntity {

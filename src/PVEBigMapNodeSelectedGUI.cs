@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Data;
-using ClientServerCommands;
-using SocialPlatforms;
 using Cocos2D;
 
 /// <summary>

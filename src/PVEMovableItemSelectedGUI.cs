@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ClientServerCommands;
-using Data;
 using Cocos2D;
 
 

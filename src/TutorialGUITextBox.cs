@@ -1,5 +1,4 @@
 using Cocos2D;
-using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using EvtaDor.Sfx;
 using GarnoVik.Sound;
-using EVDARIA.AssetsManager.Animations;
 using GarnoVik.Ai.Entities;
 using GarnoVik.Ai.TrianglePaths;
 using GarnoVik.Ai.TPS;
 using GarnoVik.Ai.GoalTrees.Units;
-using TexturePacker.Data;
 using GarnoVik.MemStream;
 using GarnoVik.Replay;
-using TexturePacker.Core;
 using Orientation = Utils.Orientation;
 
 public class Unit : BattleMapGameEntity, ITMemoryStream

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnmanagedMemory;
 
 /// <summary>
 /// Spawns units from a shared pool and wires up their weapons, combat range and health bar.

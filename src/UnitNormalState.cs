@@ -7,7 +7,6 @@ using GarnoVik.gameobject.CommonModel;
 using GarnoVik.Graph.Violet;
 using GarnoVik.rvoagent;
 using UnityEngine;
-using Assets.AppDelegate;
 using Cocos2D;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Opencoding.CommandHandlerSystem;
 
 namespace GarnoVik.Loading {
 /// <summary>

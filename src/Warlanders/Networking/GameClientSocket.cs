@@ -4,8 +4,6 @@ using Facebook.Unity;
 
 using SocketIO;
 
-using Opencoding.Console;
-using Opencoding.CommandHandlerSystem;
 
 using Warlanders.Networking;
 
@@ -13,9 +11,7 @@ using Warlanders.Networking;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DarkTonic.MasterAudio;
 
-using TexturePacker_Loader;
 using UnityEngine.Purchasing;
 
 using SimpleJSON;
@@ -35,10 +31,7 @@ using UnityEngine.CrashLog;
 using C5;
 using GarnoVik.FingerCave;
 using GarnoVik.IAP;
-using Opencoding.Console.CommandHandlers;
-using Opencoding.CommandHandlers;
 
-using Facebook.MiniJSON;
 
 namespace Warlanders.Networking
 {

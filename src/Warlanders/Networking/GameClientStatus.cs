@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using SimpleJSON;
-using DarkTonic.MasterAudio;
 using GarnoVik.Loading;
 using UnityEngine.UI;
 

@@ -4,8 +4,6 @@ using UnityEngine;
 using System.Linq;
 using SimpleJSON;
 using Warlanders.Networking.Client;
-using Assets.Scripts.GUI.Services;
-using Assets.Scripts.GUI.BattleAlerts;
 using GarnoVik.Loading;
 
 namespace Warlanders.Networking

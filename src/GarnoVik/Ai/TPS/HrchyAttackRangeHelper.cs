@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Interfaces;
 using System;
 
 namespace GarnoVik.Ai.TPS
