@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using GarnoVik.Constants;
 
 public class AoEWeapon : Weapon
 {	

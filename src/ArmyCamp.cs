@@ -1,5 +1,4 @@
 using UnityEngine;
-using Unit = Warlanders.Battle.Units.Unit;
 using Colors;
 using System.Collections.Generic;
 

@@ -120,7 +120,7 @@ public class AttackSys : UnitsSys
 		if (b == null)
 			b = bm.getBuildingGroup(global::TID.TID_BUILDING_ARMY_CAMP).getBuildings()[0];
 
-        b.addHousingSpace(u.unitModel.HousingSpace);
+        ((BuildingResource)b).addHousingSpace(u.unitModel.HousingSpace);
         u.setBuildingAssociated(b);
 
         if (inBuildingID != -1)

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using Productions;
 using GarnoVik.Loading;
-using UnitProfiles;
+using static UnitProfiles;
 
 /// <summary>
 /// Overlay showing the icon of the unit being trained in a barrack.

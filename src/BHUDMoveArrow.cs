@@ -78,7 +78,7 @@ public class BHUDMoveArrow : BHUD
                 break;
         }
 
-        transform.position = _bmEntity.getPos() + position;
+        transform.position = (Vector3)_bmEntity.getPos() + position;
     }
 
     private bool moveBuilding(bool canBuild)

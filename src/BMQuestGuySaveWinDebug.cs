@@ -1,5 +1,5 @@
 using UnityEngine;
-using Warlanders.Networking.Client;
+using static Warlanders.Networking.Client;
 using Warlanders.Networking;
 
 /// <summary>

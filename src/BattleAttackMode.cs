@@ -55,7 +55,7 @@ public class BattleAttackMode : BattleScoutMode {
 	void onBattleMapSceneWasLoaded() {
 
 		if(!SingletonMono<GameInfo>.Instance.playingTutorial) {
-			Warlanders.Point playerPosition = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getMapCell();
+			Point playerPosition = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getMapCell();
 			
 			JSONNode jsonNode =  JSONNode.Parse("{}").AsObject;
 			jsonNode["i"] = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID();
@@ -122,7 +122,7 @@ public class BattleAttackMode : BattleScoutMode {
 
 	void onUnitDiedHandler(Unit unit){
 		// Only the attacker team's deaths count toward destroy_unit.
-		if(unit.getTeamAction() == BattleMapGameEntity.TeamAction.attacker) {
+		if(unit.getTeamAction() == TeamAction.attack) {
 			triggerSys.trigger((int)TAction.destroy_unit, nodeInfo.model.Name, nodeInfo.model.Level, 1);
 		}
 	}
@@ -584,7 +584,7 @@ public class BattleAttackMode : BattleScoutMode {
 				SquadItem squad = (SquadItem)item;
 				IList<UnitItem> unitsS = squad.getUnitItems();
 				for(int j = 0; j<unitsS.Count; j++){
-					UnitModel uModel = BaseModel<UnitModel>.getByTID(unitsS[j].getTID(), unitsS[j].getLevel());
+					uModel = BaseModel<UnitModel>.getByTID(unitsS[j].getTID(), unitsS[j].getLevel());
 					housingSpaceUsed += uModel.HousingSpace * unitsS[j].getSpawnCount();
 					housingSpaceAvailable += uModel.HousingSpace * unitsS[j].getStartCount();
 				}

@@ -312,7 +312,7 @@ public static class BigMapExtensions
     /// <summary>
     /// Unit vector in world space from origin to dest. It is zero when both points share a cell.
     /// </summary>
-    public static Vector2 dir(Point origin, Point dest)
+    public static Vector2 dir(this Point origin, Point dest)
     {
         Vector2 or =  GridExtensions.gridSpaceToWorldSpace(origin, Constants.BIG_MAP_GRID_SPACE);
         Vector2 de =  GridExtensions.gridSpaceToWorldSpace(dest, Constants.BIG_MAP_GRID_SPACE);
@@ -388,7 +388,7 @@ public static class BigMapExtensions
         return cost;
     }
 
-    public static void moveToCell(Point bmCell) {
+    public static void moveToCell(this Point bmCell) {
         SingletonMono<BigMap>.Instance.getBigMapRefresh().goingToBigMapTargetCell(bmCell);
         Vector3 cameraPos = GridExtensions.gridSpaceToWorldSpace(bmCell, Constants.BIG_MAP_GRID_SPACE);
         Camera.main.GetComponent<TouchCameraInertiaTest>().stopFollow();
@@ -399,7 +399,7 @@ public static class BigMapExtensions
     /**
      * Accepts callbacks to perform once the cell has been obtained. Click on the node item is one example, just after movements were done.
      */
-    public static void idToCellThenMove(string id, params Action<Point>[] callBack) {
+    public static void idToCellThenMove(this string id, params Action<Point>[] callBack) {
         // Caller callbacks run first in their given order, and openBigMapAtCell is always appended
         // last.
         Action<Point>[] callBacks = new System.Action<Point>[callBack.Length + 1];

@@ -3,8 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
-using Warlanders.Networking.EventClient;
-using Warlanders.Networking.Client;
+using static Warlanders.Networking.Client;
 using Warlanders.Networking;
 using SimpleJSON;
 
@@ -267,7 +266,7 @@ public class BigMapNodeCreator : SingletonMono<BigMapNodeCreator> {
 				singleNode.Add("a", combineWithDelimeter);
 				string sigleNodeJSON = singleNode.ToString();
 				Debug.Log("REMOVE " + sigleNodeJSON);
-				GameClient.POST(URL.DEBUG_REMOVE, new Dictionary<string, string>(){{ "Content-Type", "application/json" }}, sigleNodeJSON);
+				Client.GameClient.POST(URL.DEBUG_REMOVE, new Dictionary<string, string>(){{ "Content-Type", "application/json" }}, sigleNodeJSON, null);
 			}
 		}
 	}

@@ -2,7 +2,6 @@ using SimpleJSON;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using Warlanders.Client;
 
 /// <summary>
 /// Loads every sector file into memory, keyed like "bm_cell_id00007".

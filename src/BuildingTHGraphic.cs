@@ -1,6 +1,7 @@
 using Cocos2D;
 using System.Collections.Generic;
 using UnityEngine;
+using GarnoVik.Loading;
 
 /// <summary>
 /// Town hall graphic that adds three honor decoration sprites, which follow the base sprite's

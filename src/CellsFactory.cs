@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Point = Utils.Point;
 
 /// <summary>
 /// Builds the footprint cell sprites and ground tile for a map entity; all methods are static and

@@ -192,7 +192,7 @@ public class Chapter {
 			}
 
 			bool isAvailable = available || (!hasDailyQuests && isLevel0 || (hasDailyQuests && i == 0));
-			nodes[i].setState(isAvailable ? QuestGraphNode.State.Available: QuestGraphNode.State.NotAvailable);
+			nodes[i].setState(isAvailable ? QuestGraphNode.State.Available: QuestGraphNode.State.NotAvaliable);
 		}
 
 	}

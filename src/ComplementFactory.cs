@@ -235,7 +235,7 @@ public class ComplementFactory {
 
         // Drops the pole group to just below the footprint: half the height plus one cell under
         // the center.
-        Vector2 offsetU = TileUtils.convertCellInUnitDist(new Utils.Point(0, entity.cellsCollH/2 + 1));
+        Vector2 offsetU = TileUtils.convertCellInUnitDist(new Point(0, entity.cellsCollH/2 + 1));
 
         constPoleController.transform.setPosition(entity.getCenter() - offsetU);
 

@@ -20,7 +20,7 @@ public class DeadCharacterFactory {
 
 	}
 
-    public DeadCharacter create(UnitModel unitModel,Team team, Utils.Point cell,Utils.Orientation or) {
+    public DeadCharacter create(UnitModel unitModel,Team team, Point cell,Utils.Orientation or) {
         
         var corpseModel = DeadCharacterModel.FindByName(unitModel.DeadBody);
         GameObject gameObj = PoolSystem.newObject("DeadCharactersPool");

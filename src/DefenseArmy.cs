@@ -1,5 +1,4 @@
 using UnityEngine;
-using Unit = Warlanders.Battle.Units.Unit;
 
 public class DefenseArmy : HouseBuilding, IUnitHolder
 {

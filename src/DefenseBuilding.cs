@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Battle.Events;
 using GarnoVik.MemStream;
 using GarnoVik.Replay;
 using UnityEngine;

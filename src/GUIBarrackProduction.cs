@@ -5,8 +5,8 @@ using System.Linq;
 using TMPro;
 using UnityEngine.UI;
 using Productions;
-using UnitProfiles;
-using TimePrototypeHelper;
+using static UnitProfiles;
+using static TimePrototypeHelper;
 
 /// <summary>
 /// Panel for one barrack's training queue: one tile per unit type, the progress bar of the unit in

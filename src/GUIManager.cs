@@ -143,6 +143,10 @@ public class GUIManager : SingletonMono<GUIManager>
         PoolSystem.initGUIShopBillingPrefabPool(_prefabShopBillingElemnt.gameObject, _poolGUIContainer);
         PoolSystem.initGUIShopShieldPrefabPool(_prefabShopShieldElemnt.gameObject, _poolGUIContainer);
         PoolSystem.initGUIChatPosButtonPrefabPool(_prefabChatPositionButtonElement.gameObject, _poolGUIContainer);
+        PoolSystem.initGUIInventoryItemPrefabPool(_prefabInventoryItem, _poolGUIContainer);
+        PoolSystem.initGUIInventoryActiveItemPrefabPool(_prefabInventoryItemActive, _poolGUIContainer);
+        PoolSystem.initGUIRouletteInventoryItemPrefabPool(_prefabRouletteInventoryItem, _poolGUIContainer);
+        PoolSystem.initGUIChatMessagesPrefabPool(_prefabChatMessage, _poolGUIContainer);
     }
 
     private void initDialogs()

@@ -6,7 +6,6 @@ using Cocos2D;
 using SimpleJSON;
 using System.Collections.Generic;
 using Warlanders.Networking;
-using Warlanders.Networking.Dpsws;
 using GarnoVik.Loading;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using GarnoVik.LeaderBoard;
-using GarnoVik.Sockets.GameServer;
 
 /// <summary>
 /// Honor tab: the top list shows the player's progress through HonorModel tiers, the bottom list

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using GarnoVik.LeaderBoard;
-using GarnoVik.Sockets.GameServer;
 using Cocos2D;
 using GarnoVik.Loading;
 

@@ -63,7 +63,7 @@ public class GUIResearchLabProduction : MonoBehaviour
     private int getGems()
     {
         // The gem price follows the time left, so it drops as the research goes on.
-        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime(_timePlanner.remainingTotalTimeSec);
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime((float)_timePlanner.remainingTotalTimeSec);
     }
 
     public void clickInFinishNow()

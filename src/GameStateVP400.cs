@@ -82,7 +82,7 @@ public class GameStateVP400
 							QuestModel qm = BaseModel<QuestModel>.getByTID ((object)tidQuestModel, 1);
 							Quest q = new Quest (qm, 0);
 							dailyQuests.arr [k] = new DailyQuests.DQ (tidReward);
-							dailyQuests.arr [k].setGraphNode (q, k, qm.IsEmpty ? QuestGraphNode.State.PENDING : QuestGraphNode.State.HIDDEN);
+							dailyQuests.arr [k].setGraphNode (q, k, qm.IsEmpty ? QuestGraphNode.State.DoneOrEmpty : QuestGraphNode.State.Available);
 
 						}
 					}
@@ -1251,7 +1251,7 @@ public class GameStateVP400
     private Player.PlayerInfo getPlayerInfo(JSONNode playerInfoNode){
 		// The player-info keys mirror getPlayerInfoAsJson, so each key read here must also be
 		// written there.
-		IDictionary<string, object> data = new Dictionary<string, object>(18);
+		Dictionary<string, object> data = new Dictionary<string, object>(18);
 	    data["t"] = (int)playerInfoNode ["t"].AsInt;
 		data["l"] = (int)playerInfoNode ["l"].AsInt;
 		data["m"] = (Point)new Point(playerInfoNode["m"]["x"].AsInt, playerInfoNode["m"]["y"].AsInt);

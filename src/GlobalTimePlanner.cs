@@ -102,7 +102,7 @@ public class GlobalTimePlanner : SingletonMono<GlobalTimePlanner>
         }
     }
 
-    public TimePlanner createAndRegisterTimePlanner(int id,double totalTimeSec, double completeTimeSec,TimePlanner.ITimePlannerComplete timePlannerComplete, float oneSecElapsedSec = 1)
+    public TimePlanner createAndRegisterTimePlanner(int id,double totalTimeSec, double completeTimeSec,TimePlanner.ITimePlannerComplete timePlannerComplete = null, float oneSecElapsedSec = 1)
     {
         TimePlanner timePlanner = new TimePlanner(id, completeTimeSec, totalTimeSec, timePlannerComplete, oneSecElapsedSec);
         timePlanners.Add(timePlanner);
@@ -113,6 +113,11 @@ public class GlobalTimePlanner : SingletonMono<GlobalTimePlanner>
     {
         // Completion is now plus the duration, so remaining time starts equal to totalTimeSec.
         return createAndRegisterTimePlanner(id, totalTimeSec, nowSec()+totalTimeSec,timePlannerComplete, oneSecElapsedSec);
+    }
+
+    public TimePlanner createAndRegisterTimePlanerNow(int id, double totalTimeSec, Battle onComplete, float oneSecElapsedSec = 1)
+    {
+        return createAndRegisterTimePlanerNow(id, totalTimeSec, new InvokeTimeFinish(onComplete), oneSecElapsedSec);
     }
 
     public TimePlanner findTimePlanner(int id)

@@ -1,5 +1,4 @@
 using GarnoVik;
-using GarnoVik.rvoagent;
 using UnityEngine;
 
 public class ImpactIceBehaviour : Projectile.IProjImpactBehaviour

@@ -28,7 +28,7 @@ public class PrefabPool
     /// <summary>
     /// Ignores maxSize, so it can grow the free stack past the cap.
     /// </summary>
-    public void add(int numStartObjects)
+    public void add(int numStartObjects = 1)
     {
         while (numStartObjects-- > 0)
         {

@@ -1,4 +1,3 @@
-using GarnoVik.Agui;
 using UnityEngine;
 using Warlanders.Networking;
 

@@ -18,7 +18,7 @@ public static class TIDExtensions
     /// Adds the range to a category base value. For example, with a resource building and range 3
     /// the result is the value of TID_RANGE_ANY_RESOURCE plus 3.
     /// </summary>
-    public static int getRangeCodeOf(TID tid, int range)
+    public static int getRangeCodeOf(this TID tid, int range)
     {
         TID tidBase;
 
@@ -90,7 +90,7 @@ public static class TIDExtensions
     
     /*Check if tid is actually a building tid. 
      */
-    public static bool isBuilding(TID tid)
+    public static bool isBuilding(this TID tid)
     {
         // Each category is a closed numeric band. The lower bound ends in 9999, so the band begins
         // one below a round number.
@@ -99,34 +99,34 @@ public static class TIDExtensions
 
     /*Check if tid is actually a unit tid. 
      */
-    public static bool isUnit(TID tid)
+    public static bool isUnit(this TID tid)
     {
         return (int)tid >= 89999 && (int)tid <= 99998;
     }
     
-    public static bool isDeadCharacter(TID tid)
+    public static bool isDeadCharacter(this TID tid)
     {
         return (int)tid >= 350000 && (int)tid <= 359999;
     }
     
     /*Check if tid is actually a speel tid.
      */
-    public static bool isSpellTid(TID tid)
+    public static bool isSpellTid(this TID tid)
     {
         return (int)tid >= 29999 && (int)tid <= 39998;
     }
 
-    public static bool isTrap(TID tid)
+    public static bool isTrap(this TID tid)
     {
         return (int)tid >= 209999 && (int)tid <= 219998;
     }
     
-    public static bool isEnvirorment(TID tid)
+    public static bool isEnvirorment(this TID tid)
     {
         return (int)tid >= 19999 && (int)tid <= 29998;
     }
 
-    public static bool isBuildingResource(TID tidFound)
+    public static bool isBuildingResource(this TID tidFound)
     {
         return tidFound == TID.TID_BUILDING_GOLD_MINE           ||
                tidFound == TID.TID_BUILDING_GOLD_STORAGE        ||
@@ -140,7 +140,7 @@ public static class TIDExtensions
                tidFound == TID.TID_BUILDING_MANA_STORAGE;
     }
     
-    public static bool isBuildingDefense(TID tidFound)
+    public static bool isBuildingDefense(this TID tidFound)
     {
         return      tidFound == TID.TID_BUILDING_ANCIENT_ICE_TOWER   ||
                 tidFound == TID.TID_BUILDING_ARCHER_TOWER        || tidFound == TID.TID_BUILDING_WAVE_TOWER            ||

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Resources = UnityEngine.Resources;
 using Warlanders.Networking;
-using Warlanders.Networking.Model;
 
 public class TutorialBattle : MonoBehaviour
 {

@@ -8,4 +8,7 @@ using UnityEngine;
 		#region CONSTRUCTORS
 		public UHSpellHouseInit(UserHelperStateMachine stateMachine) : base(stateMachine){}
 		#endregion
+
+		public override void init() {}
+		public override void finish() {}
 	}

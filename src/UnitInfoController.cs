@@ -1,4 +1,3 @@
-using GarnoVik.Graph.Violet;
 using System.Collections;
 using System.Collections.Generic;
 using System;

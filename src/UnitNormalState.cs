@@ -1,11 +1,3 @@
-using GarnoVik.Ai.AbstractSensorMemory;
-using GarnoVik.ArtificialAgents.Navigation;
-using GarnoVik.ArtificialAgents.StateMachine;
-using GarnoVik.EmotionEngine.DynamicTimeWarping;
-using GarnoVik.fsm;
-using GarnoVik.gameobject.CommonModel;
-using GarnoVik.Graph.Violet;
-using GarnoVik.rvoagent;
 using UnityEngine;
 using Cocos2D;
 

@@ -1,9 +1,4 @@
 using GarnoVik;
-using GarnoVik.ArtificialAgents.StateMachine;
-using GarnoVik.Grid;
-using GarnoVik.Steering;
-using GarnoVik.Utility;
-using GarnoVik.Graph.Violet;
 
 /// <summary>
 /// Holds per-instance state, so each sleeping unit needs its own instance.

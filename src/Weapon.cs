@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GarnoVik.Constants;
 
 public abstract class Weapon
 {

@@ -10,7 +10,7 @@ namespace EvtaDor.Sfx
 	{
 		private bool destroyWhenAnimFinish;
 		
-		public static LightingSfx create(Vector2 from, Vector2 to, bool destroyWhenAnimFinish)
+		public static LightingSfx create(Vector2 from, Vector2 to, bool destroyWhenAnimFinish = false)
 		{
 			var go = new GameObject("LightingSfx");
 			var lightningSfx = go.AddComponent<LightingSfx>();

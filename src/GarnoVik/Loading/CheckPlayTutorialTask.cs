@@ -73,14 +73,14 @@ namespace GarnoVik.Loading
 
 		public bool needToPlayTutorial(TutorialDirector.TutorialStates tutStep)
 		{
-			// Any step ordered below entryTutorialDisabledAndCompleted counts as unfinished.
-			return (int)tutStep < (int)TutorialDirector.TutorialStates.entryTutorialDisabledAndCompleted;
+			// Any step ordered below FinishTutorial counts as unfinished.
+			return (int)tutStep < (int)TutorialDirector.TutorialStates.FinishTutorial;
 		}
 
 		public static bool needToPlayTutorial()
 		{
 			TutorialDirector.TutorialStates tutorialStep = getTutStep();
-			return (int)tutorialStep < (int)TutorialDirector.TutorialStates.entryTutorialDisabledAndCompleted;
+			return (int)tutorialStep < (int)TutorialDirector.TutorialStates.FinishTutorial;
 		}
 	}
 }

@@ -1,7 +1,4 @@
 using GarnoVik.Cmd.Common;
-using GarnoVik.Cmd.Main;
-using GarnoVik.Cmd.Map;
-using GarnoVik.Game;
 using GarnoVik.Replay;
 using SocketIO;
 using System;

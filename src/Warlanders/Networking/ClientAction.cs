@@ -1,8 +1,6 @@
 using System;
 using System.Net;
 using GarnoVik.Cmd.Common;
-using GarnoVik.Cmd.Main;
-using GarnoVik.Cmd.Map;
 using GarnoVik.Replay;
 using SimpleJSON;
 

@@ -17,20 +17,9 @@ using UnityEngine.Purchasing;
 using SimpleJSON;
 
 using GarnoVik;
-using GarnoVik.Terrain;
-using GarnoVik.Pathfinding;
-using GarnoVik.ItemPool;
-using GarnoVik.Visual;
-using GarnoVik.Cards;
-using GarnoVik.Mana;
-using GarnoVik.Components;
-using GarnoVik.Notification;
-using GarnoVik.Movement;
 using GarnoVik.Loading;
 using UnityEngine.CrashLog;
 using C5;
-using GarnoVik.FingerCave;
-using GarnoVik.IAP;
 
 
 namespace Warlanders.Networking

@@ -1,6 +1,4 @@
 using GarnoVik.Cmd.Common;
-using GarnoVik.Cmd.Main;
-using GarnoVik.Cmd.Map;
 using GarnoVik.Replay;
 using SimpleJSON;
 using System;

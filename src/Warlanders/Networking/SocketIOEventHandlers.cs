@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using SimpleJSON;
-using Warlanders.Networking.Client;
+using static Warlanders.Networking.Client;
 using GarnoVik.Loading;
 
 namespace Warlanders.Networking
@@ -328,7 +328,7 @@ namespace Warlanders.Networking
                     break;
                 case TID.TID_NOTIFICATION_SERVER_SHUT_DOWN:
                     // The final shutdown notice disconnects without showing a message.
-                    GameClient.disconnect();
+                    Client.disconnect();
                     break;
                 default:
                     break;

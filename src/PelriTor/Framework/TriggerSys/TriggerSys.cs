@@ -64,7 +64,7 @@ namespace PelriTor.Framework.TriggerSys
         /// Walks the list backwards so removing a single-shot trigger does not skip or shift the
         /// triggers still to be checked.
         /// </summary>
-        public void trigger(int action, string actionData, int actionDataLvl, int value)
+        public void trigger(int action, string actionData = "", int actionDataLvl = -1, int value = 1)
         {
             int count = this.triggers.Count;
 

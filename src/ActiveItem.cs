@@ -1,0 +1,4 @@
+/// <summary>
+/// The active items changed.
+/// </summary>
+public delegate void ActiveItem();

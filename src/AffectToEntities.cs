@@ -1,0 +1,6 @@
+public enum AffectToEntities
+{
+	Unit,
+	UnitAndBuilding,
+	ALL
+}

@@ -1,0 +1,7 @@
+public enum GoalResults
+{
+	inactive,
+	active,
+	completed,
+	failed
+}

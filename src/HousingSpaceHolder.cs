@@ -1,0 +1,4 @@
+public interface HousingSpaceHolder
+{
+	int getHousingSpaceAvaliable();
+}

@@ -1,0 +1,5 @@
+namespace PelriTor.Framework.Scheduler {
+	public interface ITask {
+		void Execute(int id, long time, object pUser);
+	}
+}

@@ -1,0 +1,8 @@
+namespace PelriTor.Framework.TriggerSys
+{
+	public enum Connector
+	{
+		AND,
+		OR
+	}
+}

@@ -1,0 +1,6 @@
+public enum TeamAction
+{
+	attack,
+	defender,
+	Attacker = attack
+}
