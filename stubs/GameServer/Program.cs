@@ -18,8 +18,14 @@ namespace GameServer
 		public static void Main(string[] args)
 		{
 			string address = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "127.0.0.1:18001";
-			string port = address.Split(':').Last();
 			string dataFolder = Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? Path.Combine(Path.GetTempPath(), "gameserver-stand-in");
+			create(address, dataFolder, args).Run();
+		}
+
+		/// <summary>The server on address (host:port) keeping its data in dataFolder; Main runs it, the host starts it in-process.</summary>
+		public static WebApplication create(string address, string dataFolder, params string[] args)
+		{
+			string port = address.Split(':').Last();
 			string projectDir = typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "ProjectDir").Value;
 
 			var builder = WebApplication.CreateBuilder(args);
@@ -167,7 +173,7 @@ namespace GameServer
 			app.Map("/socket.io/", hub.handle);
 
 			Console.WriteLine("[server] game-server stand-in on http://127.0.0.1:" + port);
-			app.Run();
+			return app;
 		}
 
 		static IResult json(int status, JsonNode body)

@@ -1,0 +1,363 @@
+// The engine's part of the game, for this machine: starts (or finds) the game-server stand-in, points the client at
+// it, builds the objects of each scene and prefab the game loads (as scenes.txt describes them), runs frames and
+// answers simple typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using GarnoVik.Loading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStandIn;
+using Warlanders.Networking;
+using Object = UnityEngine.Object;
+
+public static class GameHost
+{
+	public const string FIRST_SCENE = "Z.LogoScene";
+	public const float FRAME_SEC = 1f / 30f;
+
+	static readonly Dictionary<string, List<string>> sections = new Dictionary<string, List<string>>();
+	static readonly Assembly[] assemblies = { typeof(StartGameFlow).Assembly, typeof(GameObject).Assembly, typeof(Cocos2D.CCActionManager).Assembly, typeof(SocketIO.SocketIOComponent).Assembly };
+	static IDisposable server;
+
+	/// <summary>Starts the server stand-in unless one answers at serverAddress, sets the client's server, and loads the first scene.</summary>
+	public static void start(string serverAddress, string clientDataPath, string serverDataPath)
+	{
+		readScenes(Path.Combine(AppContext.BaseDirectory, "scenes.txt"));
+		Engine.DataPath = clientDataPath;
+		Engine.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Engine.SceneBuilder = buildScene;
+		Engine.PrefabBuilder = buildPrefab;
+		string[] hostAndPort = serverAddress.Split(':');
+		if (!isListening(hostAndPort[0], int.Parse(hostAndPort[1])))
+		{
+			var app = GameServer.Program.create(serverAddress, serverDataPath);
+			app.StartAsync().Wait();
+			server = app;
+		}
+		URL.HOST = hostAndPort[0];
+		URL.PORT = hostAndPort[1];
+		UnityEngine.SceneManagement.SceneManager.LoadScene(FIRST_SCENE);
+	}
+
+	public static void stop()
+	{
+		Engine.Reset();
+		server?.Dispose();
+		server = null;
+	}
+
+	static bool isListening(string host, int port)
+	{
+		try
+		{
+			using (var client = new TcpClient())
+				return client.ConnectAsync(host, port).Wait(500) && client.Connected;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+	}
+
+	static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+	/// <summary>One frame, paced to the wall clock as the engine's would be, so that web requests answer in game time.</summary>
+	public static void frame()
+	{
+		Engine.Frame(FRAME_SEC);
+		int wait = (int)(FRAME_SEC * 1000 - clock.ElapsedMilliseconds);
+		if (wait > 0)
+			System.Threading.Thread.Sleep(wait);
+		clock.Restart();
+	}
+
+	/// <summary>Runs frames until the start-up tasks are done (true) or failed, or maxSec of game time passed (false).</summary>
+	public static bool runStart(float maxSec)
+	{
+		StartGameFlow watched = null;
+		for (float t = 0; t < maxSec; t += FRAME_SEC)
+		{
+			frame();
+			StartGameFlow flow = SingletonMono<StartGameFlow>.Instance;
+			if (flow != null && flow != watched)
+			{
+				watched = flow;
+				flow.OnTaskCompleted += task => Debug.Log("[host] start-up task done: " + task.GetType().Name);
+			}
+			if (flow != null && flow.getTotalTasksToDoCount() > 0 && !flow.isStartingTheGame())
+				return true;
+			if (flow != null && flow.getTotalTasksToDoCount() > 0 && !flow.enabled)
+				return false;
+		}
+		if (watched != null)
+			watched.printUncompletedTasks();
+		return false;
+	}
+
+	// ---- scenes.txt: "scene NAME" / "prefab PATH" sections of "path: Component ...", "path.field = ref" lines ----
+
+	static void readScenes(string file)
+	{
+		sections.Clear();
+		List<string> current = null;
+		foreach (string raw in File.ReadAllLines(file))
+		{
+			string line = raw.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			if (line.StartsWith("scene ") || line.StartsWith("prefab "))
+				sections[line] = current = new List<string>();
+			else
+				current.Add(line);
+		}
+	}
+
+	static void buildScene(string name)
+	{
+		List<string> lines;
+		if (sections.TryGetValue("scene " + name, out lines))
+			build(lines, null);
+		else
+			Debug.Log("[host] scene " + name + " has no objects");
+	}
+
+	static GameObject buildPrefab(string path)
+	{
+		List<string> lines;
+		if (!sections.TryGetValue("prefab " + path, out lines))
+			return null;
+		GameObject root = Engine.CreatePrefab(path);
+		build(lines, root);
+		return root;
+	}
+
+	/// <summary>Makes the objects and components first, then sets the fields that point at them.</summary>
+	static void build(List<string> lines, GameObject root)
+	{
+		var assignments = new List<string>();
+		var added = new List<Component>();
+		foreach (string line in lines)
+		{
+			int eq = line.IndexOf(" = ", StringComparison.Ordinal);
+			if (eq > 0)
+			{
+				assignments.Add(line);
+				continue;
+			}
+			string[] parts = line.Split(':');
+			GameObject go = ensure(parts[0].Trim(), root);
+			if (parts.Length < 2)
+				continue;
+			foreach (string word in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				if (word.StartsWith("tag="))
+					go.tag = word.Substring(4);
+				else if (word == "inactive")
+					go.SetActive(false);
+				else
+					added.Add(go.AddComponent(type(word)));
+			}
+		}
+		foreach (string line in assignments)
+		{
+			int eq = line.IndexOf(" = ", StringComparison.Ordinal);
+			string target = line.Substring(0, eq).Trim();
+			int dot = target.LastIndexOf('.');
+			GameObject go = ensure(target.Substring(0, dot), root);
+			string fieldName = target.Substring(dot + 1);
+			setField(go, fieldName, line.Substring(eq + 3).Trim(), root);
+		}
+		foreach (Component c in added)
+			fillGameFields(c, 0);
+	}
+
+	/// <summary>
+	/// A null serialized field of one of the game's component types gets what the editor would have put there: the
+	/// live object of that type, else a new child carrying it, or for a field named as a prefab a prefab of its own.
+	/// Singletons are left to their Instance.
+	/// </summary>
+	static void fillGameFields(Component c, int depth)
+	{
+		for (Type t = c.GetType(); t != null && t.Assembly == typeof(StartGameFlow).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type ft = f.FieldType;
+				bool serialized = f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField));
+				if (!serialized || !typeof(Component).IsAssignableFrom(ft) || ft.Assembly != typeof(StartGameFlow).Assembly || (Object)f.GetValue(c) != null || isSingleton(ft))
+					continue;
+				bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+				Component value = prefab ? null : (Component)Object.FindObjectOfType(ft);
+				if (value == null && depth < 3)
+				{
+					GameObject go = prefab ? Engine.CreatePrefab("host/" + ft.Name) : new GameObject(f.Name);
+					if (!prefab)
+						go.transform.SetParent(c.transform, false);
+					value = go.GetComponent(ft) ?? go.AddComponent(ft);
+					fillGameFields(value, depth + 1);
+				}
+				f.SetValue(c, value);
+			}
+		}
+	}
+
+	static bool isSingleton(Type t)
+	{
+		for (; t != null; t = t.BaseType)
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(SingletonMono<>))
+				return true;
+		return false;
+	}
+
+	static GameObject ensure(string path, GameObject root)
+	{
+		if (path == ".")
+			return root;
+		Transform parent = root != null ? root.transform : null;
+		GameObject go = null;
+		foreach (string name in path.Split('/'))
+		{
+			Transform found = parent != null ? parent.Find(name) : Engine.RootGameObjects().Select(g => g.transform).FirstOrDefault(t => t.name == name);
+			if (found == null)
+			{
+				go = new GameObject(name);
+				if (parent != null)
+					go.transform.SetParent(parent, false);
+			}
+			else
+				go = found.gameObject;
+			parent = go.transform;
+		}
+		return go;
+	}
+
+	static Type type(string name)
+	{
+		foreach (Assembly a in assemblies)
+		{
+			Type t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+			if (t != null)
+				return t;
+		}
+		throw new ArgumentException("[host] unknown component " + name);
+	}
+
+	/// <summary>ref is an object path ("a/b") or "prefab:PATH"; the field gets the GameObject or its component of the field's type.</summary>
+	static void setField(GameObject go, string fieldName, string reference, GameObject root)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
+			for (Type t = c.GetType(); f == null && t != null; t = t.BaseType)
+				f = t.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic);
+			if (f == null)
+				continue;
+			GameObject value = reference.StartsWith("prefab:") ? Resources.Load<GameObject>(reference.Substring(7)) : ensure(reference, root);
+			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)value : value.GetComponent(f.FieldType));
+			return;
+		}
+		throw new ArgumentException("[host] no field " + fieldName + " on " + go.name);
+	}
+
+	// ---- typed commands ----
+
+	/// <summary>Runs one command line; returns false for "quit".</summary>
+	public static bool command(string line, TextWriter output)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return true;
+		string arg = words.Length > 1 ? words[1] : string.Empty;
+		switch (words[0])
+		{
+			case "quit":
+				return false;
+			case "frames":
+				for (int n = arg.Length > 0 ? int.Parse(arg) : 1; n > 0; n--)
+					frame();
+				break;
+			case "run":
+				for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 0; t -= FRAME_SEC)
+					frame();
+				break;
+			case "press":
+				press(arg, output);
+				break;
+			case "touch":
+				string[] xy = arg.Split(' ');
+				touchCell(new Point(int.Parse(xy[0]), int.Parse(xy[1])));
+				break;
+			case "texts":
+				foreach (string text in texts(arg))
+					output.WriteLine(text);
+				break;
+			case "objects":
+				foreach (GameObject go in Engine.AllGameObjects().Where(g => g.activeInHierarchy && path(g).StartsWith(arg)))
+					output.WriteLine(path(go) + "  [" + string.Join(" ", go.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+				break;
+			case "gui":
+				foreach (string text in Engine.GUITexts)
+					output.WriteLine(text);
+				break;
+			case "guipress":
+				Engine.PressGUIButton(arg);
+				frame();
+				break;
+			default:
+				output.WriteLine("commands: frames N | run SEC | press PATH | touch X Y | texts [PATH] | objects [PATH] | gui | guipress TEXT | quit");
+				break;
+		}
+		return true;
+	}
+
+	public static string path(GameObject go)
+	{
+		return go.transform.parent == null ? go.name : path(go.transform.parent.gameObject) + "/" + go.name;
+	}
+
+	/// <summary>The texts that active Text and TextMeshPro components under the path show.</summary>
+	public static List<string> texts(string under)
+	{
+		var result = new List<string>();
+		foreach (GameObject go in Engine.AllGameObjects())
+		{
+			if (!go.activeInHierarchy || !path(go).StartsWith(under))
+				continue;
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				string text = c is UnityEngine.UI.Text t ? t.text : c is TMPro.TMP_Text tmp ? tmp.text : null;
+				if (!string.IsNullOrEmpty(text))
+					result.Add(path(go) + ": " + text);
+			}
+		}
+		return result;
+	}
+
+	/// <summary>Clicks the object at the path as the input module would, then runs a frame.</summary>
+	public static void press(string objectPath, TextWriter output)
+	{
+		GameObject go = GameObject.Find(objectPath);
+		if (go == null)
+		{
+			output.WriteLine("[host] no active object " + objectPath);
+			return;
+		}
+		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		frame();
+	}
+
+	/// <summary>A tap on the centre of a battle-map cell: touch began this frame, ended the next.</summary>
+	public static void touchCell(Point cell)
+	{
+		Vector2 world = GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE);
+		Vector2 screen = Camera.main.WorldToScreenPoint(world);
+		Engine.SetTouches(Engine.MakeTouch(screen, TouchPhase.Began));
+		frame();
+		Engine.SetTouches(Engine.MakeTouch(screen, TouchPhase.Ended));
+		frame();
+	}
+}
