@@ -1,5 +1,5 @@
 // The engine's part of the game, for this machine: starts (or finds) the game-server stand-in, points the client at
-// it, builds the objects of each scene and prefab the game loads (as scenes.txt describes them), runs frames and
+// it, builds the objects of each scene and prefab the game loads (as scenes/*.txt describe them), runs frames and
 // answers simple typed commands.
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,9 @@ public static class GameHost
 	/// <summary>Starts the server stand-in unless one answers at serverAddress, sets the client's server, and loads the first scene.</summary>
 	public static void start(string serverAddress, string clientDataPath, string serverDataPath)
 	{
-		readScenes(Path.Combine(AppContext.BaseDirectory, "scenes.txt"));
+		sections.Clear();
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "scenes"), "*.txt").OrderBy(f => f))
+			readScenes(file);
 		Engine.DataPath = clientDataPath;
 		Engine.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Engine.SceneBuilder = buildScene;
@@ -98,11 +100,11 @@ public static class GameHost
 		return false;
 	}
 
-	// ---- scenes.txt: "scene NAME" / "prefab PATH" sections of "path: Component ...", "path.field = ref" lines ----
+	// ---- scenes/*.txt: "scene NAME" / "prefab PATH" sections of "path: Component ...", "path.field = ref" lines;
+	// a section may continue in several files ----
 
 	static void readScenes(string file)
 	{
-		sections.Clear();
 		List<string> current = null;
 		foreach (string raw in File.ReadAllLines(file))
 		{
@@ -110,7 +112,10 @@ public static class GameHost
 			if (line.Length == 0 || line.StartsWith("#"))
 				continue;
 			if (line.StartsWith("scene ") || line.StartsWith("prefab "))
-				sections[line] = current = new List<string>();
+			{
+				if (!sections.TryGetValue(line, out current))
+					sections[line] = current = new List<string>();
+			}
 			else
 				current.Add(line);
 		}
@@ -188,7 +193,7 @@ public static class GameHost
 			{
 				Type ft = f.FieldType;
 				bool serialized = f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField));
-				if (!serialized || !typeof(Component).IsAssignableFrom(ft) || ft.Assembly != typeof(StartGameFlow).Assembly || (Object)f.GetValue(c) != null || isSingleton(ft))
+				if (!serialized || !typeof(Component).IsAssignableFrom(ft) || ft.Assembly != typeof(StartGameFlow).Assembly || (Object)f.GetValue(c) != null || isSingleton(ft) || leftEmpty.Contains((c, f.Name)))
 					continue;
 				bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 				Component value = prefab ? null : (Component)Object.FindObjectOfType(ft);
@@ -204,6 +209,9 @@ public static class GameHost
 			}
 		}
 	}
+
+	// Fields a scene file set to "null": fillGameFields leaves them empty.
+	static readonly HashSet<(Component, string)> leftEmpty = new HashSet<(Component, string)>();
 
 	static bool isSingleton(Type t)
 	{
@@ -246,7 +254,11 @@ public static class GameHost
 		throw new ArgumentException("[host] unknown component " + name);
 	}
 
-	/// <summary>ref is an object path ("a/b") or "prefab:PATH"; the field gets the GameObject or its component of the field's type.</summary>
+	/// <summary>
+	/// ref is an object path ("a/b") or "prefab:PATH" (the field gets the GameObject or its component of the field's type);
+	/// for a value field: a number, bool, string, enum member name, "x y" for a vector; for a list or array: its elements
+	/// separated by ", " (elements of a serializable class: "{field=value field=value} {...}").
+	/// </summary>
 	static void setField(GameObject go, string fieldName, string reference, GameObject root)
 	{
 		foreach (Component c in go.GetComponents<Component>())
@@ -254,13 +266,123 @@ public static class GameHost
 			FieldInfo f = c.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
 			for (Type t = c.GetType(); f == null && t != null; t = t.BaseType)
 				f = t.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic);
+			PropertyInfo p = f == null ? c.GetType().GetProperty(fieldName) : null;
+			if (p != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(p.PropertyType))
+			{
+				addListeners((UnityEngine.Events.UnityEventBase)p.GetValue(c), reference, root);
+				return;
+			}
 			if (f == null)
 				continue;
-			GameObject value = reference.StartsWith("prefab:") ? Resources.Load<GameObject>(reference.Substring(7)) : ensure(reference, root);
-			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)value : value.GetComponent(f.FieldType));
+			if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+			{
+				if (f.GetValue(c) == null)
+					f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
+				addListeners((UnityEngine.Events.UnityEventBase)f.GetValue(c), reference, root);
+				return;
+			}
+			f.SetValue(c, value(f.FieldType, reference, root));
+			if (reference == "null")
+				leftEmpty.Add((c, f.Name));
 			return;
 		}
 		throw new ArgumentException("[host] no field " + fieldName + " on " + go.name);
+	}
+
+	/// <summary>
+	/// The editor's persistent calls of a UnityEvent: "path: Component.method(argument), ..." (the argument, if any, is
+	/// fixed; without it the method takes the event's arguments; "GameObject.SetActive(false)" targets the object).
+	/// </summary>
+	static void addListeners(UnityEngine.Events.UnityEventBase ev, string text, GameObject root)
+	{
+		Type[] evArgs = Type.EmptyTypes;
+		for (Type t = ev.GetType(); t != null; t = t.BaseType)
+			if (t.IsGenericType && t.Namespace == "UnityEngine.Events")
+				evArgs = t.GetGenericArguments();
+		foreach (string call in text.Split(", ", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+		{
+			int colon = call.LastIndexOf(": ", StringComparison.Ordinal);
+			GameObject go = ensure(call.Substring(0, colon).Trim(), root);
+			string method = call.Substring(colon + 2).Trim();
+			int paren = method.IndexOf('(');
+			string arg = paren >= 0 ? method.Substring(paren + 1, method.Length - paren - 2) : "";
+			method = paren >= 0 ? method.Substring(0, paren) : method;
+			int dot = method.LastIndexOf('.');
+			object target = method.Substring(0, dot) == "GameObject" ? go : go.GetComponent(type(method.Substring(0, dot)));
+			string name = method.Substring(dot + 1);
+			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(x => x.Name == name).OrderBy(x => Math.Abs(x.GetParameters().Length - (arg.Length > 0 ? 1 : evArgs.Length))).First();
+			ParameterInfo[] ps = m.GetParameters();
+			if (arg.Length == 0 && ps.Length == evArgs.Length && evArgs.Length > 0)
+			{
+				Type action = Type.GetType("UnityEngine.Events.UnityAction`" + evArgs.Length + ", " + typeof(UnityEngine.Events.UnityAction).Assembly.FullName).MakeGenericType(evArgs);
+				ev.GetType().GetMethod("AddListener").Invoke(ev, new object[] { Delegate.CreateDelegate(action, target, m) });
+				continue;
+			}
+			object[] args = ps.Select(x => arg.Length > 0 ? value(x.ParameterType, arg.Trim('"'), root) : x.HasDefaultValue ? x.DefaultValue : null).ToArray();
+			if (evArgs.Length == 0)
+				((UnityEngine.Events.UnityEvent)ev).AddListener(() => invoke(m, target, args));
+			else
+				throw new ArgumentException("[host] " + call + ": a fixed argument on an event with arguments");
+		}
+	}
+
+	static void invoke(MethodInfo m, object target, object[] args)
+	{
+		try
+		{
+			m.Invoke(target, args);
+		}
+		catch (TargetInvocationException e)
+		{
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
+
+	static object value(Type t, string text, GameObject root)
+	{
+		text = text.Trim();
+		if (text == "null")
+			return null;
+		if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+		{
+			GameObject go = text.StartsWith("prefab:") ? Resources.Load<GameObject>(text.Substring(7)) : ensure(text, root);
+			return t == typeof(GameObject) ? (object)go : go.GetComponent(t);
+		}
+		if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+			string[] items = text.StartsWith("{") ? text.Split('}', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+				: text.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+			var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
+			foreach (string item in items)
+				list.Add(value(et, item, root));
+			if (!t.IsArray)
+				return list;
+			Array array = Array.CreateInstance(et, list.Count);
+			list.CopyTo(array, 0);
+			return array;
+		}
+		var inv = System.Globalization.CultureInfo.InvariantCulture;
+		if (t.IsEnum)
+			return Enum.Parse(t, text);
+		if (t == typeof(string))
+			return text;
+		if (t.IsPrimitive)
+			return Convert.ChangeType(text, t, inv);
+		string[] words = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (t == typeof(Vector2))
+			return new Vector2(float.Parse(words[0], inv), float.Parse(words[1], inv));
+		if (t == typeof(Vector3))
+			return new Vector3(float.Parse(words[0], inv), float.Parse(words[1], inv), float.Parse(words[2], inv));
+		object o = Activator.CreateInstance(t, true);
+		foreach (string word in text.TrimStart('{').Split(' ', StringSplitOptions.RemoveEmptyEntries))
+		{
+			string[] pair = word.Split('=', 2);
+			FieldInfo f = t.GetField(pair[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			f.SetValue(o, value(f.FieldType, pair[1], root));
+		}
+		return o;
 	}
 
 	// ---- typed commands ----

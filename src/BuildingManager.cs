@@ -997,7 +997,7 @@ public class BuildingManager : Singleton<BuildingManager>
 				bHUDUpgradeBarParent.setupWith(null, false);
 			}
 			BHUDRemoveBarParent[] allSharedRemoveBar = SingletonMono<GUIManager>.Instance.getAllSharedRemoveBar();
-			for (int i = 0; i < allSharedUpgradeBar.Length; i++)
+			for (int i = 0; i < allSharedRemoveBar.Length; i++)
 			{
 				allSharedRemoveBar[i].setupWith(null, false);
 			}

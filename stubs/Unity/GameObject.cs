@@ -96,12 +96,13 @@ namespace UnityEngine
 		internal static List<T> Collect<T>(GameObject go, bool children, bool includeInactive, bool all)
 		{
 			var result = new List<T>();
-			Walk(go, children, includeInactive, all, result);
+			Walk(go, children, includeInactive, all, result, true);
 			return result;
 		}
-		static bool Walk<T>(GameObject go, bool children, bool includeInactive, bool all, List<T> result)
+		// The object searched from is always searched; its children only while active, unless includeInactive.
+		static bool Walk<T>(GameObject go, bool children, bool includeInactive, bool all, List<T> result, bool root = false)
 		{
-			if (children && !includeInactive && !go.activeInHierarchy) return false;
+			if (children && !includeInactive && !root && !go.activeInHierarchy) return false;
 			foreach (var c in go.m_Components)
 				if (c is T t && !c.m_Destroyed) { result.Add(t); if (!all) return true; }
 			if (children)
