@@ -26,11 +26,10 @@ public class ResourceManager {
 			_listeners[i] = new List<ResourceListener>(1);
 		}
 
-		// Gold, gems and food start uncapped; every other resource starts with a cap of 0 until
-		// setMaxValue or modifyMaxValue raises it.
-		_values[MAX, (int) EResource.GOLD] = int.MaxValue;
+		// Gems and experience start uncapped; every other resource starts with a cap of 0 until
+		// setMaxValue or modifyMaxValue raises it (the storages add their capacities).
+		_values[MAX, (int) EResource.EXPERIENCE] = int.MaxValue;
 		_values[MAX, (int) EResource.GEMS] = int.MaxValue;
-		_values[MAX, (int) EResource.FOOD] = int.MaxValue; 
 
 	}
 
@@ -279,9 +278,8 @@ public class ResourceManager {
 			_values[MAX, i] = 0;
 		}
 
-		_values[MAX, (int) EResource.GOLD] = int.MaxValue;
+		_values[MAX, (int) EResource.EXPERIENCE] = int.MaxValue;
 		_values[MAX, (int) EResource.GEMS] = int.MaxValue;
-		_values[MAX, (int) EResource.FOOD] = int.MaxValue; 
 	}
 
 	

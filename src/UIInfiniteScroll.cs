@@ -18,7 +18,9 @@ public class UIInfiniteScroll : MonoBehaviour
 
 	private ScrollRect _scrollRect;
 	private int _numElements;
-	private int _firstIndex = -1;
+	// Rows are first bound by SetNumElements (or moveTop/moveBot); until then a scroll at the top binds nothing, so an
+	// owner such as GUIChat is not called back before it has its data.
+	private int _firstIndex = 0;
 
 	private ScrollRect getScrollRect()
 	{
