@@ -291,7 +291,8 @@ public static class GameHost
 
 	/// <summary>
 	/// The editor's persistent calls of a UnityEvent: "path: Component.method(argument), ..." (the argument, if any, is
-	/// fixed; without it the method takes the event's arguments; "GameObject.SetActive(false)" targets the object).
+	/// fixed; without it the method takes the event's arguments; "GameObject.SetActive(false)" targets the object);
+	/// Instantiate copies them with the targets mapped into the clone.
 	/// </summary>
 	static void addListeners(UnityEngine.Events.UnityEventBase ev, string text, GameObject root)
 	{
@@ -308,34 +309,13 @@ public static class GameHost
 			string arg = paren >= 0 ? method.Substring(paren + 1, method.Length - paren - 2) : "";
 			method = paren >= 0 ? method.Substring(0, paren) : method;
 			int dot = method.LastIndexOf('.');
-			object target = method.Substring(0, dot) == "GameObject" ? go : go.GetComponent(type(method.Substring(0, dot)));
+			Object target = method.Substring(0, dot) == "GameObject" ? go : go.GetComponent(type(method.Substring(0, dot)));
 			string name = method.Substring(dot + 1);
 			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.Where(x => x.Name == name).OrderBy(x => Math.Abs(x.GetParameters().Length - (arg.Length > 0 ? 1 : evArgs.Length))).First();
-			ParameterInfo[] ps = m.GetParameters();
-			if (arg.Length == 0 && ps.Length == evArgs.Length && evArgs.Length > 0)
-			{
-				Type action = Type.GetType("UnityEngine.Events.UnityAction`" + evArgs.Length + ", " + typeof(UnityEngine.Events.UnityAction).Assembly.FullName).MakeGenericType(evArgs);
-				ev.GetType().GetMethod("AddListener").Invoke(ev, new object[] { Delegate.CreateDelegate(action, target, m) });
-				continue;
-			}
-			object[] args = ps.Select(x => arg.Length > 0 ? value(x.ParameterType, arg.Trim('"'), root) : x.HasDefaultValue ? x.DefaultValue : null).ToArray();
-			if (evArgs.Length == 0)
-				((UnityEngine.Events.UnityEvent)ev).AddListener(() => invoke(m, target, args));
-			else
-				throw new ArgumentException("[host] " + call + ": a fixed argument on an event with arguments");
-		}
-	}
-
-	static void invoke(MethodInfo m, object target, object[] args)
-	{
-		try
-		{
-			m.Invoke(target, args);
-		}
-		catch (TargetInvocationException e)
-		{
-			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			bool eventArgs = arg.Length == 0 && m.GetParameters().Length == evArgs.Length && evArgs.Length > 0;
+			object[] args = eventArgs ? null : m.GetParameters().Select(x => arg.Length > 0 ? value(x.ParameterType, arg.Trim('"'), root) : x.HasDefaultValue ? x.DefaultValue : null).ToArray();
+			ev.AddPersistentListener(target, m, args);
 		}
 	}
 
@@ -472,10 +452,11 @@ public static class GameHost
 		frame();
 	}
 
-	/// <summary>A tap on the centre of a battle-map cell: touch began this frame, ended the next.</summary>
+	/// <summary>A tap on the centre of a cell of the map on screen (the big map or the battle map): touch began this frame, ended the next.</summary>
 	public static void touchCell(Point cell)
 	{
-		Vector2 world = GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE);
+		bool bigMap = SingletonMono<SceneManager>.Instance.isBigMapScene();
+		Vector2 world = GridExtensions.gridSpaceToWorldSpace(cell, bigMap ? Constants.BIG_MAP_GRID_SPACE : Constants.BATTLE_MAP_GRID_SPACE);
 		Vector2 screen = Camera.main.WorldToScreenPoint(world);
 		Engine.SetTouches(Engine.MakeTouch(screen, TouchPhase.Began));
 		frame();

@@ -102,7 +102,13 @@ namespace UnityStandIn
 			foreach (var f in SerializedFields(src.GetType(), false))
 			{
 				object v = f.GetValue(src);
-				if (v is UnityEventBase) { if (f.GetValue(dst) == null) f.SetValue(dst, Activator.CreateInstance(v.GetType(), true)); continue; }
+				if (v is UnityEventBase ev)
+				{
+					var copy = f.GetValue(dst) as UnityEventBase;
+					if (copy == null || copy == ev) f.SetValue(dst, copy = (UnityEventBase)Activator.CreateInstance(v.GetType(), true));
+					copy.CopyPersistent(ev, o => o != null && map.TryGetValue(o, out var mapped) ? mapped : o);
+					continue;
+				}
 				f.SetValue(dst, CopyValue(v, map, depth));
 			}
 		}
