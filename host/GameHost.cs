@@ -389,9 +389,17 @@ public static class GameHost
 			case "press":
 				press(arg, output);
 				break;
+			case "hold":
+				string[] pathAndSec = arg.Split(' ');
+				hold(pathAndSec[0], float.Parse(pathAndSec[1], System.Globalization.CultureInfo.InvariantCulture), output);
+				break;
 			case "touch":
 				string[] xy = arg.Split(' ');
 				touchCell(new Point(int.Parse(xy[0]), int.Parse(xy[1])));
+				break;
+			case "drag":
+				string[] cells = arg.Split(' ');
+				dragCells(new Point(int.Parse(cells[0]), int.Parse(cells[1])), new Point(int.Parse(cells[2]), int.Parse(cells[3])));
 				break;
 			case "texts":
 				foreach (string text in texts(arg))
@@ -410,7 +418,7 @@ public static class GameHost
 				frame();
 				break;
 			default:
-				output.WriteLine("commands: frames N | run SEC | press PATH | touch X Y | texts [PATH] | objects [PATH] | gui | guipress TEXT | quit");
+				output.WriteLine("commands: frames N | run SEC | press PATH | hold PATH SEC | touch X Y | drag X1 Y1 X2 Y2 | texts [PATH] | objects [PATH] | gui | guipress TEXT | quit");
 				break;
 		}
 		return true;
@@ -452,12 +460,49 @@ public static class GameHost
 		frame();
 	}
 
-	/// <summary>A tap on the centre of a cell of the map on screen (the big map or the battle map): touch began this frame, ended the next.</summary>
-	public static void touchCell(Point cell)
+	/// <summary>Holds the pointer down on the object at the path for sec seconds, then lets go.</summary>
+	public static void hold(string objectPath, float sec, TextWriter output)
+	{
+		GameObject go = GameObject.Find(objectPath);
+		if (go == null)
+		{
+			output.WriteLine("[host] no active object " + objectPath);
+			return;
+		}
+		var pointer = new PointerEventData(EventSystem.current);
+		ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerDownHandler);
+		for (float t = 0; t < sec; t += FRAME_SEC)
+			frame();
+		ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerUpHandler);
+		frame();
+	}
+
+	static Vector2 screenOf(Point cell)
 	{
 		bool bigMap = SingletonMono<SceneManager>.Instance.isBigMapScene();
 		Vector2 world = GridExtensions.gridSpaceToWorldSpace(cell, bigMap ? Constants.BIG_MAP_GRID_SPACE : Constants.BATTLE_MAP_GRID_SPACE);
-		Vector2 screen = Camera.main.WorldToScreenPoint(world);
+		return Camera.main.WorldToScreenPoint(world);
+	}
+
+	/// <summary>A finger put down on one cell, moved over ten frames to another and lifted there.</summary>
+	public static void dragCells(Point from, Point to)
+	{
+		Vector2 a = screenOf(from), b = screenOf(to);
+		Engine.SetTouches(Engine.MakeTouch(a, TouchPhase.Began));
+		frame();
+		for (int i = 1; i <= 10; i++)
+		{
+			Engine.SetTouches(Engine.MakeTouch(Vector2.Lerp(a, b, i / 10f), TouchPhase.Moved));
+			frame();
+		}
+		Engine.SetTouches(Engine.MakeTouch(b, TouchPhase.Ended));
+		frame();
+	}
+
+	/// <summary>A tap on the centre of a cell of the map on screen (the big map or the battle map): touch began this frame, ended the next.</summary>
+	public static void touchCell(Point cell)
+	{
+		Vector2 screen = screenOf(cell);
 		Engine.SetTouches(Engine.MakeTouch(screen, TouchPhase.Began));
 		frame();
 		Engine.SetTouches(Engine.MakeTouch(screen, TouchPhase.Ended));

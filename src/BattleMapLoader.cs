@@ -1,4 +1,5 @@
 using UnityEngine;
+using GarnoVik.Loading;
 using Warlanders.Networking;
 
 /// <summary>
@@ -91,7 +92,12 @@ public class BattleMapLoader : SceneLoader
 				sceneManager.loadReplayGUI();
 				break;
 			default:
-				sceneManager.onBattleMapSceneWasLoaded();
+				// A closed map's objects go at the end of this frame (Destroy), so then the load is reported on
+				// the next one, as the HUD scene loads report it.
+				if (cached || sceneManager.isLoadingForTheFirstTime())
+					sceneManager.onBattleMapSceneWasLoaded();
+				else
+					SingletonMono<StartGameFlow>.Instance.waitFramesThenCallFunc(1, sceneManager.onBattleMapSceneWasLoaded);
 				break;
 		}
 	}

@@ -164,6 +164,8 @@ namespace UnityStandIn
 					o.name = f.Name;
 					f.SetValue(mb, o);
 				}
+				else if (t == typeof(AnimationCurve))
+					f.SetValue(mb, AnimationCurve.Linear(0f, 0f, 1f, 1f));
 			}
 		}
 	}
