@@ -272,6 +272,11 @@ public static class GameHost
 				addListeners((UnityEngine.Events.UnityEventBase)p.GetValue(c), reference, root);
 				return;
 			}
+			if (p != null && p.CanWrite)
+			{
+				p.SetValue(c, value(p.PropertyType, reference, root));
+				return;
+			}
 			if (f == null)
 				continue;
 			if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType))

@@ -162,13 +162,15 @@ public class EffectManager
 
     public void clearEffects()
     {
-        // Finishes and destroys each non-null effect, then empties the list.
+        // Finishes and destroys each non-null effect, then empties the list. A finished effect may
+        // remove itself from the list, so it is held before finish.
         for (int i = _listEffects.Count - 1; i >= 0; i--)
         {
-            if (_listEffects[i] != null)
+            Effect effect = _listEffects[i];
+            if (effect != null)
             {
-                _listEffects[i].finish();
-                _listEffects[i].destroy();
+                effect.finish();
+                effect.destroy();
                 continue;
             }
         }
