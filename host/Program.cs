@@ -13,12 +13,13 @@ public static class Program
 		GameHost.start(server, data, serverData);
 		bool started = GameHost.runStart(180);
 		bool village = started && SingletonMono<SceneManager>.Instance.isVillage();
-		Console.WriteLine(village ? "[host] in the village" : started ? "[host] started, not in the village" : "[host] the start-up did not finish");
+		bool tutorial = started && SingletonMono<GameInfo>.Instance.playingTutorial;
+		Console.WriteLine(village ? "[host] in the village" : tutorial ? "[host] in the tutorial" : started ? "[host] started" : "[host] the start-up did not finish");
 		string line;
 		while ((line = Console.ReadLine()) != null && GameHost.command(line, Console.Out))
 		{
 		}
 		GameHost.stop();
-		return village ? 0 : 1;
+		return started ? 0 : 1;
 	}
 }

@@ -188,13 +188,18 @@ public class UnitsSys
 		JSONNode msg = JSONNode.Parse("{}").AsObject;
 		msg["i"] = moveID.ToString();
 		Client.emitCmd(CMD.CancelMove, msg.ToString());
-		moveInfo = null;
 		return true;
 	}
 
+	/// <summary>
+	/// The march is dropped after cancelMove, since the subclasses' cancelMove still reads it.
+	/// </summary>
 	public void doCancel()
 	{
-		cancelMove();
+		if (cancelMove())
+		{
+			moveInfo = null;
+		}
 	}
 
 	/// <summary>

@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+/// <summary>The start as a person runs it: the host program twice on one client's saved data and one server's.</summary>
+[Collection("game")]
+public class StartTests
+{
+	[Fact]
+	public void firstRunSignsUpSecondRunLogsInBothRunEveryStartUpTask()
+	{
+		string root = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+		string address = "127.0.0.1:" + freePort();
+
+		string first = runHost(root, address);
+		Assert.Contains("start-up task done: SignUpTask", first);
+		Assert.Contains("start-up task done: UnLoadLoadingSceneTask", first);
+		// A new player's village is loaded, then the game opens the tutorial battle.
+		Assert.Contains("[host] in the tutorial", first);
+
+		string second = runHost(root, address);
+		Assert.DoesNotContain("SignUpTask", second);
+		Assert.Contains("start-up task done: LoginTask", second);
+		Assert.Contains("start-up task done: UnLoadLoadingSceneTask", second);
+	}
+
+	/// <summary>The host program with its input closed: it starts the game, then ends.</summary>
+	public static string runHost(string root, string address, string commands = "")
+	{
+		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll"))
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["GAME_SERVER"] = address;
+		info.Environment["GAME_DATA"] = Path.Combine(root, "client");
+		info.Environment["GAME_SERVER_DATA"] = Path.Combine(root, "server");
+		using (Process host = Process.Start(info))
+		{
+			host.StandardInput.Write(commands);
+			host.StandardInput.Close();
+			var error = host.StandardError.ReadToEndAsync();
+			string output = host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+			return output + error.Result;
+		}
+	}
+
+	public static int freePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
