@@ -398,6 +398,17 @@ public static class GameHost
 				string[] pathAndSec = arg.Split(' ');
 				hold(pathAndSec[0], float.Parse(pathAndSec[1], System.Globalization.CultureInfo.InvariantCulture), output);
 				break;
+			case "type":
+				string[] pathAndText = arg.Split(' ', 2);
+				type(pathAndText[0], pathAndText.Length > 1 ? pathAndText[1] : string.Empty, output);
+				break;
+			case "pause":
+				Engine.SetPaused(true);
+				for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 0; t -= FRAME_SEC)
+					frame();
+				Engine.SetPaused(false);
+				frame();
+				break;
 			case "touch":
 				string[] xy = arg.Split(' ');
 				touchCell(new Point(int.Parse(xy[0]), int.Parse(xy[1])));
@@ -423,7 +434,7 @@ public static class GameHost
 				frame();
 				break;
 			default:
-				output.WriteLine("commands: frames N | run SEC | press PATH | hold PATH SEC | touch X Y | drag X1 Y1 X2 Y2 | texts [PATH] | objects [PATH] | gui | guipress TEXT | quit");
+				output.WriteLine("commands: frames N | run SEC | press PATH | hold PATH SEC | type PATH TEXT | pause SEC | touch X Y | drag X1 Y1 X2 Y2 | texts [PATH] | objects [PATH] | gui | guipress TEXT | quit");
 				break;
 		}
 		return true;
@@ -462,6 +473,23 @@ public static class GameHost
 			return;
 		}
 		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		frame();
+	}
+
+	/// <summary>Types the text into the input field at the path and submits it, as the keyboard's return does.</summary>
+	public static void type(string objectPath, string text, TextWriter output)
+	{
+		GameObject go = GameObject.Find(objectPath);
+		if (go == null)
+		{
+			output.WriteLine("[host] no active object " + objectPath);
+			return;
+		}
+		if (go.GetComponent<TMPro.TMP_InputField>() != null)
+			go.GetComponent<TMPro.TMP_InputField>().text = text;
+		else
+			go.GetComponent<UnityEngine.UI.InputField>().text = text;
+		ExecuteEvents.Execute(go, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 		frame();
 	}
 

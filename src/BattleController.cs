@@ -62,6 +62,15 @@ public class BattleController
 	{
 		this.attackItems = attackItems;
 		countRewardsAtStake();
+		// The storages work out what can be stolen from them when the scene has loaded (they listen
+		// from their creation, before this), so the loot is counted again after them.
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += recountRewardsAtStake;
+	}
+
+	private void recountRewardsAtStake()
+	{
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= recountRewardsAtStake;
+		countRewardsAtStake();
 	}
 
 	public bool isBattleStarted()

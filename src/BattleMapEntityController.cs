@@ -141,9 +141,10 @@ public class BattleMapEntityController : MonoBehaviour
 		ICommonModel model = entity.getCommonModel();
 		Building building = entity as Building;
 		bool fromItem = building != null && building.isFromItem();
+		int cost = fromItem ? 0 : creating ? model.getCost() : model.getUpgradeCost();
 		if (!fromItem)
 		{
-			pay(model.getResourceCost(), creating ? model.getCost() : model.getUpgradeCost());
+			pay(model.getResourceCost(), cost);
 			pay(model.getResourceCost2(), creating ? model.getCost2() : model.getUpgradeCost2());
 		}
 		int level = creating ? model.getLevel() : model.getLevel() + 1;
@@ -160,14 +161,18 @@ public class BattleMapEntityController : MonoBehaviour
 		barHelper.setCreating(creating);
 		if (sendCommand)
 		{
-			Client.sendCmd(entity is Trap ? CMD.UpgradeTrap : CMD.UpgradeBuilding, entity, entity.getID().ToString(),
-				((int)model.getTID()).ToString(), level.ToString(), entity.cell.x.ToString(), entity.cell.y.ToString(), seconds(completeTime));
+			Client.sendCmd(entity is Trap ? CMD.UpgradeTrap : CMD.UpgradeBuilding, entity, withCost(model.getResourceCost(), cost, entity.getID().ToString(),
+				((int)model.getTID()).ToString(), level.ToString(), entity.cell.x.ToString(), entity.cell.y.ToString(), seconds(completeTime)));
 		}
 		listeners.executeStartUpgradeListener();
 		notifyBuildingStateChange();
 		if (totalSec <= 0)
 		{
 			onWorkFinished();
+		}
+		else
+		{
+			showWorkBar(true);
 		}
 	}
 
@@ -180,11 +185,15 @@ public class BattleMapEntityController : MonoBehaviour
 		workers().occupy(entity);
 		double completeTime = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + totalSec;
 		barHelper = new BarHelper(onWorkFinished, completeTime, totalSec);
-		Client.sendCmd(CMD.ClearObstacle, entity, entity.getID().ToString(), seconds(completeTime));
+		Client.sendCmd(CMD.ClearObstacle, entity, withCost(model.getResourceCost(), model.getCost(), entity.getID().ToString(), seconds(completeTime)));
 		listeners.executeStartRemoveListener();
 		if (totalSec <= 0)
 		{
 			onWorkFinished();
+		}
+		else
+		{
+			showWorkBar(true);
 		}
 	}
 
@@ -200,12 +209,16 @@ public class BattleMapEntityController : MonoBehaviour
 		workers().occupy(entity);
 		double completeTime = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + totalSec;
 		barHelper = new BarHelper(onWorkFinished, completeTime, totalSec);
-		Client.sendCmd(CMD.RepairTownHall, entity, entity.getID().ToString(), seconds(completeTime),
-			BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES", 1).NumberValue.ToString());
+		Client.sendCmd(CMD.RepairTownHall, entity, withCost(model.getBMFirstLevel().getResourceCost(), model.RepairCost, entity.getID().ToString(), seconds(completeTime),
+			BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES", 1).NumberValue.ToString()));
 		listeners.executeStartRepairListener();
 		if (totalSec <= 0)
 		{
 			onWorkFinished();
+		}
+		else
+		{
+			showWorkBar(true);
 		}
 	}
 
@@ -223,6 +236,7 @@ public class BattleMapEntityController : MonoBehaviour
 		barHelper = new BarHelper(onWorkFinished, completeTime, totalSec);
 		barHelper.setCreating(creating);
 		listeners.executeStartUpgradeListener();
+		showWorkBar(true);
 	}
 
 	public void continueToRemove(double completeTime)
@@ -231,6 +245,7 @@ public class BattleMapEntityController : MonoBehaviour
 		workers().occupy(entity);
 		barHelper = new BarHelper(onWorkFinished, completeTime, entity.getCommonModel().getTotalUpgradeInSec());
 		listeners.executeStartRemoveListener();
+		showWorkBar(true);
 	}
 
 	public void continueToRepair(double completeTime)
@@ -239,6 +254,7 @@ public class BattleMapEntityController : MonoBehaviour
 		workers().occupy(entity);
 		barHelper = new BarHelper(onWorkFinished, completeTime, BaseModel<GlobalsModel>.FindByName("TOWN_HALL_REPAIR_TIME_SEC", 1).NumberValue);
 		listeners.executeStartRepairListener();
+		showWorkBar(true);
 	}
 
 	public void finishLoadFromServer()
@@ -311,6 +327,7 @@ public class BattleMapEntityController : MonoBehaviour
 	/// </summary>
 	private void finishUpgrade()
 	{
+		showWorkBar(false);
 		bool wasCreating = creating;
 		upgrading = false;
 		creating = false;
@@ -338,6 +355,7 @@ public class BattleMapEntityController : MonoBehaviour
 
 	private void finishRemove()
 	{
+		showWorkBar(false);
 		removing = false;
 		barHelper = null;
 		workers().release(entity);
@@ -354,6 +372,7 @@ public class BattleMapEntityController : MonoBehaviour
 
 	private void finishRepair()
 	{
+		showWorkBar(false);
 		repairing = false;
 		barHelper = null;
 		workers().release(entity);
@@ -386,9 +405,51 @@ public class BattleMapEntityController : MonoBehaviour
 		listeners.dispose();
 	}
 
+	/// <summary>
+	/// The server keeps the player's resources: a paid command ends with the resource's TID and the
+	/// amount taken.
+	/// </summary>
+	private static string[] withCost(EResource resource, int cost, params string[] args)
+	{
+		if (cost <= 0)
+		{
+			return args;
+		}
+		string[] all = new string[args.Length + 2];
+		args.CopyTo(all, 0);
+		all[args.Length] = ((int)ResourceManager.EResourceToTID(resource)).ToString();
+		all[args.Length + 1] = cost.ToString();
+		return all;
+	}
+
 	private static string seconds(double serverSec)
 	{
 		return ((long)serverSec).ToString();
+	}
+
+	/// <summary>
+	/// The shared bar over the entity (upgrade, remove or repair, as the work in progress) shows
+	/// the time left while the village is on screen.
+	/// </summary>
+	private void showWorkBar(bool show)
+	{
+		GUIManager gui = SingletonMono<GUIManager>.Instance;
+		if (gui == null || !SingletonMono<SceneManager>.Instance.isVillage())
+		{
+			return;
+		}
+		if (removing)
+		{
+			gui.showSharedRemoveBar(entity, show);
+		}
+		else if (repairing)
+		{
+			gui.showSharedRepairBar(entity, show);
+		}
+		else
+		{
+			gui.showSharedUpgradeBar(entity, show);
+		}
 	}
 
 	private void pay(EResource resource, int cost)

@@ -38,6 +38,11 @@ public class EnvironmentEntity : BattleMapGameEntity
 		return envModel;
 	}
 
+	public override ICommonEffectModel getCommonEffectModel()
+	{
+		return envModel;
+	}
+
 	/// <summary>
 	/// The sides always block; the lower edge blocks only on the bottom piece of a column, so
 	/// stacked pieces stay joined.

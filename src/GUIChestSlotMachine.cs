@@ -58,7 +58,7 @@ public class GUIChestSlotMachine : GUIElement
 		SingletonMono<CCActionManager>.Instance.RemoveAllActionsFromTarget(listTransform);
 		SingletonMono<CCActionManager>.Instance.AddAction(new CCLocalMoveTo(_spinTime, end), listTransform, false);
 		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_spinInvokeId);
-		_spinInvokeId = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _spinTime, new InvokeTimeFinish(finishRoullette), _spinTime).id;
+		_spinInvokeId = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _spinTime, new InvokeTimeFinish(finishRoullette)).id;
 	}
 
 	private void finishRoullette()

@@ -1,5 +1,3 @@
-using System.Text;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Warlanders.Networking;
@@ -7,28 +5,22 @@ using Warlanders.Networking;
 /// <summary>
 /// The clan panel: the clan asked for with setClanIdToRequest, or else the player's own, fetched from
 /// the server each time the panel opens. A player without a clan gets the "NoClan" part with the
-/// button to create one.
+/// button to create one. The clan itself (info and members) is shown by the GUIClanInfoTab of "Clan".
 /// </summary>
 public class GUIClanDialog : GUIDialogContent
 {
 	private string _clanIdToRequest;
 
-	private GameObject _clanContent;
-	private TextMeshProUGUI _name;
-	private TextMeshProUGUI _description;
-	private TextMeshProUGUI _info;
-	private TextMeshProUGUI _members;
+	private GUIClanInfoTab _clanContent;
 	private GameObject _noClan;
 	private Button _createClanButton;
 	private LoadingImg _loading;
+	private bool _requesting;
 
 	protected override void init()
 	{
-		_clanContent = transform.Find("Clan").gameObject;
-		_name = transform.Find("Clan/Name").GetComponent<TextMeshProUGUI>();
-		_description = transform.Find("Clan/Description").GetComponent<TextMeshProUGUI>();
-		_info = transform.Find("Clan/Info").GetComponent<TextMeshProUGUI>();
-		_members = transform.Find("Clan/Members").GetComponent<TextMeshProUGUI>();
+		_clanContent = transform.Find("Clan").GetComponent<GUIClanInfoTab>();
+		_clanContent.init();
 		_noClan = transform.Find("NoClan").gameObject;
 		_createClanButton = transform.Find("NoClan/CreateClanButton").GetComponent<Button>();
 		_loading = transform.Find("Loading").GetComponent<LoadingImg>();
@@ -48,7 +40,7 @@ public class GUIClanDialog : GUIDialogContent
 		{
 			clanId = clanSys.getClanInfo().id;
 		}
-		_clanContent.SetActive(false);
+		_clanContent.gameObject.SetActive(false);
 		_noClan.SetActive(string.IsNullOrEmpty(clanId));
 		if (!string.IsNullOrEmpty(clanId))
 		{
@@ -72,31 +64,34 @@ public class GUIClanDialog : GUIDialogContent
 
 	private void showClan(ClanInfo clanInfo)
 	{
-		_clanContent.SetActive(true);
-		_name.text = clanInfo.name + " [" + clanInfo.tag + "]";
-		_description.text = clanInfo.description;
-		_info.text = clanInfo.honor + " / " + clanInfo.crowns + " / " + clanInfo.numMembers;
-		StringBuilder members = new StringBuilder();
-		foreach (ClanInfo.ClanMemberInfo member in clanInfo.members)
-		{
-			members.Append(member.name).Append("  ").Append(member.level).Append("  ").Append(member.crowns).Append('\n');
-		}
-		_members.text = members.ToString();
+		_clanContent.gameObject.SetActive(true);
+		_clanContent.updateData(clanInfo);
 	}
 
 	/// <summary>
-	/// While a clan is being fetched or created, the loading image shows and creating is blocked.
+	/// While a clan is being fetched or created, the loading image shows (once the panel is on screen) and creating is
+	/// blocked.
 	/// </summary>
 	public void setRequesting(bool requesting)
 	{
+		_requesting = requesting;
 		_createClanButton.interactable = !requesting;
-		if (requesting)
+		if (!requesting)
+		{
+			_loading.hide();
+		}
+		else if (gameObject.activeInHierarchy)
 		{
 			_loading.show(_loading._delayToShow);
 		}
-		else
+	}
+
+	public override void onEnable()
+	{
+		base.onEnable();
+		if (_requesting)
 		{
-			_loading.hide();
+			_loading.show(_loading._delayToShow);
 		}
 	}
 

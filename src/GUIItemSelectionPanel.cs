@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The inventory's panel for the selected item: name, description and picture under "Content", with
-/// the use button ("Content/UseButton") enabled only when the item can be activated and the info
+/// the use button ("Content/UseButton") enabled for a chest (it opens it) or when the item can be activated, and the info
 /// button ("Content/InfoButton") only for items that have info.
 /// </summary>
 public class GUIItemSelectionPanel : MonoBehaviour
@@ -38,7 +38,7 @@ public class GUIItemSelectionPanel : MonoBehaviour
 		_name.text = model.getName();
 		_description.text = model.getDescription();
 		_image.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite(model.InCardImage);
-		_useButton.interactable = canActive;
+		_useButton.interactable = canActive || model.ContainsItem;
 		_infoButton.SetActive(model.HasInfo);
 	}
 

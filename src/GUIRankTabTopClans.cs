@@ -280,7 +280,7 @@ public class GUIRankTabTopClans : MonoBehaviour
 
     public void clickInHonorPayout()
     {
-        SingletonMono<GUIManager>.Instance.openDialog(GUIManager.EDialogs.HonorPayoutDialog, null, null);
+        SingletonMono<GUIManager>.Instance.openDialog(GUIManager.EDialogs.ClanHonorPayoutDialog, null, null);
     }
 
     /// <param name="playerData"></param>

@@ -113,7 +113,7 @@ public class GUISettings : GUIDialogContent
 	public void setText(GameObject go, TID tidText)
 	{
 		string text = TextModel.findByNameAndReplaceLbs( tidText );
-		go.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = text;
+		go.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text = text;
 	}
 
 	#endregion

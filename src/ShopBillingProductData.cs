@@ -19,7 +19,7 @@ public class ShopBillingProductData : IShopElementData
 
 	public ESHOP_TYPE_ELEMNT getType() { return ESHOP_TYPE_ELEMNT.BILLING; }
 	public TID getTID() { return model.TID; }
-	public string getName() { return model.Name; }
+	public string getName() { return model.NameTID; }
 	public ICommonModel getCommonModel() { return null; }
 	public EResource getResourceReward() { return EResource.GEMS; }
 	public int getReward() { return model.Diamonds; }

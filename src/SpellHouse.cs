@@ -102,15 +102,11 @@ public class SpellHouse : Building {
         return remaining;
     }
 
-    /// <summary>
-    /// The cost is always checked against GOLD, even though onProduceButtonHandler charges the
-    /// resource named by ManaResource.
-    /// </summary>
     public bool hasEnoughtResource() {
         int totalManaAllowd = getRemainingMana();
         int cost = totalManaAllowd * buildingModel.ManaTrainingCost;
 
-        int gold = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.GOLD);
+        int gold = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue((EResource)System.Enum.Parse(typeof(EResource), buildingModel.ManaResource.ToUpper()));
 
         return gold >= cost;
     }

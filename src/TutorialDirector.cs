@@ -412,7 +412,7 @@ public class TutorialDirector : SingletonMono<TutorialDirector>
     /// showTextRight resets the counter. Left and right boxes share one counter. Callers use false
     /// to move on to the next stage.
     /// </summary>
-    public bool setText(string TID, float delay = 0, bool right = true)
+    public bool setText(string TID, float delay = 0, bool right = false)
     {
         if (right)
         {

@@ -8,8 +8,6 @@ using UnityEngine.UI;
 /// </summary>
 public class TutorialVillageSetNameTutorial : MonoBehaviour
 {
-	private const string SET_NAME_TEXT = "Finish tutorial 1";
-
 	private TutorialDirector _tutDir;
 	private List<GameObject> _objectsToEnable;
 	private bool _dialogOpen;
@@ -38,7 +36,7 @@ public class TutorialVillageSetNameTutorial : MonoBehaviour
 		{
 			return;
 		}
-		if (!_tutDir.setText(SET_NAME_TEXT, 0.15f, true))
+		if (!_tutDir.setText(TutorialEventModel.VILLAGE_OLD_GUY_5_CHOSE_A_NAME, 0.15f, true))
 		{
 			_dialogOpen = true;
 			_tutDir.showOldGuyRightImage(false);

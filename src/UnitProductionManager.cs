@@ -151,6 +151,12 @@ public class UnitProductionManager : SingletonMono<UnitProductionManager>
 			TID tid = unit.tid;
 			int level = unit.level;
 			unitProduction.removeUnitAndUpdateTimeForNextUnit();
+			// The last unit ends the queue before it is announced: the listeners (the barrack
+			// dialog) read an announced building's queue only while it is still on.
+			if (production.isCompleted())
+			{
+				productions.Remove(production);
+			}
 			if (OnProduceAUnit != null) OnProduceAUnit(buildingID, tid, level, AdminID.getNextValidID());
 			if (unitProduction.hasUnitPrototypeInProgressChanged())
 			{

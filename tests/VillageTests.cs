@@ -1,13 +1,22 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityStandIn;
 using Xunit;
 
 [Collection("game")]
 public class VillageTests
 {
+	const string ACCEPT = "BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept";
+	const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
+	const string EXIT = "GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit";
+
 	readonly GameFixture game;
 
 	public VillageTests(GameFixture game)
 	{
 		this.game = game;
+		game.run("run 1");
 	}
 
 	[Fact]
@@ -18,5 +27,167 @@ public class VillageTests
 		var buildings = SingletonMono<BattleMap>.Instance.getDefenderTeam().getBuildings();
 		Assert.Contains(buildings, b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
 		Assert.Contains(buildings, b => b.getCommonModel().getTID() == TID.TID_BUILDING_BARRACK);
+	}
+
+	[Fact]
+	public void aCannonIsBuiltOnATimerFinishedUpgradedAndMovedAndWallsMoveAsARow()
+	{
+		Building cannon = build("DefenseCategory", "Cannon", TID.TID_BUILDING_CANNON);
+		Assert.True(cannon.getController().isCreating());
+		Assert.Contains("UpgradeBar", game.run("texts GUIManager/WorldGUI"));
+		finishNow(cannon);
+		Assert.False(cannon.getController().isCreating());
+
+		select(cannon);
+		game.run("press GUIManager/BuildingsButtons/UpgradeButton", "press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
+		acceptIfAsked();
+		Assert.True(cannon.getController().isUpgrading());
+		finishNow(cannon);
+		Assert.Equal(2, cannon.getCommonModel().getLevel());
+
+		select(cannon);
+		Point from = cannon.getCell(), step = freeStep(cannon);
+		game.run($"drag {from.x + 6} {from.y + 6} {from.x + step.x + 6} {from.y + step.y + 6}");
+		Assert.Equal(from + step, cannon.getCell());
+		select(null);
+
+		int walls = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Count;
+		Building wall = build("DefenseCategory", "Wall", TID.TID_BUILDING_WALL);
+		game.run("press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite");
+		acceptIfAsked();
+		game.run("press GUIManager/WorldGUI/ConstructionButtons/ConstructionDeclineSprite");
+		var row = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Skip(walls).ToList();
+		Assert.Equal(2, row.Count);
+		select(wall);
+		step = freeStep(row.ToArray());
+		Point[] cells = row.Select(w => w.getCell() + step).ToArray();
+		from = wall.getCell();
+		game.run($"drag {from.x + 2} {from.y + 2} {from.x + step.x + 2} {from.y + step.y + 2}");
+		Assert.Equal(cells, row.Select(w => w.getCell()).ToArray());
+		select(null);
+	}
+
+	[Fact]
+	public void aGoldMineFillsOverTimeAndATapCollectsIntoTheStoragesCapacity()
+	{
+		select(null);
+		BuildingResource mine = (BuildingResource)map().getAllBuidingsByType(TID.TID_BUILDING_GOLD_MINE)[0];
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		int capacity = map().getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL).Concat(map().getAllBuidingsByType(TID.TID_BUILDING_GOLD_STORAGE))
+			.Sum(b => b.buildingModel.MaxStoredGold);
+		Assert.Equal(capacity, resources.getMaxValue(EResource.GOLD));
+
+		// Two minutes of production (200 an hour, one unit at most per frame) in six long frames.
+		int before = mine.getCollector().getAmount();
+		float maxFrame = Time.maximumDeltaTime;
+		Time.maximumDeltaTime = 20f;
+		for (int i = 0; i < 6; i++)
+			Engine.Frame(20f);
+		Time.maximumDeltaTime = maxFrame;
+		int produced = mine.getCollector().getAmount();
+		Assert.True(produced >= before + 6);
+
+		int gold = resources.getCurrentValue(EResource.GOLD);
+		select(mine);
+		Assert.Equal(0, mine.getCollector().getAmount());
+		Assert.Equal(gold + produced, resources.getCurrentValue(EResource.GOLD));
+	}
+
+	[Fact]
+	public void theBarrackTrainsAFootmanIntoTheArmyCamps()
+	{
+		Building barrack = map().getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		Assert.Equal(map().getAllBuidingsByType(TID.TID_BUILDING_ARMY_CAMP).Sum(b => b.buildingModel.HousingSpace), resources.getMaxValue(EResource.POBLATION));
+		int troops = resources.getCurrentValue(EResource.POBLATION);
+
+		select(barrack);
+		game.run("press GUIManager/BuildingsButtons/TrainButton");
+		GameHost.hold(CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman", 0.5f, TextWriter.Null);
+		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(barrack.getID()));
+		Assert.Contains("x1", game.run("texts " + CONTENTS + "BarrackDialog/UnitProduction/Production/UnitList"));
+
+		game.run("press " + CONTENTS + "BarrackDialog/UnitProduction/Production/FinishElemnts/FinishButton", "frames 2");
+		Assert.False(SingletonMono<UnitProductionManager>.Instance.isProductionOn(barrack.getID()));
+		Assert.Equal(troops + 1, resources.getCurrentValue(EResource.POBLATION));
+		game.run("press " + EXIT);
+		select(null);
+	}
+
+	[Fact]
+	public void theLabResearchesAndTheSpellHouseEquipsASpellAndBrewsMana()
+	{
+		Building lab = build("ArmyCategory", "Research Lab", TID.TID_BUILDING_RESEARCH_LAB);
+		finishNow(lab);
+		select(lab);
+		game.run("press GUIManager/BuildingsButtons/ResearchButton", "press " + CONTENTS + "ResearchLabDialog/Bot/Scroll/List/Scout March",
+			"press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
+		acceptIfAsked();
+		game.run("press " + CONTENTS + "ResearchLabDialog/Top/Production/FinishNowButton", "press " + ACCEPT, "press " + EXIT, "run 2");
+		Assert.Equal(2, (int)Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT));
+
+		finishNow(build("ArmyCategory", "Mana Storage", TID.TID_BUILDING_MANA_STORAGE));
+		Building house = build("ArmyCategory", "Spell House", TID.TID_BUILDING_SPELL_HOUSE);
+		finishNow(house);
+		select(house);
+		game.run("press GUIManager/BuildingsButtons/SpellsButton", "press " + CONTENTS + "SpellDialog/Spells/List/Spell Earthquake",
+			"press " + CONTENTS + "SpellDialog/ButtonRechargeMana");
+		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().isEquipped(TID.TID_SPELL_EARTH_QUAKE));
+		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
+		game.run("press " + CONTENTS + "SpellDialog/Production/FinishNowButton", "press " + EXIT);
+		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(EResource.MANA));
+		select(null);
+	}
+
+	static BattleMap map() => SingletonMono<BattleMap>.Instance;
+
+	/// <summary>Shop -> category -> building -> accept where the game puts it (buying what is missing with gems).</summary>
+	Building build(string category, string name, TID tid)
+	{
+		int count = map().getAllBuidingsByType(tid).Count;
+		game.run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/" + category,
+			"press " + CONTENTS + "GUIShopDialog/Categories/List/" + name, "press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite");
+		acceptIfAsked();
+		game.run("run 1");
+		return map().getAllBuidingsByType(tid)[count];
+	}
+
+	void finishNow(Building building)
+	{
+		select(building);
+		// A level reached shows its dialog for two seconds; the building buttons wait for it.
+		game.run("press GUIManager/BuildingsButtons/FinishNowButton", "press " + ACCEPT, "run 2");
+	}
+
+	void acceptIfAsked()
+	{
+		if (GameObject.Find(ACCEPT) != null)
+			game.run("press " + ACCEPT, "run 1");
+	}
+
+	/// <summary>Taps on the entity's middle until it is selected with its buttons shown (a tap on the selected one
+	/// deselects it); null deselects.</summary>
+	void select(BattleMapGameEntity entity)
+	{
+		BattleMapGameEntity selected = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getBuildingSelect();
+		if (selected == entity && (entity == null || GameObject.Find("GUIManager/BuildingsButtons/InfoButton") != null))
+			return;
+		if (selected != null && (entity == null || selected == entity))
+			tap(selected);
+		if (entity != null)
+			tap(entity);
+	}
+
+	void tap(BattleMapGameEntity entity)
+	{
+		game.run($"touch {entity.getCell().x + entity.getWidth() / 2} {entity.getCell().y + entity.getHeight() / 2}");
+	}
+
+	/// <summary>The shortest move down the map (in steps of the 4-cell grid the drags use) to a free place for all of them.</summary>
+	static Point freeStep(params Building[] group)
+	{
+		for (int dy = 4; ; dy += 4)
+			if (group.All(b => Singleton<BuildingManager>.Instance.checkIfCanBuild(b.getCell() + new Point(0, dy), new Point(b.getWidth(), b.getHeight()), b)))
+				return new Point(0, dy);
 	}
 }

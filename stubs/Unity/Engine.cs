@@ -71,6 +71,15 @@ namespace UnityStandIn
 			do Frame(deltaTime); while (Time.time < end);
 		}
 
+		/// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause on every behaviour, as Unity sends it.</summary>
+		public static void SetPaused(bool paused)
+		{
+			foreach (var g in s_Objects.ToArray())
+				if (!g.m_Destroyed && g.IsLive)
+					foreach (var c in g.m_Components.ToArray())
+						if (c is MonoBehaviour mb && mb.m_Awoken) Call(mb, FindMethod(mb.GetType(), "OnApplicationPause", 1), new object[] { paused });
+		}
+
 		/// <summary>Called by Resources.Load for a prefab path that nothing is registered under; returns the prefab (e.g. made with CreatePrefab) or null.</summary>
 		public static Func<string, GameObject> PrefabBuilder;
 

@@ -1,0 +1,127 @@
+using System.Linq;
+using PelriTor.Framework.TriggerSys;
+using PelriTor.IAP;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>Quests and chapters, achievements, items and chests, shop and gems, as a player reaches them from the village.</summary>
+[Collection("game")]
+public class MetaTests
+{
+	const string HUD = "GUIManager/HUD/Buttons/";
+	const string DIALOGS = "GUIManager/DialogManager/Dialogs/";
+	const string CHAPTER = DIALOGS + "Contents/ChapterInfoDialog/";
+
+	readonly GameFixture game;
+
+	public MetaTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	static Player player()
+	{
+		return Singleton<DataPersistent>.Instance.getMainPlayer();
+	}
+
+	static int gems()
+	{
+		return player().getResourceM().getCurrentValue(EResource.GEMS);
+	}
+
+	[Fact]
+	public void aChapterQuestIsAcceptedOnTheMapCompletedInBattleAndItsGemsClaimed()
+	{
+		AreaQuestSys quests = player().getChapterPerArea().getQuestSys();
+		game.run("run 3", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1");
+		Assert.Contains(DIALOGS + "ImageBg/Headers/Text: The Green Valley", GameHost.texts(DIALOGS));
+
+		game.run("press " + CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton4", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
+		Assert.True(quests.isDoingAQuest());
+		Assert.Equal("Chapter 1 quest 1", quests.getCurQuest().getName());
+
+		// What the battle reports when the attack on a camp the quest targets takes a star.
+		player().getTriggerSys().trigger((int)TAction.attack_specific_quest_target, "Bandit Camp", 1, 1);
+		Assert.True(quests.isThereAnyQuestToClaim());
+
+		int before = gems();
+		game.run("press " + HUD + "QuestLogButton", "run 1");
+		Assert.Contains(CHAPTER + "QuestInfoGUI/AcceptQuestButton/Text: Claim", GameHost.texts(CHAPTER));
+		game.run("press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
+		Assert.Equal(before + 10, gems());
+		Assert.False(quests.isDoingAQuest() || quests.isThereAnyQuestToClaim());
+		Assert.Equal(1, quests.getQuestCounter());
+
+		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "press " + HUD + "HomeButton", "run 4");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+	}
+
+	[Fact]
+	public void anUpgradedTownHallFinishesAnAchievementWhoseClaimGivesGemsAndPoints()
+	{
+		AchievementSys achievements = player().getAchievementSys();
+		Building townHall = SingletonMono<BattleMap>.Instance.getDefenderTeam().getBuildings().First(b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
+		// What the upgrade dialog's accept and the finish-now button call.
+		townHall.getController().beginUpgrade(false);
+		townHall.getController().finishNow();
+
+		game.run("press GUIManager/HUD/Counters/LefttTopCounters/AchievementsButton", "run 1");
+		string title = GameHost.texts(DIALOGS + "Contents/AchievementDialog/").First(t => t.EndsWith("TittleText: Bigger village"));
+		string row = title.Substring(0, title.IndexOf("TittleText"));
+		Assert.DoesNotContain(GameHost.texts(row), t => t.Contains("ProgressBar"));
+		int before = gems(), points = achievements.getAchievementsPoints();
+		game.run("press " + row + "ClaimButton", "run 1");
+		Assert.Equal(before + 10, gems());
+		Assert.Equal(points + 10, achievements.getAchievementsPoints());
+		Assert.Contains("Town Hall 01", achievements.getAchivementsFinished());
+		Assert.Contains(achievements.getAllAchivementsInProgress()[TAction.ach_upgrade], a => a.model.Name == "Town Hall 02");
+		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
+	}
+
+	[Fact]
+	public void aTreasureChestSpinsTheSlotMachineAndBecomesTheTroopsCardItWon()
+	{
+		const string ITEMS = "GUIManager/ItemsDialog/";
+		// What a treasure caravan adds when it reaches the village.
+		Item chest = SingletonMono<BattleMap>.Instance.createItemAndAddInventory(AdminID.getNextValidID(), 0, TID.TID_ITEM_CHEST_UNITS, 1, true);
+		int slot = player().getItemInventory().getAllItems().IndexOf(chest);
+		game.run("press " + HUD + "InventoryButton", "run 1");
+		Assert.Contains(ITEMS + "Dialog/Content/SelectionPanel/Content/Name: Troops Chest", GameHost.texts(ITEMS));
+		game.run("press " + ITEMS + "Dialog/Content/SelectionPanel/Content/UseButton", "run 1");
+		Assert.Contains(GameHost.texts(ITEMS + "Roulette/List"), t => t.EndsWith("/Level: 1"));
+		Assert.DoesNotContain(GameHost.texts(ITEMS + "RouletteInfo"), t => t.Contains("/Name: "));
+
+		game.run("run 4");
+		Assert.Contains(ITEMS + "RouletteInfo/Name: Footman Band", GameHost.texts(ITEMS + "RouletteInfo"));
+		Assert.Equal(TID.TID_ITEM_SUMMON_FOOTMAN, player().getItemInventory().getItemByPos(slot).getTID());
+
+		// Thrown away, so the inventory is as it was.
+		game.run("press " + ITEMS + "RouletteInfo/Exit", "press " + ITEMS + "Dialog/Content/SelectionPanel/Content/DestroyButton",
+			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "press " + ITEMS + "Dialog/Exit", "run 1");
+		Assert.True(player().getItemInventory().getItemByPos(slot).isEmpty());
+	}
+
+	[Fact]
+	public void gemsPacksStayUnpaidUntilTheStorePaysAndGemsBuyGold()
+	{
+		const string LIST = DIALOGS + "Contents/GUIShopDialog/Categories/List/";
+		string treasure = DIALOGS + "Contents/GUIShop/CategoriesAdjust/Categories/TreasureCategory";
+		ResourceManager resources = player().getResourceM();
+		int before = gems();
+		game.run("run 3", "press " + HUD + "ShopButton", "press " + treasure, "run 1");
+		Assert.Contains(LIST + "TID_BILLING_GEMS_1/Name: Pile of gems", GameHost.texts(LIST));
+
+		game.run("press " + LIST + "TID_BILLING_GEMS_1", "run 1");
+		Assert.Equal(before, gems());
+		// The store's report of a paid purchase, which only a test makes.
+		vg_IAPManagers store = vg_IAPManagers.Instance;
+		store.completePurchase(store.getProductByID("gems_pack_1"), new Product(new ProductMetadata("USD"), "tx1"));
+		Assert.Equal(before + 500, gems());
+
+		int gold = resources.getCurrentValue(EResource.GOLD), price = GlobalsModel.getGemsForResource(250, false);
+		game.run("run 1", "press " + HUD + "ShopButton", "press " + treasure, "press " + LIST + "Gold pack",
+			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "run 1");
+		Assert.Equal(gold + 250, resources.getCurrentValue(EResource.GOLD));
+		Assert.Equal(before + 500 - price, gems());
+	}
+}
