@@ -395,8 +395,8 @@ public static class GameHost
 				press(arg, output);
 				break;
 			case "hold":
-				string[] pathAndSec = arg.Split(' ');
-				hold(pathAndSec[0], float.Parse(pathAndSec[1], System.Globalization.CultureInfo.InvariantCulture), output);
+				int lastSpace = arg.LastIndexOf(' ');
+				hold(arg.Substring(0, lastSpace), float.Parse(arg.Substring(lastSpace + 1), System.Globalization.CultureInfo.InvariantCulture), output);
 				break;
 			case "type":
 				string[] pathAndText = arg.Split(' ', 2);

@@ -42,6 +42,8 @@ public class BattleController
 		BATTLE_STARTED = false;
 		BattleMapGameEntity.BuildingDestroyedEvent += onBuildingDestroyed;
 		BattleMapGameEntity.ResourceStolenEvent += onResourceStolen;
+		// Scouting shows the loot at stake too, and a scout gets no attack items.
+		SingletonMono<JSONManager>.Instance.OnBuildingsWereLoaded += countRewardsOnLoad;
 	}
 
 	public BattleInfo getBattleInfo()
@@ -54,16 +56,20 @@ public class BattleController
 		return attackItems;
 	}
 
-	/// <summary>
-	/// Set once the defender's base is loaded, so this is also where the loot and the chests at
-	/// stake are counted.
-	/// </summary>
 	public void setAttackItems(AttackItems attackItems)
 	{
 		this.attackItems = attackItems;
+	}
+
+	/// <summary>
+	/// The defender's buildings are there: the loot and chests at stake are counted now, and again when the
+	/// scene has loaded, after the storages (listening since their creation) have worked out what can be
+	/// stolen from them.
+	/// </summary>
+	private void countRewardsOnLoad()
+	{
+		SingletonMono<JSONManager>.Instance.OnBuildingsWereLoaded -= countRewardsOnLoad;
 		countRewardsAtStake();
-		// The storages work out what can be stolen from them when the scene has loaded (they listen
-		// from their creation, before this), so the loot is counted again after them.
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += recountRewardsAtStake;
 	}
 
@@ -258,6 +264,8 @@ public class BattleController
 	{
 		BattleMapGameEntity.BuildingDestroyedEvent -= onBuildingDestroyed;
 		BattleMapGameEntity.ResourceStolenEvent -= onResourceStolen;
+		SingletonMono<JSONManager>.Instance.OnBuildingsWereLoaded -= countRewardsOnLoad;
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= recountRewardsAtStake;
 		BATTLE_STARTED = false;
 	}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The score of one battle: time left in the current phase, stars, percentage destroyed, loot
 /// taken and chests won against what the base holds. The defender is the player of the battle
-/// map; the node is the big map node visited last.
+/// map; the node is the big map node visited last (in a replay, the recorded defender).
 /// </summary>
 public class BattleInfo
 {
@@ -75,12 +75,18 @@ public class BattleInfo
 	/// </summary>
 	public int getCurExtraLootPerStarReward(EResource res)
 	{
-		BigMapNodeInfo node = SingletonMono<BigMap>.Instance.getLastVisitedNodeInfo();
-		if (node == null || !node.model.isPVE() || curStars == 0)
+		BigMapNodeModel model = SingletonMono<BigMap>.Instance.getLastVisitedNodeInfo()?.model;
+		if (SingletonMono<SceneManager>.Instance.isReplay())
+		{
+			// A replay is watched from the battle log: its node is the recorded defender.
+			Player.PlayerInfo defender = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo();
+			model = BaseModel<BigMapNodeModel>.getByTID(defender.getType(), defender.getPlayerLevel());
+		}
+		if (model == null || !model.isPVE() || curStars == 0)
 		{
 			return 0;
 		}
-		return PVEResourceLootPerStarModel.getResourceLootTotal(node.model.Level, res, curStars);
+		return PVEResourceLootPerStarModel.getResourceLootTotal(model.Level, res, curStars);
 	}
 
 	public IDictionary<ChestModel, int> getCurTreasures() { return curTreasures; }

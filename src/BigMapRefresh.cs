@@ -78,7 +78,7 @@ public class BigMapRefresh
 				Point sector = new Point(center.x + dx, center.y + dy);
 				if (!validSector(sector)) continue;
 				int indx = sector.cellToIndx(Constants.BIG_MAP_SECTOR_GRID_SPACE);
-				if (loadedSectors.Contains(indx) || pendingSectors.Contains(indx)) continue;
+				if ((loadedSectors.Contains(indx) && !reopening()) || pendingSectors.Contains(indx)) continue;
 				pendingSectors.Add(indx);
 				sectors.Add(indx.ToString());
 			}
@@ -116,7 +116,7 @@ public class BigMapRefresh
 		{
 			OnReqArrived(req);
 		}
-		if (bigMap.bigMapOpen && prepareReq(req))
+		if (bigMap.bigMapOpen && !reopening() && prepareReq(req))
 		{
 			loadRequestSync();
 			bigMap.getScrollController().getBigMapNodeScroll().representNodesOnCamera();
@@ -200,10 +200,24 @@ public class BigMapRefresh
 		updates.Add(nodeInfo);
 	}
 
+	/// <summary>
+	/// True while the map is loaded again from the open map (a teleport, a cell to view): the loader
+	/// closes the map first and then waits for the sectors asked for on the way, so those are asked
+	/// for again even if loaded, stay awaited through onClose and are left to the loader.
+	/// </summary>
+	private static bool reopening()
+	{
+		SceneManager sceneManager = SingletonMono<SceneManager>.Instance;
+		return sceneManager.isLoadingScene() && sceneManager.getLoadingScene().getTID() == TID.TID_SCENE_BIGMAP;
+	}
+
 	public void onClose()
 	{
 		loadedSectors.Clear();
-		pendingSectors.Clear();
+		if (!reopening())
+		{
+			pendingSectors.Clear();
+		}
 		queuedUpdates.Clear();
 		preparedReq = null;
 		goingToTarget = false;

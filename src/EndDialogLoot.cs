@@ -17,10 +17,18 @@ public class EndDialogLoot : MonoBehaviour
 		_stones = transform.Find("Stones").GetComponent<TextMeshProUGUI>();
 	}
 
+	/// <summary>
+	/// What was taken plus the bonus the stars won (against a PVE node), as the attacker gets it home.
+	/// </summary>
 	public void updateData(BattleInfo battleInfo)
 	{
-		_gold.text = battleInfo.getCurResourceReward(EResource.GOLD).ToString();
-		_food.text = battleInfo.getCurResourceReward(EResource.FOOD).ToString();
-		_stones.text = battleInfo.getCurResourceReward(EResource.STONES).ToString();
+		_gold.text = won(battleInfo, EResource.GOLD);
+		_food.text = won(battleInfo, EResource.FOOD);
+		_stones.text = won(battleInfo, EResource.STONES);
+	}
+
+	private static string won(BattleInfo battleInfo, EResource res)
+	{
+		return (battleInfo.getCurResourceReward(res) + battleInfo.getCurExtraLootPerStarReward(res)).ToString();
 	}
 }

@@ -3,8 +3,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// One battle of the battle log: the attacker with level and clan, the part of the village
-/// destroyed and the defender's crown change. Pressing it plays the battle's replay.
+/// One battle of the battle log: the other side with level and clan, the part of the village
+/// destroyed and the player's crown change. Pressing it plays the battle's replay.
 /// </summary>
 public class GUIBattleLogElement : MonoBehaviour
 {
@@ -31,17 +31,20 @@ public class GUIBattleLogElement : MonoBehaviour
 	public void updateData(IShortReplayLog log)
 	{
 		_log = log;
-		_nameText.text = log.getAttackerName();
-		_levelText.text = log.getAttackerLevel().ToString();
+		// The row shows the other side: the attacker of a defence, the defender of an attack.
+		bool attack = log.getAttackerID() == Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+		_nameText.text = attack ? log.getDefenderName() : log.getAttackerName();
+		_levelText.text = (attack ? log.getDefenderLevel() : log.getAttackerLevel()).ToString();
 		_percentageText.text = (int)(log.getBattlePercentage() * 100) + "%";
 
 		int defenderDiff;
 		int attackerDiff;
 		log.getCrownsBattleDiff(out defenderDiff, out attackerDiff);
-		_crownsText.text = defenderDiff > 0 ? "+" + defenderDiff : defenderDiff.ToString();
-		_crownsText.color = defenderDiff < 0 ? ColorExtensions.lightRed : Color.white;
+		int diff = attack ? attackerDiff : defenderDiff;
+		_crownsText.text = diff > 0 ? "+" + diff : diff.ToString();
+		_crownsText.color = diff < 0 ? ColorExtensions.lightRed : Color.white;
 
-		_clanBadge.setUp(log.getAtkClanInfo());
+		_clanBadge.setUp(attack ? log.getDefClanInfo() : log.getAtkClanInfo());
 	}
 
 	public void clickInReplay()

@@ -28,9 +28,13 @@ public class UnitsSys
 		this.moveInfo = moveInfo;
 	}
 
+	/// <summary>
+	/// True while no march is under way: none sent, or the last one is over (arrived home, delivered
+	/// or cancelled: its item is then ToBeDestroyed).
+	/// </summary>
 	public bool isAtMyBase()
 	{
-		return moveInfo == null;
+		return moveInfo == null || moveInfo.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed;
 	}
 
 	public UnitProfiles getUnitProfiles()
@@ -89,13 +93,13 @@ public class UnitsSys
 	}
 
 	/// <summary>
-	/// A march that is not destroyed on arrival waits BIG_MAP_MOVE_WAIT_SEC there, and its complete
-	/// time includes the wait.
+	/// A march that waits at its destination (WaitThenReturn) stays BIG_MAP_MOVE_WAIT_SEC there, and its
+	/// complete time includes the wait (as MovableItem counts it); any other march ends on arrival.
 	/// </summary>
 	private static double completeTimeOf(float duration, BigMapMoveInfo.Action actionOnComplete)
 	{
 		double t = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + duration;
-		if (actionOnComplete != BigMapMoveInfo.Action.Destroy)
+		if (actionOnComplete == BigMapMoveInfo.Action.WaitThenReturn)
 		{
 			t += BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC", 1).FloatValue;
 		}
@@ -141,8 +145,11 @@ public class UnitsSys
 	}
 
 	/// <summary>
-	/// Turns the march under way back home from its destination, with its losses; false when there is
-	/// no march or it is already on its way back.
+	/// Turns the march under way back home from its destination with the survivors (the army less the
+	/// dead the battle counted, so a village loaded on the way and the arrival count each unit once);
+	/// false when there is no march or it is already on its way back. The march's own item turns
+	/// round (refreshState raises its recall event, which its menu and march button follow); newMove
+	/// is that item.
 	/// </summary>
 	public bool sendUnitMoveToMyBase(ref MovableItem newMove, BigMapMoveInfo.Action actionOnStart, BigMapMoveInfo.Action actionOnComplete)
 	{
@@ -151,24 +158,44 @@ public class UnitsSys
 			return false;
 		}
 		BigMapUnitMoveInfo old = moveInfo;
-		MovableItem oldItem = moves().getMovableItemOfMoveInfo(old);
-		if (oldItem != null)
+		if (old.army != null && old.armyDead != null)
 		{
-			moves().removeAndDestroyMovableItem(oldItem);
+			UnitProfiles survivors = old.army.clone();
+			foreach (UnitProfiles.UnitP dead in old.armyDead.getUnitPrototypes())
+			{
+				int indx = survivors.getUnitPrototypeIndx(dead.tid, dead.level);
+				if (indx >= 0)
+				{
+					survivors.removeUnits(indx, Mathf.Min((int)dead.count, (int)survivors.getPrototypeAt(indx).count));
+				}
+			}
+			old.army = survivors;
+			old.armyDead = null;
 		}
 		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
 		string playerID = player.getPlayerInfo().getPlayerID();
 		Point home = player.getPlayerInfo().getMapCell();
 		int hs = old.getHousingSpace();
 		double completeTime = completeTimeOf(BigMapExtensions.getDuration(moveTID, old.level, old.dest, home, hs), actionOnComplete);
-		newMove = moves().createAndRegisterUnitMove(old.moveID, moveTID, old.level, old.name, playerID, old.nodeDestinationID, playerID,
-			old.dest, home, actionOnStart, actionOnComplete, completeTime, old.army, old.supportArmy);
-		moveInfo = (BigMapUnitMoveInfo)newMove.getMoveInfo();
-		moveInfo.armyDead = old.armyDead;
-		moveInfo.supportArmyDead = old.supportArmyDead;
+		BigMapUnitMoveInfo back = moves().getBigMapMovesFactory().createBigMapUnitMoveInfo(old.moveID, old.name, playerID, old.nodeDestinationID, playerID,
+			old.dest, home, actionOnStart, actionOnComplete, completeTime, old.army, old.supportArmy, moveTID, old.level, null);
+		// The way back starts now: the factory takes a wait off every complete time that is not
+		// Destroy, which a way home has not.
+		back.elapsedMove = 0;
 		if (actionOnStart == BigMapMoveInfo.Action.SendInmediate)
 		{
-			moveInfo.moveState = BigMapMoveInfo.MoveState.GoToOrigin;
+			back.moveState = BigMapMoveInfo.MoveState.GoToOrigin;
+		}
+		newMove = moves().getMovableItemOfMoveInfo(old);
+		if (newMove != null)
+		{
+			newMove.refreshState(back);
+		}
+		else
+		{
+			newMove = moves().createAndAddMovableItem(back, back.moveID);
+			moveInfo = back;
+			moveInfo.supportArmyDead = old.supportArmyDead;
 		}
 		Client.emitCmd(CMD.RecallMove, GameStateVP400.getBigMapMoveInfoAsJSON(moveInfo));
 		return true;

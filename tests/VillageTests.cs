@@ -130,7 +130,7 @@ public class VillageTests
 		Building house = build("ArmyCategory", "Spell House", TID.TID_BUILDING_SPELL_HOUSE);
 		finishNow(house);
 		select(house);
-		game.run("press GUIManager/BuildingsButtons/SpellsButton", "press " + CONTENTS + "SpellDialog/Spells/List/Spell Earthquake",
+		game.run("press GUIManager/BuildingsButtons/SpellsButton", "press " + CONTENTS + "SpellDialog/Spells/List/Spell Earth quake",
 			"press " + CONTENTS + "SpellDialog/ButtonRechargeMana");
 		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().isEquipped(TID.TID_SPELL_EARTH_QUAKE));
 		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
@@ -139,7 +139,54 @@ public class VillageTests
 		select(null);
 	}
 
+	[Fact]
+	public void aSmallTreeIsRemovedForItsCostFinishedNowAndStaysGoneAtTheNextLoad()
+	{
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		EnvironmentEntity tree = map().getEnvEntities().First(e => e.getCommonModel().getTID() == TID.TID_ENV_FOREST_1);
+		int gold = resources.getCurrentValue(EResource.GOLD);
+		select(tree);
+		game.run("press GUIManager/BuildingsButtons/RemoveButton");
+		acceptIfAsked();
+		Assert.True(tree.getController().isRemoving());
+		Assert.Equal(System.Math.Max(gold - 100, 0), resources.getCurrentValue(EResource.GOLD));
+		Assert.NotNull(GameObject.Find("GUIManager/WorldGUI/RemoveBar2/RemoveBar"));
+		finishNow(tree);
+		Assert.DoesNotContain(tree, map().getEnvEntities());
+
+		goHome();
+		Assert.DoesNotContain(map().getEnvEntities(), e => e.getCommonModel().getTID() == TID.TID_ENV_FOREST_1);
+		Assert.Contains(map().getEnvEntities(), e => e.getCommonModel().getTID() == TID.TID_ENV_FOREST_2);
+	}
+
+	[Fact]
+	public void aDefenseArmyGuardsTheVillageWithItsSquadAlsoAfterTheNextLoad()
+	{
+		DefenseArmy army = (DefenseArmy)build("DefenseCategory", "Defense Army", TID.TID_BUILDING_DEFENSE_ARMY);
+		finishNow(army);
+		Assert.Equal(3, army.getSquad().Count);
+		select(army);
+		game.run("press GUIManager/BuildingsButtons/DefenseArmyButton");
+		Assert.Contains(CONTENTS + "DefArmyDialog/RightPanel/ChooseButton/Text: Defending with these troops", GameHost.texts(CONTENTS + "DefArmyDialog"));
+		game.run("press " + EXIT);
+		select(null);
+
+		// The squad of a village loaded from the server comes from its stored defense units.
+		goHome();
+		army = (DefenseArmy)map().getAllBuidingsByType(TID.TID_BUILDING_DEFENSE_ARMY)[0];
+		Assert.Equal(TID.TID_UNIT_IMPERIAL_INFANTRY, army.getUnitModel().TID);
+		Assert.Equal(3, army.getSquad().Count);
+	}
+
 	static BattleMap map() => SingletonMono<BattleMap>.Instance;
+
+	/// <summary>To the big map and home again: the village is loaded anew from the server's state.</summary>
+	void goHome()
+	{
+		select(null);
+		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "press GUIManager/HUD/Buttons/HomeButton", "run 4");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+	}
 
 	/// <summary>Shop -> category -> building -> accept where the game puts it (buying what is missing with gems).</summary>
 	Building build(string category, string name, TID tid)
@@ -152,7 +199,7 @@ public class VillageTests
 		return map().getAllBuidingsByType(tid)[count];
 	}
 
-	void finishNow(Building building)
+	void finishNow(BattleMapGameEntity building)
 	{
 		select(building);
 		// A level reached shows its dialog for two seconds; the building buttons wait for it.

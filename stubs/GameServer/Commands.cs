@@ -99,6 +99,9 @@ namespace GameServer
 					return db.Replays[arg(0)] is JsonNode replay ? ok(replay) : fail(404, "no replay " + arg(0));
 
 				case "UpgradeBuilding":
+					// A new defense army gets its squad entry with the building's default unit (Data/rules.json), as the client saves it.
+					if (J.byId(buildings, arg(0)) == null && dataFile("rules.json")?["defenseArmyUnit"]?[arg(1)] is JsonNode unit)
+						J.arr(bm, "du").Add(new JsonObject { ["i"] = arg(0), ["t"] = J.str(unit), ["is"] = new JsonArray() });
 					return upgrade(buildings, p, args, false);
 				case "UpgradeTrap":
 					return upgrade(traps, p, args, true);
@@ -110,7 +113,10 @@ namespace GameServer
 					if (e == null)
 						return fail(404, "no entity " + arg(0));
 					if (J.num(e["l"]) == 0)
+					{
 						list.Remove(e);
+						J.arr(bm, "du").Remove(J.byId(J.arr(bm, "du"), arg(0)));
+					}
 					e.Remove("nl");
 					e["ct"] = "0";
 					pay(p, arg(1), arg(2), 1);
@@ -372,7 +378,8 @@ namespace GameServer
 				}
 				case "Teleport":
 				{
-					var cell = freeCell();
+					// The map has one area: the village goes to the free cell nearest the template's village cell.
+					var cell = villageCell();
 					moveNode(uid, user, cell);
 					return ok(cellNode(cell));
 				}

@@ -225,9 +225,19 @@ namespace GameServer
 			return (J.num(m?["x"]), J.num(m?["y"]));
 		}
 
+		/// <summary>The cells of the nodes, and every sector's centre, where the sector's quest guy stands.</summary>
 		HashSet<(int, int)> usedCells()
 		{
-			return new HashSet<(int, int)>(allNodes().Select(n => cellOf(n["m"])));
+			var used = new HashSet<(int, int)>(allNodes().Select(n => cellOf(n["m"])));
+			for (int s = 0; s < SECTORS_PER_ROW * SECTORS_PER_ROW; s++)
+				used.Add(questGuyCell(s));
+			return used;
+		}
+
+		/// <summary>The centre of a sector (QuestGuy.getClossestCellTo).</summary>
+		static (int x, int y) questGuyCell(int sector)
+		{
+			return (sector % SECTORS_PER_ROW * SECTOR + SECTOR / 2, sector / SECTORS_PER_ROW * SECTOR + SECTOR / 2);
 		}
 
 		(int x, int y) freeCell()
@@ -384,6 +394,9 @@ namespace GameServer
 				var inSector = new JsonArray();
 				foreach (JsonObject n in nodes.Where(n => sectorOf(n["m"]) == s))
 					inSector.Add(n);
+				var qg = questGuyCell(s);
+				if (qg.x >= MAP_MIN && qg.x <= MAP_MAX && qg.y >= MAP_MIN && qg.y <= MAP_MAX && !nodes.Any(n => cellOf(n["m"]) == qg))
+					inSector.Add(new JsonObject { ["_id"] = "questguy_" + s, ["t"] = tid("TID_BIG_MAP_NODE_QUEST_GUY"), ["l"] = "1", ["m"] = cellNode(qg), ["n"] = "Quest Guy" });
 				cells.Add(new JsonObject { ["i"] = J.val(s), ["n"] = inSector });
 			}
 			return new JsonObject { ["c"] = cells };
@@ -401,9 +414,25 @@ namespace GameServer
 			return move;
 		}
 
+		/// <summary>Donated units that arrived ({"t","l","c"} each) join the target's support armies ("p"), as far as their room goes.</summary>
+		void houseSupport(JsonObject user, JsonArray units)
+		{
+			JsonArray capacity = dataFile("rules.json")?["supportCapacityPerLevel"] as JsonArray ?? new JsonArray();
+			string supportTid = tid("TID_BUILDING_SUPPORT_ARMY");
+			foreach (JsonObject u in units.OfType<JsonObject>())
+				for (int i = 0; i < J.num(u["c"]); i++)
+				{
+					JsonObject camp = J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().FirstOrDefault(b => J.str(b["t"]) == supportTid
+						&& J.num(b["l"]) > 0 && J.arr(b, "p").Count < J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]));
+					if (camp == null)
+						return;
+					J.arr(camp, "p").Add(new JsonObject { ["t"] = J.str(u["t"]), ["l"] = J.str(u["l"]), ["ct"] = "0" });
+				}
+		}
+
 		/// <summary>
 		/// Places a new template's nodes, pays the weekly honor when due, and drops the moves that arrived (a base move
-		/// that arrived moves its player's village).
+		/// that arrived moves its player's village, a support move houses its units in the target's village).
 		/// </summary>
 		public bool tick()
 		{
@@ -418,6 +447,8 @@ namespace GameServer
 				JsonObject user = db.user(pid);
 				if (J.str(m["t"]) == baseTid && user != null)
 					moveNode(pid, user, (J.num(m["dx"]), J.num(m["dy"])));
+				if (J.str(m["t"]) == tid("TID_BIG_MAP_MOVABLE_UNIT_SUPPORT") && db.user(J.str(m["did"])) is JsonObject target)
+					houseSupport(target, J.arr(m, "su"));
 			}
 			return changed || arrived.Count > 0;
 		}

@@ -12,6 +12,7 @@ namespace GarnoVik.Replay
 		float getBattlePercentage();
 		void getCrownsBattleDiff(out int defenderDiff, out int attackerDiff);
 
+		string getAttackerID();
 		string getAttackerName();
 		int getAttackerLevel();
 		int getAttackerHonor();
