@@ -23,9 +23,20 @@ public class BuildingFactory
 
 	public Building createBuilding(BattleMap world, BuildingModel model, Team team, Point cell, int level, int id)
 	{
-		GameObject go = Object.Instantiate(getPrefab(model.EntityClass));
+		// The clone wakes only once it is set up for its scene: a battle's building has no construction posts and
+		// no village GUI (attachAttackEntityGUI gives it its own), which would never be set up.
+		GameObject prefab = getPrefab(model.EntityClass);
+		prefab.SetActive(false);
+		GameObject go = Object.Instantiate(prefab);
+		prefab.SetActive(true);
+		if (!SingletonMono<SceneManager>.Instance.isVillage())
+		{
+			Object.DestroyImmediate(go.transform.Find("ConstructingPosts").gameObject);
+			Object.DestroyImmediate(go.transform.Find("EntityGUI").gameObject);
+		}
 		go.name = model.Name;
 		go.transform.SetParent(container);
+		go.SetActive(true);
 
 		Type buildingType = string.IsNullOrEmpty(model.EntityClass) ? typeof(Building) : Type.GetType(model.EntityClass);
 		BattleMapEntityController controller = go.GetComponent<BattleMapEntityController>() ?? go.AddComponent<BattleMapEntityController>();

@@ -4,7 +4,6 @@ using Xunit;
 [Collection("game")]
 public class BigMapTests
 {
-	const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
 	const string MARCH_MENU = "BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/";
 
 	readonly GameFixture game;
@@ -20,7 +19,7 @@ public class BigMapTests
 	{
 		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
 		AttackSys army = player.getAttackSys();
-		trainFootmen();
+		game.trainFootmen(1);
 		int atHome = army.getUnitsCount();
 		Assert.True(atHome > 0);
 
@@ -64,7 +63,7 @@ public class BigMapTests
 	{
 		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
 		AttackSys army = player.getAttackSys();
-		trainFootmen();
+		game.trainFootmen(1);
 		int sent = army.getUnitsCount();
 		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 698 704",
 			"press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton", "run 8", "press " + MARCH_MENU + "BattleButton", "run 8");
@@ -85,15 +84,5 @@ public class BigMapTests
 		army = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
 		Assert.True(army.isAtMyBase());
 		Assert.Equal(sent - 1, army.getUnitsCount());
-	}
-
-	void trainFootmen()
-	{
-		Building barrack = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
-		game.run($"touch {barrack.getCell().x + barrack.getWidth() / 2} {barrack.getCell().y + barrack.getHeight() / 2}",
-			"press GUIManager/BuildingsButtons/TrainButton", "hold " + CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman 1",
-			"press " + CONTENTS + "BarrackDialog/UnitProduction/Production/FinishElemnts/FinishButton", "frames 2",
-			"press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit");
-		game.run($"touch {barrack.getCell().x + barrack.getWidth() / 2} {barrack.getCell().y + barrack.getHeight() / 2}");
 	}
 }

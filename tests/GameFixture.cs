@@ -10,6 +10,8 @@ using Xunit;
 /// </summary>
 public class GameFixture : IDisposable
 {
+	public const string ACCEPT = "BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept";
+
 	public readonly bool started;
 
 	public GameFixture()
@@ -29,6 +31,46 @@ public class GameFixture : IDisposable
 		foreach (string command in commands)
 			GameHost.command(command, output);
 		return output.ToString();
+	}
+
+	/// <summary>
+	/// Trains footmen as a person does: taps the barrack, holds the footman's button SEC seconds and finishes the
+	/// training now; food packs are bought with gems first while the food is short of a full army camp (25 each).
+	/// </summary>
+	public void trainFootmen(int sec)
+	{
+		const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		int food = 25 * (resources.getMaxValue(EResource.POBLATION) - resources.getCurrentValue(EResource.POBLATION));
+		for (int i = 0; i < 10 && resources.getCurrentValue(EResource.FOOD) < food; i++)
+			run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/TreasureCategory",
+				"press " + CONTENTS + "GUIShopDialog/Categories/List/Food pack", "press " + ACCEPT, "run 1");
+		select(SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0]);
+		run("press GUIManager/BuildingsButtons/BarrackTroopsButton", "hold " + CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman " + sec,
+			"press " + CONTENTS + "BarrackDialog/UnitProduction/Production/FinishElemnts/FinishButton", "frames 2");
+		// The units that the army camps can't hold are taken out of the queue first.
+		if (GameObject.Find(ACCEPT) != null)
+			run("press " + ACCEPT, "frames 2");
+		run("press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit", "run 1");
+		select(null);
+	}
+
+	/// <summary>Taps on the entity's middle until it is selected with its buttons shown (a tap on the selected one
+	/// deselects it); null deselects.</summary>
+	public void select(BattleMapGameEntity entity)
+	{
+		BattleMapGameEntity selected = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getBuildingSelect();
+		if (selected == entity && (entity == null || GameObject.Find("GUIManager/BuildingsButtons/InfoButton") != null))
+			return;
+		if (selected != null && (entity == null || selected == entity))
+			tap(selected);
+		if (entity != null)
+			tap(entity);
+	}
+
+	public void tap(BattleMapGameEntity entity)
+	{
+		run($"touch {entity.getCell().x + entity.getWidth() / 2} {entity.getCell().y + entity.getHeight() / 2}");
 	}
 
 	public void Dispose()

@@ -1,6 +1,7 @@
 using System.Linq;
 using PelriTor.Framework.TriggerSys;
 using PelriTor.IAP;
+using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -118,6 +119,8 @@ public class MetaTests
 		store.completePurchase(store.getProductByID("gems_pack_1"), new Product(new ProductMetadata("USD"), "tx1"));
 		Assert.Equal(before + 500, gems());
 
+		// Room in the storages for the pack (other tests' loot may have filled them).
+		resources.modifyCurrentValue(EResource.GOLD, -Mathf.Max(0, resources.getCurrentValue(EResource.GOLD) + 250 - resources.getMaxValue(EResource.GOLD)));
 		int gold = resources.getCurrentValue(EResource.GOLD), price = GlobalsModel.getGemsForResource(250, false);
 		game.run("run 1", "press " + HUD + "ShopButton", "press " + treasure, "press " + LIST + "Gold pack",
 			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "run 1");

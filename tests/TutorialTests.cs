@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -12,7 +11,6 @@ public class TutorialTests
 
 	const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
 	const string EXIT = "GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit";
-	const string ACCEPT = "BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept";
 
 	[Fact]
 	public void newPlayerPlaysTheTutorialToItsEndAndEachLogInResumesTheSavedStep()
@@ -28,7 +26,7 @@ public class TutorialTests
 		for (int i = 0; i < 5; i++)
 			first.AddRange(new[] { "touch 80 60", "touch 70 62", "touch 90 62" });
 		first.AddRange(new[] { "run 60", "texts AttackObjects/AttackGUIManager/EndDialog", "press AttackObjects/AttackGUIManager/EndDialog/Dialog/Footer/Exit", "run 5", "texts Tutorial",
-			"press GUIManager/HUD/Buttons/HomeButton", "run 5", "texts Tutorial", "touch 84 80", "run 1", "press GUIManager/BuildingsButtons/TrainButton", "run 2",
+			"press GUIManager/HUD/Buttons/HomeButton", "run 5", "texts Tutorial", "touch 84 80", "run 1", "press GUIManager/BuildingsButtons/BarrackTroopsButton", "run 2",
 			"hold " + CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman 6", "press " + CONTENTS + "BarrackDialog/UnitProduction/Production/FinishElemnts/FinishButton",
 			"press " + EXIT, "run 2", "texts Tutorial", "quit" });
 		string output = runHost(root, address, first);
@@ -48,7 +46,7 @@ public class TutorialTests
 		output = runHost(root, address, new List<string> { "run 3", "texts Tutorial", "press GUIManager/HUD/Buttons/ShopButton",
 			"press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/DefenseCategory", "press " + CONTENTS + "GUIShopDialog/Categories/List/Archer Tower",
 			"press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite", "run 1", "touch 74 114", "touch 74 114",
-			"press GUIManager/BuildingsButtons/FinishNowButton", "press " + ACCEPT, "run 2", "texts Tutorial", "press Tutorial/GUI/Images/TextBoxRight",
+			"press GUIManager/BuildingsButtons/FinishNowButton", "press " + GameFixture.ACCEPT, "run 2", "texts Tutorial", "press Tutorial/GUI/Images/TextBoxRight",
 			"type " + NAME + "Content/InputField ab", "press " + NAME + "Footer/Accept", "texts BothGUIManager/AlertMessages",
 			"type " + NAME + "Content/InputField Chief", "press " + NAME + "Footer/Accept", "run 1", "texts Tutorial", "quit" });
 		Assert.Contains("start-up task done: LoginTask", output);
@@ -81,7 +79,7 @@ public class TutorialTests
 		string output = runHost(root, "127.0.0.1:" + StartTests.freePort(), new List<string> { "run 2", "press GUIManager/HUD/Buttons/ShopButton",
 			"press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/ArmyCategory", "press " + CONTENTS + "GUIShopDialog/Categories/List/Spell House",
 			"press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite", "run 1", "touch 74 114", "touch 74 114",
-			"press GUIManager/BuildingsButtons/FinishNowButton", "press " + ACCEPT, "run 2",
+			"press GUIManager/BuildingsButtons/FinishNowButton", "press " + GameFixture.ACCEPT, "run 2",
 			"touch 74 114", "run 1", "objects BothGUIManager/GUIArrowWorld", "?", "touch 74 114", "run 1", "objects BothGUIManager/GUIArrowWorld", "?",
 			"press GUIManager/BuildingsButtons/SpellsButton", "run 1", "objects BothGUIManager/GUIArrowWorld", "quit" });
 		string[] steps = output.Split("commands: frames");
@@ -93,24 +91,6 @@ public class TutorialTests
 
 	static string runHost(string root, string address, List<string> commands)
 	{
-		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll"))
-		{
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true,
-			RedirectStandardError = true,
-		};
-		info.Environment["GAME_SERVER"] = address;
-		info.Environment["GAME_DATA"] = Path.Combine(root, "client");
-		info.Environment["GAME_SERVER_DATA"] = Path.Combine(root, "server");
-		using (Process host = Process.Start(info))
-		{
-			var error = host.StandardError.ReadToEndAsync();
-			var output = host.StandardOutput.ReadToEndAsync();
-			foreach (string command in commands)
-				host.StandardInput.WriteLine(command);
-			host.StandardInput.Close();
-			host.WaitForExit();
-			return output.Result + error.Result;
-		}
+		return StartTests.runHost(root, address, string.Join("\n", commands) + "\n");
 	}
 }

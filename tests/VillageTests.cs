@@ -7,7 +7,6 @@ using Xunit;
 [Collection("game")]
 public class VillageTests
 {
-	const string ACCEPT = "BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept";
 	const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
 	const string EXIT = "GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit";
 
@@ -38,18 +37,18 @@ public class VillageTests
 		finishNow(cannon);
 		Assert.False(cannon.getController().isCreating());
 
-		select(cannon);
+		game.select(cannon);
 		game.run("press GUIManager/BuildingsButtons/UpgradeButton", "press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
 		acceptIfAsked();
 		Assert.True(cannon.getController().isUpgrading());
 		finishNow(cannon);
 		Assert.Equal(2, cannon.getCommonModel().getLevel());
 
-		select(cannon);
+		game.select(cannon);
 		Point from = cannon.getCell(), step = freeStep(cannon);
 		game.run($"drag {from.x + 6} {from.y + 6} {from.x + step.x + 6} {from.y + step.y + 6}");
 		Assert.Equal(from + step, cannon.getCell());
-		select(null);
+		game.select(null);
 
 		int walls = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Count;
 		Building wall = build("DefenseCategory", "Wall", TID.TID_BUILDING_WALL);
@@ -58,19 +57,19 @@ public class VillageTests
 		game.run("press GUIManager/WorldGUI/ConstructionButtons/ConstructionDeclineSprite");
 		var row = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Skip(walls).ToList();
 		Assert.Equal(2, row.Count);
-		select(wall);
+		game.select(wall);
 		step = freeStep(row.ToArray());
 		Point[] cells = row.Select(w => w.getCell() + step).ToArray();
 		from = wall.getCell();
 		game.run($"drag {from.x + 2} {from.y + 2} {from.x + step.x + 2} {from.y + step.y + 2}");
 		Assert.Equal(cells, row.Select(w => w.getCell()).ToArray());
-		select(null);
+		game.select(null);
 	}
 
 	[Fact]
 	public void aGoldMineFillsOverTimeAndATapCollectsIntoTheStoragesCapacity()
 	{
-		select(null);
+		game.select(null);
 		BuildingResource mine = (BuildingResource)map().getAllBuidingsByType(TID.TID_BUILDING_GOLD_MINE)[0];
 		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
 		int capacity = map().getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL).Concat(map().getAllBuidingsByType(TID.TID_BUILDING_GOLD_STORAGE))
@@ -88,7 +87,7 @@ public class VillageTests
 		Assert.True(produced >= before + 6);
 
 		int gold = resources.getCurrentValue(EResource.GOLD);
-		select(mine);
+		game.select(mine);
 		Assert.Equal(0, mine.getCollector().getAmount());
 		Assert.Equal(gold + produced, resources.getCurrentValue(EResource.GOLD));
 	}
@@ -101,8 +100,8 @@ public class VillageTests
 		Assert.Equal(map().getAllBuidingsByType(TID.TID_BUILDING_ARMY_CAMP).Sum(b => b.buildingModel.HousingSpace), resources.getMaxValue(EResource.POBLATION));
 		int troops = resources.getCurrentValue(EResource.POBLATION);
 
-		select(barrack);
-		game.run("press GUIManager/BuildingsButtons/TrainButton");
+		game.select(barrack);
+		game.run("press GUIManager/BuildingsButtons/BarrackTroopsButton");
 		GameHost.hold(CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman", 0.5f, TextWriter.Null);
 		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(barrack.getID()));
 		Assert.Contains("x1", game.run("texts " + CONTENTS + "BarrackDialog/UnitProduction/Production/UnitList"));
@@ -111,7 +110,7 @@ public class VillageTests
 		Assert.False(SingletonMono<UnitProductionManager>.Instance.isProductionOn(barrack.getID()));
 		Assert.Equal(troops + 1, resources.getCurrentValue(EResource.POBLATION));
 		game.run("press " + EXIT);
-		select(null);
+		game.select(null);
 	}
 
 	[Fact]
@@ -119,24 +118,24 @@ public class VillageTests
 	{
 		Building lab = build("ArmyCategory", "Research Lab", TID.TID_BUILDING_RESEARCH_LAB);
 		finishNow(lab);
-		select(lab);
+		game.select(lab);
 		game.run("press GUIManager/BuildingsButtons/ResearchButton", "press " + CONTENTS + "ResearchLabDialog/Bot/Scroll/List/Scout March",
 			"press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
 		acceptIfAsked();
-		game.run("press " + CONTENTS + "ResearchLabDialog/Top/Production/FinishNowButton", "press " + ACCEPT, "press " + EXIT, "run 2");
+		game.run("press " + CONTENTS + "ResearchLabDialog/Top/Production/FinishNowButton", "press " + GameFixture.ACCEPT, "press " + EXIT, "run 2");
 		Assert.Equal(2, (int)Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT));
 
 		finishNow(build("ArmyCategory", "Mana Storage", TID.TID_BUILDING_MANA_STORAGE));
 		Building house = build("ArmyCategory", "Spell House", TID.TID_BUILDING_SPELL_HOUSE);
 		finishNow(house);
-		select(house);
+		game.select(house);
 		game.run("press GUIManager/BuildingsButtons/SpellsButton", "press " + CONTENTS + "SpellDialog/Spells/List/Spell Earth quake",
 			"press " + CONTENTS + "SpellDialog/ButtonRechargeMana");
 		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().isEquipped(TID.TID_SPELL_EARTH_QUAKE));
 		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
 		game.run("press " + CONTENTS + "SpellDialog/Production/FinishNowButton", "press " + EXIT);
 		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(EResource.MANA));
-		select(null);
+		game.select(null);
 	}
 
 	[Fact]
@@ -145,7 +144,7 @@ public class VillageTests
 		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
 		EnvironmentEntity tree = map().getEnvEntities().First(e => e.getCommonModel().getTID() == TID.TID_ENV_FOREST_1);
 		int gold = resources.getCurrentValue(EResource.GOLD);
-		select(tree);
+		game.select(tree);
 		game.run("press GUIManager/BuildingsButtons/RemoveButton");
 		acceptIfAsked();
 		Assert.True(tree.getController().isRemoving());
@@ -165,11 +164,11 @@ public class VillageTests
 		DefenseArmy army = (DefenseArmy)build("DefenseCategory", "Defense Army", TID.TID_BUILDING_DEFENSE_ARMY);
 		finishNow(army);
 		Assert.Equal(3, army.getSquad().Count);
-		select(army);
+		game.select(army);
 		game.run("press GUIManager/BuildingsButtons/DefenseArmyButton");
 		Assert.Contains(CONTENTS + "DefArmyDialog/RightPanel/ChooseButton/Text: Defending with these troops", GameHost.texts(CONTENTS + "DefArmyDialog"));
 		game.run("press " + EXIT);
-		select(null);
+		game.select(null);
 
 		// The squad of a village loaded from the server comes from its stored defense units.
 		goHome();
@@ -183,7 +182,7 @@ public class VillageTests
 	/// <summary>To the big map and home again: the village is loaded anew from the server's state.</summary>
 	void goHome()
 	{
-		select(null);
+		game.select(null);
 		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "press GUIManager/HUD/Buttons/HomeButton", "run 4");
 		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
 	}
@@ -201,34 +200,17 @@ public class VillageTests
 
 	void finishNow(BattleMapGameEntity building)
 	{
-		select(building);
+		game.select(building);
 		// A level reached shows its dialog for two seconds; the building buttons wait for it.
-		game.run("press GUIManager/BuildingsButtons/FinishNowButton", "press " + ACCEPT, "run 2");
+		game.run("press GUIManager/BuildingsButtons/FinishNowButton", "press " + GameFixture.ACCEPT, "run 2");
 	}
 
 	void acceptIfAsked()
 	{
-		if (GameObject.Find(ACCEPT) != null)
-			game.run("press " + ACCEPT, "run 1");
+		if (GameObject.Find(GameFixture.ACCEPT) != null)
+			game.run("press " + GameFixture.ACCEPT, "run 1");
 	}
 
-	/// <summary>Taps on the entity's middle until it is selected with its buttons shown (a tap on the selected one
-	/// deselects it); null deselects.</summary>
-	void select(BattleMapGameEntity entity)
-	{
-		BattleMapGameEntity selected = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getBuildingSelect();
-		if (selected == entity && (entity == null || GameObject.Find("GUIManager/BuildingsButtons/InfoButton") != null))
-			return;
-		if (selected != null && (entity == null || selected == entity))
-			tap(selected);
-		if (entity != null)
-			tap(entity);
-	}
-
-	void tap(BattleMapGameEntity entity)
-	{
-		game.run($"touch {entity.getCell().x + entity.getWidth() / 2} {entity.getCell().y + entity.getHeight() / 2}");
-	}
 
 	/// <summary>The shortest move down the map (in steps of the 4-cell grid the drags use) to a free place for all of them.</summary>
 	static Point freeStep(params Building[] group)

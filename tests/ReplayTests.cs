@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+[Collection("game")]
+public class ReplayTests
+{
+	const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
+	const string END = "AttackObjects/AttackGUIManager/EndDialog/";
+
+	readonly GameFixture game;
+
+	public ReplayTests(GameFixture game)
+	{
+		this.game = game;
+		game.run("run 1");
+	}
+
+	[Fact]
+	public void aWonBattleIsInTheBattleLogAndItsReplayPlaysItToTheSameEndAndGoesHome()
+	{
+		game.trainFootmen(12);
+		int troops = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().getUnitsCount();
+
+		// The whole army attacks the farm and destroys it.
+		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 702 696", "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton",
+			"run 8", "press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
+			"press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)");
+		for (int i = 0; i < troops; i++)
+			game.run($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
+		List<string> battleEnd = runToTheEnd();
+		Assert.Contains(END + "Dialog/Content/StarCounter/Percentage: 100%", battleEnd);
+		game.run("press " + END + "Dialog/Footer/Exit", "run 5", "press GUIManager/HUD/Buttons/HomeButton", "run 5");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+
+		// The battle log lists it among the attacks; its row plays the replay.
+		game.run("press GUIManager/HUD/Buttons/BattleLogButton", "run 1");
+		string row = CONTENTS + "BattleLogDialog/Attacks/List/BattleLogElement(Clone)";
+		Assert.Contains(row + "/Name: Old_Farm", GameHost.texts(row));
+		Assert.Contains(row + "/Percentage: 100%", GameHost.texts(row));
+		int battles = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getReplays().Count;
+		game.run("press " + row, "run 4");
+		Assert.True(SingletonMono<SceneManager>.Instance.isReplay());
+
+		List<string> replayEnd = runToTheEnd();
+		Assert.Equal(battleEnd.Where(t => !t.Contains("Footer")), replayEnd.Where(t => !t.Contains("Footer")));
+		game.run("press " + END + "Dialog/Footer/Exit", "run 5");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+		// A replay is no battle of its own: the log the server sends home is as it was.
+		Assert.Equal(battles, Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getReplays().Count);
+	}
+
+	/// <summary>Runs the battle until its end dialog shows; returns what the dialog shows.</summary>
+	List<string> runToTheEnd()
+	{
+		for (int sec = 0; sec < 120 && GameHost.texts(END).Count == 0; sec++)
+			game.run("run 1");
+		return GameHost.texts(END);
+	}
+}
