@@ -11,6 +11,8 @@ public class PlayerExpCounter : MonoBehaviour
 
 	private void Start()
 	{
+		// The player is loaded with the village, after the HUD starts.
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += updateData;
 		if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
 		{
 			updateData();

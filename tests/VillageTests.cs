@@ -26,6 +26,8 @@ public class VillageTests
 		var buildings = SingletonMono<BattleMap>.Instance.getDefenderTeam().getBuildings();
 		Assert.Contains(buildings, b => b.getCommonModel().getTID() == TID.TID_BUILDING_TOWN_HALL);
 		Assert.Contains(buildings, b => b.getCommonModel().getTID() == TID.TID_BUILDING_BARRACK);
+		string name = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName();
+		Assert.Contains("GUIManager/HUD/Counters/LefttTopCounters/ExpCounter/Name: " + name, GameHost.texts("GUIManager/HUD"));
 	}
 
 	[Fact]
