@@ -388,8 +388,7 @@ public static class GameHost
 					frame();
 				break;
 			case "run":
-				for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 0; t -= FRAME_SEC)
-					frame();
+				runFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			case "press":
 				press(arg, output);
@@ -404,8 +403,7 @@ public static class GameHost
 				break;
 			case "pause":
 				Engine.SetPaused(true);
-				for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 0; t -= FRAME_SEC)
-					frame();
+				runFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 				Engine.SetPaused(false);
 				frame();
 				break;
@@ -463,15 +461,28 @@ public static class GameHost
 		return result;
 	}
 
-	/// <summary>Clicks the object at the path as the input module would, then runs a frame.</summary>
-	public static void press(string objectPath, TextWriter output)
+	/// <summary>The active object at the path; null, said on the output, when there is none.</summary>
+	static GameObject find(string objectPath, TextWriter output)
 	{
 		GameObject go = GameObject.Find(objectPath);
 		if (go == null)
-		{
 			output.WriteLine("[host] no active object " + objectPath);
+		return go;
+	}
+
+	/// <summary>Runs the frames of sec seconds.</summary>
+	static void runFor(float sec)
+	{
+		for (float t = 0; t < sec; t += FRAME_SEC)
+			frame();
+	}
+
+	/// <summary>Clicks the object at the path as the input module would, then runs a frame.</summary>
+	public static void press(string objectPath, TextWriter output)
+	{
+		GameObject go = find(objectPath, output);
+		if (go == null)
 			return;
-		}
 		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		frame();
 	}
@@ -479,12 +490,9 @@ public static class GameHost
 	/// <summary>Types the text into the input field at the path and submits it, as the keyboard's return does.</summary>
 	public static void type(string objectPath, string text, TextWriter output)
 	{
-		GameObject go = GameObject.Find(objectPath);
+		GameObject go = find(objectPath, output);
 		if (go == null)
-		{
-			output.WriteLine("[host] no active object " + objectPath);
 			return;
-		}
 		if (go.GetComponent<TMPro.TMP_InputField>() != null)
 			go.GetComponent<TMPro.TMP_InputField>().text = text;
 		else
@@ -496,16 +504,12 @@ public static class GameHost
 	/// <summary>Holds the pointer down on the object at the path for sec seconds, then lets go.</summary>
 	public static void hold(string objectPath, float sec, TextWriter output)
 	{
-		GameObject go = GameObject.Find(objectPath);
+		GameObject go = find(objectPath, output);
 		if (go == null)
-		{
-			output.WriteLine("[host] no active object " + objectPath);
 			return;
-		}
 		var pointer = new PointerEventData(EventSystem.current);
 		ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerDownHandler);
-		for (float t = 0; t < sec; t += FRAME_SEC)
-			frame();
+		runFor(sec);
 		ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerUpHandler);
 		frame();
 	}

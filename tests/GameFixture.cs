@@ -49,10 +49,16 @@ public class GameFixture : IDisposable
 		run("press GUIManager/BuildingsButtons/BarrackTroopsButton", "hold " + CONTENTS + "BarrackDialog/UnitButtons/UnitList/Unit Footman " + sec,
 			"press " + CONTENTS + "BarrackDialog/UnitProduction/Production/FinishElemnts/FinishButton", "frames 2");
 		// The units that the army camps can't hold are taken out of the queue first.
-		if (GameObject.Find(ACCEPT) != null)
-			run("press " + ACCEPT, "frames 2");
+		acceptIfAsked();
 		run("press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit", "run 1");
 		select(null);
+	}
+
+	/// <summary>Accepts the confirmation dialog when one asks.</summary>
+	public void acceptIfAsked()
+	{
+		if (GameObject.Find(ACCEPT) != null)
+			run("press " + ACCEPT, "run 1");
 	}
 
 	/// <summary>Taps on the entity's middle until it is selected with its buttons shown (a tap on the selected one

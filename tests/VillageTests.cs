@@ -41,7 +41,7 @@ public class VillageTests
 
 		game.select(cannon);
 		game.run("press GUIManager/BuildingsButtons/UpgradeButton", "press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
-		acceptIfAsked();
+		game.acceptIfAsked();
 		Assert.True(cannon.getController().isUpgrading());
 		finishNow(cannon);
 		Assert.Equal(2, cannon.getCommonModel().getLevel());
@@ -55,7 +55,7 @@ public class VillageTests
 		int walls = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Count;
 		Building wall = build("DefenseCategory", "Wall", TID.TID_BUILDING_WALL);
 		game.run("press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite");
-		acceptIfAsked();
+		game.acceptIfAsked();
 		game.run("press GUIManager/WorldGUI/ConstructionButtons/ConstructionDeclineSprite");
 		var row = map().getAllBuidingsByType(TID.TID_BUILDING_WALL).Skip(walls).ToList();
 		Assert.Equal(2, row.Count);
@@ -123,7 +123,7 @@ public class VillageTests
 		game.select(lab);
 		game.run("press GUIManager/BuildingsButtons/ResearchButton", "press " + CONTENTS + "ResearchLabDialog/Bot/Scroll/List/Scout March",
 			"press " + CONTENTS + "UpgradeDataDialog/Footer/Button");
-		acceptIfAsked();
+		game.acceptIfAsked();
 		game.run("press " + CONTENTS + "ResearchLabDialog/Top/Production/FinishNowButton", "press " + GameFixture.ACCEPT, "press " + EXIT, "run 2");
 		Assert.Equal(2, (int)Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT));
 
@@ -148,7 +148,7 @@ public class VillageTests
 		int gold = resources.getCurrentValue(EResource.GOLD);
 		game.select(tree);
 		game.run("press GUIManager/BuildingsButtons/RemoveButton");
-		acceptIfAsked();
+		game.acceptIfAsked();
 		Assert.True(tree.getController().isRemoving());
 		Assert.Equal(System.Math.Max(gold - 100, 0), resources.getCurrentValue(EResource.GOLD));
 		Assert.NotNull(GameObject.Find("GUIManager/WorldGUI/RemoveBar2/RemoveBar"));
@@ -195,7 +195,7 @@ public class VillageTests
 		int count = map().getAllBuidingsByType(tid).Count;
 		game.run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/" + category,
 			"press " + CONTENTS + "GUIShopDialog/Categories/List/" + name, "press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite");
-		acceptIfAsked();
+		game.acceptIfAsked();
 		game.run("run 1");
 		return map().getAllBuidingsByType(tid)[count];
 	}
@@ -206,13 +206,6 @@ public class VillageTests
 		// A level reached shows its dialog for two seconds; the building buttons wait for it.
 		game.run("press GUIManager/BuildingsButtons/FinishNowButton", "press " + GameFixture.ACCEPT, "run 2");
 	}
-
-	void acceptIfAsked()
-	{
-		if (GameObject.Find(GameFixture.ACCEPT) != null)
-			game.run("press " + GameFixture.ACCEPT, "run 1");
-	}
-
 
 	/// <summary>The shortest move down the map (in steps of the 4-cell grid the drags use) to a free place for all of them.</summary>
 	static Point freeStep(params Building[] group)

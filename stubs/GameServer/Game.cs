@@ -419,11 +419,11 @@ namespace GameServer
 		{
 			JsonArray capacity = dataFile("rules.json")?["supportCapacityPerLevel"] as JsonArray ?? new JsonArray();
 			string supportTid = tid("TID_BUILDING_SUPPORT_ARMY");
+			var camps = J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == supportTid && J.num(b["l"]) > 0).ToList();
 			foreach (JsonObject u in units.OfType<JsonObject>())
 				for (int i = 0; i < J.num(u["c"]); i++)
 				{
-					JsonObject camp = J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().FirstOrDefault(b => J.str(b["t"]) == supportTid
-						&& J.num(b["l"]) > 0 && J.arr(b, "p").Count < J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]));
+					JsonObject camp = camps.FirstOrDefault(b => J.arr(b, "p").Count < J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]));
 					if (camp == null)
 						return;
 					J.arr(camp, "p").Add(new JsonObject { ["t"] = J.str(u["t"]), ["l"] = J.str(u["l"]), ["ct"] = "0" });
