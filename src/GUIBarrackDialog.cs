@@ -347,9 +347,9 @@ using Warlanders.Networking;
                     }
                     else
                     {
-                        // Entry 0 is in progress, so each of its units uses the remaining seconds
-                        // per unit; later entries use their full TrainingTime.
-                        totalTime += i > 0 ? (float)model.TrainingTime : (float)production.getTimeProtoypeInProgress().remainingSecPerUnit;
+                        // Only the first unit counted, the one in training, uses the remaining
+                        // seconds; every other unit uses its full TrainingTime.
+                        totalTime += (i > 0 || j < (int)prot[i].count - 1) ? (float)model.TrainingTime : (float)production.getTimeProtoypeInProgress().remainingSecPerUnit;
                     }
 
                 }

@@ -230,7 +230,7 @@ public class GUIRankTabTopClans : MonoBehaviour
             HonorPayoutModel payoutModel = HonorPayoutModel.getHonorPayout(pos);
 
             KeyValuePair<string, string> posKVP = new KeyValuePair<string, string>("<current>", pos.ToString());
-            KeyValuePair<string, string> keyChests = new KeyValuePair<string, string>("<level>", payoutModel.HonorPayout.ToString());
+            KeyValuePair<string, string> keyChests = new KeyValuePair<string, string>("<level>", payoutModel.ClanHonorPayout.ToString());
             _rankText.gameObject.SetActive(true);
             _rankText.text = TextModel.findByNameAndReplaceLbs(TID.TID_RANK_CLAN_RANK_REWARD, posKVP, keyChests);
 

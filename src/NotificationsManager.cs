@@ -385,7 +385,7 @@ public class NotificationsManager : MonoBehaviour {
 						for(int unitCount = 0; unitCount < unitPrototypes[j].count; unitCount++) {
 							//Currently in training: RemainingTime.
 							//Next elements: total unitTime.
-							queueRemainingTime = queueRemainingTime + (unitCount == 0 ? (int)(float)timePrototypes[0].remainingSecPerUnit : (int)timePrototypes[0].totalSecPerUnit);
+							queueRemainingTime = queueRemainingTime + (unitCount == 0 ? (int)(float)timePrototypes[j].remainingSecPerUnit : (int)timePrototypes[j].totalSecPerUnit);
 							queueNeededHousing += unitHousing;
 							unitTrainingInfos.Add(new UnitTrainingInfo(queueNeededHousing, queueRemainingTime));
 						}	
@@ -462,7 +462,7 @@ public class NotificationsManager : MonoBehaviour {
 		if (timeNextQuest <= 0) {
 			return;
 		}
-		int remaining = timeNextQuest;
+		int remaining = SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(timeNextQuest);
 		string messageFinishQuest = TextModel.findByNameAndReplaceLbs(TID.TID_PUSH_NOTIFICATION_NEXT_BANDIT_QUEST_AVAILABLE);
 		Manager.Instance.ScheduleNotification(remaining, _gameName, messageFinishQuest, notificationId++, null, profiler);
 	}

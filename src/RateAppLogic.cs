@@ -30,9 +30,8 @@ public class RateAppLogic
 	private void onBattleMapLoad()
 	{
 		var later = Singleton<SaveSys>.Instance.getString("RATE_APP_CURRENT_LATER", string.Empty, SaveSys.Mode.Local);
-		// Only a count above MaxTimes stops listening, so a count equal to MaxTimes still reaches
-		// the time check on each map load.
-		if(!string.IsNullOrEmpty(later) && int.Parse(later.Trim()) > MaxTimes)
+		// Once the "later" count reaches MaxTimes, the prompt stops listening.
+		if(!string.IsNullOrEmpty(later) && int.Parse(later.Trim()) >= MaxTimes)
 		{
 			SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoad;
 			SingletonMono<SceneManager>.Instance.OnMapSceneWasLoaded -= onBattleMapLoad;

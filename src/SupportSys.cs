@@ -122,7 +122,7 @@ public class SupportSys : UnitsSys {
         int ret = -2; // not enough housing space
 
         bool hasSpawnPoint = spawnPoint.x != -1 && spawnPoint.y != -1;
-        int housingSpace = HouseBuilding.getTotalHousingSpace(houseBuildings);
+        int housingSpace = HouseBuilding.getTotalHousingSpace(houseBuildings) - HouseBuilding.getCurrentHousingSpace(houseBuildings);
         AttackSys attackSys = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
 
         // substract space for units at mission if player is attacking right now.

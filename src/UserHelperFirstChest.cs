@@ -80,6 +80,10 @@ public class UHSFirstChestArrowCaravan : UserHelperState
 
 public class UHSFirstChestArrowInventoryButton : UserHelperState
 {
+    private GUIArrow _arrow;
+    private float _movement = 25f;
+    private float _time = 0.4f;
+
     public UHSFirstChestArrowInventoryButton(UserHelperStateMachine stateMachine)
         : base(stateMachine)
     {
@@ -96,10 +100,17 @@ public class UHSFirstChestArrowInventoryButton : UserHelperState
         // world scale.
         pos -= Vector3.right * rect.lossyScale.x * (rect.sizeDelta.x / 2f);
         pos += Vector3.up * rect.lossyScale.y * (rect.sizeDelta.y);
+
+        _arrow = SingletonMono<BothGUIManager>.Instance.getOtherGUIByName(BothGUIManager.GUIElements.GUIArrowScreen).GetComponent<GUIArrow>();
+        _arrow.setPosition(pos);
+        _arrow.setMovements(Vector3.up * _movement);
+        _arrow.setTime(_time);
+        _arrow.startAnimation();
     }
 
     public override void finish()
     {
+        _arrow.finishAnimation();
     }
 }
 

@@ -113,8 +113,8 @@ public class UserHelperManager : SingletonMono<UserHelperManager>
 
     private void initStateMachines()
     {
-        // The first-chest helper starts only when CHEST_COLLECTED already holds "1".
-        if(Singleton<SaveSys>.Instance.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local).Equals("1"))
+        // The first-chest helper starts until its finish writes "1" to CHEST_COLLECTED.
+        if(!Singleton<SaveSys>.Instance.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local).Equals("1"))
         {
             UHFirstChest userHelper = new UHFirstChest();
             addStateMachines(userHelper);            

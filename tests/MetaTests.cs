@@ -80,13 +80,27 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void aTreasureChestSpinsTheSlotMachineAndBecomesTheTroopsCardItWon()
+	public void aFirstTreasureChestIsPointedOutSpinsTheSlotMachineAndBecomesTheTroopsCardItWon()
 	{
 		const string ITEMS = "GUIManager/ItemsDialog/";
+		// A player who has not collected a first chest yet comes home (leaving the village ends the first-chest
+		// helper for good, as the other tests' trips did).
+		game.run("run 1", "press " + HUD + "MapButton", "run 4");
+		Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "0", SaveSys.Mode.Local);
+		game.run("press " + HUD + "HomeButton", "run 4");
 		// What a treasure caravan adds when it reaches the village.
 		Item chest = SingletonMono<BattleMap>.Instance.createItemAndAddInventory(AdminID.getNextValidID(), 0, TID.TID_ITEM_CHEST_UNITS, 1, true);
 		int slot = player().getItemInventory().getAllItems().IndexOf(chest);
+
+		// The helper's arrow points at the inventory button until the inventory is opened.
+		game.run("run 1");
+		GameObject arrow = GameObject.Find("BothGUIManager/GUIArrowScreen");
+		Assert.NotNull(arrow);
+		RectTransform button = GameObject.Find(HUD + "InventoryButton").GetComponent<RectTransform>();
+		Assert.Equal(button.position.x - button.lossyScale.x * button.sizeDelta.x / 2f, arrow.transform.position.x, 3);
 		game.run("press " + HUD + "InventoryButton", "run 1");
+		Assert.Null(GameObject.Find("BothGUIManager/GUIArrowScreen"));
+		Assert.Equal("1", Singleton<SaveSys>.Instance.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local));
 		Assert.Contains(ITEMS + "Dialog/Content/SelectionPanel/Content/Name: Troops Chest", GameHost.texts(ITEMS));
 		game.run("press " + ITEMS + "Dialog/Content/SelectionPanel/Content/UseButton", "run 1");
 		Assert.Contains(GameHost.texts(ITEMS + "Roulette/List"), t => t.EndsWith("/Level: 1"));

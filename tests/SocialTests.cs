@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -119,6 +121,69 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void theArmyReminderTimesEachQueuedKindByItsOwnTrainingAndTheBountyReminderCountsFromNow()
+	{
+		Player me = Singleton<DataPersistent>.Instance.getMainPlayer();
+		NotificationsManager reminders = Object.FindObjectOfType<NotificationsManager>();
+		var scheduled = UTNotifications.Manager.Instance.notifications;
+		double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
+
+		// What the barrack's unit buttons queue: a footman (20 s), then nine archers (25 s each), with room for all ten.
+		Building barrack = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+		int id = barrack.getID(), level = barrack.getCommonModel().getLevel();
+		UnitProductionManager productions = SingletonMono<UnitProductionManager>.Instance;
+		productions.addProduction(id, level, AdminID.getNextValidID(), TID.TID_FOOTMAN, 1, -1, -1, false);
+		for (int i = 0; i < 9; i++)
+			productions.addProduction(id, level, AdminID.getNextValidID(), TID.TID_ARCHER, 1, -1, -1, false);
+		ResourceManager resources = me.getResourceM();
+		int max = resources.getMaxValue(EResource.POBLATION);
+		resources.setMaxValue(EResource.POBLATION, resources.getCurrentValue(EResource.POBLATION) + 10);
+		reminders.setArmyReadyNotification();
+		resources.setMaxValue(EResource.POBLATION, max);
+		for (int i = 0; i < 9; i++)
+			productions.removePartOfTheProduction(id, level, TID.TID_ARCHER, 1);
+		productions.removePartOfTheProduction(id, level, TID.TID_FOOTMAN, 1);
+		var army = scheduled.Find(n => n.text == "Your army is ready for battle!");
+		Assert.InRange((army.triggerAt - System.DateTime.UtcNow).TotalSeconds, 243, 245);
+
+		// The next bounty's time, as the server's game state carries it (a server time).
+		DailyQuests bounties = me.getChapterPerArea().getChapter().getDailyQuests();
+		int next = bounties.nextAvailable;
+		bounties.nextAvailable = (int)now + 3600;
+		reminders.setNextBanditQuestAvailableNotification();
+		bounties.nextAvailable = next;
+		var bounty = scheduled.Find(n => n.text == "A new bandit bounty is waiting.");
+		Assert.InRange((bounty.triggerAt - System.DateTime.UtcNow).TotalSeconds, 3590, 3600);
+		UTNotifications.Manager.Instance.CancelAllNotifications();
+	}
+
+	[Fact]
+	public void afterTheThirdNoTheRatingPromptStaysAwayAfterABattle()
+	{
+		// A player who put the rating off twice, the second day gone by, says "No" a third time.
+		SaveSys save = Singleton<SaveSys>.Instance;
+		string later = save.getString("RATE_APP_CURRENT_LATER", string.Empty, SaveSys.Mode.Local);
+		save.setString("RATE_APP_CURRENT_LATER", "2", SaveSys.Mode.Local);
+		save.setString("RATE_APP_NEXT_TIME", (SingletonMono<GlobalTimePlanner>.Instance.nowSec() - 1).ToString(), SaveSys.Mode.Local);
+		new RateApp(0.1f);
+		game.run("run 0.5", "press BothGUIManager/ConfirmationDialog/Dialog/Footer/Cancel", "run 0.5");
+
+		// A battle (one footman dropped, then ended), and back on the map.
+		const string MARCH_MENU = "BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/";
+		game.trainFootmen(1);
+		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 698 704", "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton",
+			"run 8", "press " + MARCH_MENU + "BattleButton", "run 8");
+		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
+		game.run("press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)", "touch 50 60", "run 1",
+			"press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton", "press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton",
+			"run 3", "press AttackObjects/AttackGUIManager/EndDialog/Dialog/Footer/Exit", "run 8");
+		Assert.True(SingletonMono<SceneManager>.Instance.isBigMapScene());
+		Assert.DoesNotContain("Enjoying the game?", texts("BothGUIManager/ConfirmationDialog"));
+		game.run("press GUIManager/HUD/Buttons/HomeButton", "run 4");
+		save.setString("RATE_APP_CURRENT_LATER", later, SaveSys.Mode.Local);
+	}
+
+	[Fact]
 	public void theDebugSceneDrawsItsSwitchOverTheGame()
 	{
 		// The start-up task that loads the debug scene (not in this build's task list).
@@ -132,6 +197,32 @@ public class SocialTests
 		UnityEngine.SceneManagement.SceneManager.UnloadScene("PostDebugScene");
 		game.run("frames 1");
 		Assert.DoesNotContain("Test saved maps", game.run("gui"));
+	}
+
+	[Fact]
+	public void aClanWithCrownsSeesItsPlaceAndTheClanPayoutInTheTopClansTab()
+	{
+		// A new player signs up; the server then holds what a finished tutorial and won PVP battles (which no test
+		// plays) leave: the last step and 100 crowns. At the log-in it creates a clan and opens the top clans tab.
+		string root = Path.Combine(Path.GetTempPath(), "clan-test-" + System.Guid.NewGuid().ToString("N"));
+		string address = "127.0.0.1:" + StartTests.freePort();
+		StartTests.runHost(root, address);
+		string data = Path.Combine(root, "server", "gameserver.json");
+		var stored = JsonNode.Parse(File.ReadAllText(data));
+		foreach (var user in stored["users"].AsObject())
+		{
+			user.Value["save"]["TUTURIAL_STEPS"] = "5";
+			user.Value["state"]["pi"]["cr"] = "100";
+		}
+		File.WriteAllText(data, stored.ToJsonString());
+
+		string output = StartTests.runHost(root, address, string.Join("\n", "run 2", "press GUIManager/HUD/Counters/RightTopCounters/ClanButton", "run 1",
+			"press " + CLAN + "NoClan/CreateClanButton", "run 1", "type " + CREATE + "LeftContent/ClanNameInput Wolves", "type " + CREATE + "LeftContent/ClanTagInput WLF",
+			"run 1", "press " + CREATE + "CreateClanButton", "run 2", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1",
+			"press GUIManager/HUD/Counters/LefttTopCounters/CrownsCounter/RankingButton", "run 2", "press " + RANK + "Tabs/TopClansButton", "run 2",
+			"texts " + RANK + "TopClans/Top/Data/MyClanRank", "quit") + "\n");
+		// The first place's ClanHonorPayout (a player at the first place earns 100).
+		Assert.Contains("MyClanRank/RankText: Clan rank 1: 300 honor", output);
 	}
 
 	[Fact]

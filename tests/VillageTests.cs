@@ -116,6 +116,56 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void aQueuedArcherTakenOutLeavesTheFootmanInTrainingAndFinishNowPricesTheTroopsThatFit()
+	{
+		// A new player whose tutorial is done (as TutorialTests starts one): empty army camps for 20. The barrack
+		// (at 80,76): three footmen and an archer queued, the archer taken out; the three finished now. Then 20
+		// footmen queued, of which 17 fit. "?" (the host's help line) separates what each step shows.
+		const string PRODUCTION = CONTENTS + "BarrackDialog/UnitProduction/Production/";
+		const string UNITS = CONTENTS + "BarrackDialog/UnitButtons/UnitList/";
+		string root = Path.Combine(Path.GetTempPath(), "barrack-test-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(root, "client"));
+		File.WriteAllText(Path.Combine(root, "client", "PlayerPrefs.txt"), "s\tTUTURIAL_STEPS\t5\n");
+		string output = StartTests.runHost(root, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", "run 2", "touch 84 80", "run 1",
+			"press GUIManager/BuildingsButtons/BarrackTroopsButton", "run 1", "hold " + UNITS + "Unit Footman 1", "hold " + UNITS + "Unit Archer 0.5",
+			"run 3", "texts " + PRODUCTION + "Bar", "?", "hold " + PRODUCTION + "UnitList/Unit Archer/Remove 0.5", "texts " + PRODUCTION, "?",
+			"press " + PRODUCTION + "FinishElemnts/FinishButton", "hold " + UNITS + "Unit Footman 4", "run 12", "press " + PRODUCTION + "FinishElemnts/FinishButton",
+			"frames 2", "texts BothGUIManager/ConfirmationDialog", "?", "press " + GameFixture.ACCEPT, "run 1", "texts GUIManager/HUD/Counters", "quit") + "\n");
+		string[] steps = output.Split("commands: frames");
+		string bar = PRODUCTION + "Bar/Text/Text: ";
+		int before = int.Parse(steps[0].Substring(steps[0].IndexOf(bar) + bar.Length).Split('s')[0]);
+		int after = int.Parse(steps[1].Substring(steps[1].IndexOf(bar) + bar.Length).Split('s')[0]);
+		Assert.InRange(after, before - 2, before);
+		Assert.Contains("Unit Footman/Amount: x3", steps[1]);
+		Assert.DoesNotContain("Unit Archer", steps[1]);
+
+		// The footman in training (about 5 s left) and 16 more at 20 s each: about 325 s, 2 gems.
+		Assert.Contains("ConfirmationDialog/Dialog/Footer/Accept/Amount: 2", steps[2]);
+		Assert.Contains("PoblationCounter/Text: 20", steps[3]);
+		Assert.Contains("GemsCounter/Text: 247", steps[3]);
+	}
+
+	[Fact]
+	public void aSupportCampTakesArrivingSupportTroopsUntilItIsFull()
+	{
+		SupportSys support = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys();
+		HouseBuilding camp = (HouseBuilding)build("DefenseCategory", "Support Army", TID.TID_BUILDING_SUPPORT_ARMY);
+		finishNow(camp);
+		game.select(null);
+		// What arriving support (another player's march, a support caravan) hands the village: ten footmen fill
+		// the camp's 10, one more finds no room.
+		var troops = new UnitProfiles();
+		troops.createAndAddUnitPrototype(TID.TID_FOOTMAN, 1, 10);
+		Assert.Equal(0, support.instantiateUnit(troops));
+		var more = new UnitProfiles();
+		more.createAndAddUnitPrototype(TID.TID_FOOTMAN, 1, 1);
+		Assert.Equal(-2, support.instantiateUnit(more));
+		Assert.Equal(10, camp.getCurHS());
+		// The next battles go without them.
+		support.clearUnitsThatAreInVillage();
+	}
+
+	[Fact]
 	public void theLabResearchesAndTheSpellHouseEquipsASpellAndBrewsMana()
 	{
 		Building lab = build("ArmyCategory", "Research Lab", TID.TID_BUILDING_RESEARCH_LAB);

@@ -129,9 +129,9 @@ namespace Productions
 					unitPrototypeChangedThisFrame = true;
 					// When the prototype empties, the overall time is not reduced.
 					time = 0;
-					// Index 0 is removed even though the emptied prototype was at index.
-					timePrototypeHelper.removeAt(0);
-					if(!unitProfiles.isCompleted())
+					timePrototypeHelper.removeAt(index);
+					// Only when the entry in training was removed does the next one start.
+					if(index == 0 && !unitProfiles.isCompleted())
 					{
 						TimePrototypeHelper.TimePrototype tp = timePrototypeHelper.getPrototypeAt(0);
 						tp.remainingSecPerUnit = tp.totalSecPerUnit;
