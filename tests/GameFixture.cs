@@ -16,7 +16,7 @@ public class GameFixture : IDisposable
 
 	public GameFixture()
 	{
-		string root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		string root = StartTests.newRoot("game");
 		Engine.DataPath = Path.Combine(root, "client");
 		PlayerPrefs.SetString("TUTURIAL_STEPS", ((int)TutorialDirector.TutorialStates.FinishTutorial).ToString());
 		PlayerPrefs.Save();

@@ -204,7 +204,7 @@ public class SocialTests
 	{
 		// A new player signs up; the server then holds what a finished tutorial and won PVP battles (which no test
 		// plays) leave: the last step and 100 crowns. At the log-in it creates a clan and opens the top clans tab.
-		string root = Path.Combine(Path.GetTempPath(), "clan-test-" + System.Guid.NewGuid().ToString("N"));
+		string root = StartTests.newRoot("clan");
 		string address = "127.0.0.1:" + StartTests.freePort();
 		StartTests.runHost(root, address);
 		string data = Path.Combine(root, "server", "gameserver.json");

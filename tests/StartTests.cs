@@ -12,7 +12,7 @@ public class StartTests
 	[Fact]
 	public void firstRunSignsUpSecondRunLogsInBothRunEveryStartUpTask()
 	{
-		string root = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+		string root = newRoot("start");
 		string address = "127.0.0.1:" + freePort();
 
 		string first = runHost(root, address);
@@ -48,6 +48,21 @@ public class StartTests
 			host.WaitForExit();
 			return output + error.Result;
 		}
+	}
+
+	/// <summary>
+	/// A new player's folder (its client's and its server's data) under the system temp folder; with tutorialDone, its
+	/// client holds the step a finished tutorial saves, as GameFixture starts its game.
+	/// </summary>
+	public static string newRoot(string name, bool tutorialDone = false)
+	{
+		string root = Path.Combine(Path.GetTempPath(), name + "-test-" + Guid.NewGuid().ToString("N"));
+		if (tutorialDone)
+		{
+			Directory.CreateDirectory(Path.Combine(root, "client"));
+			File.WriteAllText(Path.Combine(root, "client", "PlayerPrefs.txt"), "s\tTUTURIAL_STEPS\t5\n");
+		}
+		return root;
 	}
 
 	public static int freePort()

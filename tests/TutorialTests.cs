@@ -15,7 +15,7 @@ public class TutorialTests
 	[Fact]
 	public void newPlayerPlaysTheTutorialToItsEndAndEachLogInResumesTheSavedStep()
 	{
-		string root = Path.Combine(Path.GetTempPath(), "tutorial-test-" + Guid.NewGuid().ToString("N"));
+		string root = StartTests.newRoot("tutorial");
 		string address = "127.0.0.1:" + StartTests.freePort();
 
 		// The caged old guy talks (two taps on the dimmed background), the footman is selected for us, 15 taps on
@@ -67,10 +67,8 @@ public class TutorialTests
 	[Fact]
 	public void theSpellHouseHelperStartsWhenTheFirstSpellHouseIsBuilt()
 	{
-		string root = Path.Combine(Path.GetTempPath(), "tutorial-test-" + Guid.NewGuid().ToString("N"));
-		// A new player whose tutorial is done: the step a finished tutorial saves, as GameFixture starts its game.
-		Directory.CreateDirectory(Path.Combine(root, "client"));
-		File.WriteAllText(Path.Combine(root, "client", "PlayerPrefs.txt"), "s\tTUTURIAL_STEPS\t5\n");
+		// A new player whose tutorial is done.
+		string root = StartTests.newRoot("tutorial", true);
 
 		// Shop, army, spell house (placed at 68,108), accept, the house (the first tap drops the placement's
 		// selection), finish now. The finish hides the house's buttons: a tap unselects it and the helper's arrow

@@ -123,9 +123,7 @@ public class VillageTests
 		// footmen queued, of which 17 fit. "?" (the host's help line) separates what each step shows.
 		const string PRODUCTION = CONTENTS + "BarrackDialog/UnitProduction/Production/";
 		const string UNITS = CONTENTS + "BarrackDialog/UnitButtons/UnitList/";
-		string root = Path.Combine(Path.GetTempPath(), "barrack-test-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(root, "client"));
-		File.WriteAllText(Path.Combine(root, "client", "PlayerPrefs.txt"), "s\tTUTURIAL_STEPS\t5\n");
+		string root = StartTests.newRoot("barrack", true);
 		string output = StartTests.runHost(root, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", "run 2", "touch 84 80", "run 1",
 			"press GUIManager/BuildingsButtons/BarrackTroopsButton", "run 1", "hold " + UNITS + "Unit Footman 1", "hold " + UNITS + "Unit Archer 0.5",
 			"run 3", "texts " + PRODUCTION + "Bar", "?", "hold " + PRODUCTION + "UnitList/Unit Archer/Remove 0.5", "texts " + PRODUCTION, "?",

@@ -531,17 +531,8 @@ namespace GameServer
 			JsonObject target = db.user(id);
 			if (target == null)
 				return fail(404, "no player " + id);
-			string supportTid = tid("TID_BUILDING_SUPPORT_ARMY");
-			JsonArray capacity = dataFile("rules.json")?["supportCapacityPerLevel"] as JsonArray ?? new JsonArray();
-			int occupied = 0, total = 0;
-			foreach (JsonObject b in J.arr(J.obj(state(target), "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == supportTid))
-			{
-				occupied += J.arr(b, "p").Count;
-				int level = J.num(b["l"]);
-				if (level > 0)
-					total += J.num(capacity[Math.Min(level, capacity.Count) - 1]);
-			}
-			return ok(new JsonObject { ["occupied"] = occupied, ["total"] = total });
+			var camps = supportCamps(target);
+			return ok(new JsonObject { ["occupied"] = camps.Sum(c => J.arr(c.camp, "p").Count), ["total"] = camps.Sum(c => c.room) });
 		}
 
 		/// <summary>

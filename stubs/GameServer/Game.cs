@@ -414,16 +414,23 @@ namespace GameServer
 			return move;
 		}
 
-		/// <summary>Donated units that arrived ({"t","l","c"} each) join the target's support armies ("p"), as far as their room goes.</summary>
-		void houseSupport(JsonObject user, JsonArray units)
+		/// <summary>A player's support buildings, each with its room: the capacity of its level (Data/rules.json), 0 while it is built.</summary>
+		List<(JsonObject camp, int room)> supportCamps(JsonObject user)
 		{
 			JsonArray capacity = dataFile("rules.json")?["supportCapacityPerLevel"] as JsonArray ?? new JsonArray();
 			string supportTid = tid("TID_BUILDING_SUPPORT_ARMY");
-			var camps = J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == supportTid && J.num(b["l"]) > 0).ToList();
+			return J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == supportTid)
+				.Select(b => (b, J.num(b["l"]) > 0 ? J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]) : 0)).ToList();
+		}
+
+		/// <summary>Donated units that arrived ({"t","l","c"} each) join the target's support armies ("p"), as far as their room goes.</summary>
+		void houseSupport(JsonObject user, JsonArray units)
+		{
+			var camps = supportCamps(user);
 			foreach (JsonObject u in units.OfType<JsonObject>())
 				for (int i = 0; i < J.num(u["c"]); i++)
 				{
-					JsonObject camp = camps.FirstOrDefault(b => J.arr(b, "p").Count < J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]));
+					JsonObject camp = camps.FirstOrDefault(c => J.arr(c.camp, "p").Count < c.room).camp;
 					if (camp == null)
 						return;
 					J.arr(camp, "p").Add(new JsonObject { ["t"] = J.str(u["t"]), ["l"] = J.str(u["l"]), ["ct"] = "0" });
