@@ -461,10 +461,23 @@ public static class GameHost
 		return result;
 	}
 
-	/// <summary>The active object at the path; null, said on the output, when there is none.</summary>
+	/// <summary>
+	/// The active object at the path; null, said on the output, when there is none. A name ending in #N is the N-th
+	/// (from 1) of the active same-named children: `Squads/SpawnButton(Clone)#2`.
+	/// </summary>
 	static GameObject find(string objectPath, TextWriter output)
 	{
-		GameObject go = GameObject.Find(objectPath);
+		GameObject go = objectPath.Contains('#') ? null : GameObject.Find(objectPath);
+		foreach (string name in objectPath.Contains('#') ? objectPath.Split('/') : new string[0])
+		{
+			int hash = name.LastIndexOf('#');
+			int nth = hash < 0 ? 1 : int.Parse(name.Substring(hash + 1));
+			string plain = hash < 0 ? name : name.Substring(0, hash);
+			go = go == null ? GameObject.Find(plain) : go.transform.Cast<Transform>().Select(t => t.gameObject)
+				.Where(g => g.name == plain && g.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
+			if (go == null)
+				break;
+		}
 		if (go == null)
 			output.WriteLine("[host] no active object " + objectPath);
 		return go;
