@@ -179,7 +179,7 @@ public class GUIInfoDataField : MonoBehaviour
 		{
 			case EINFO_DATA_FIELD.HP: return unit != null ? unit.Hitpoints : s.ReviveHPPC;
 			case EINFO_DATA_FIELD.DMG:
-			case EINFO_DATA_FIELD.DIE_DMG: return unit != null ? unit.Damage : 0f;
+			case EINFO_DATA_FIELD.DIE_DMG: return unit != null ? unit.Damage : s.Damage;
 			case EINFO_DATA_FIELD.EXPLODER_HP: return unit != null ? unit.Hitpoints : 0f;
 			case EINFO_DATA_FIELD.EXPLODERS: return s.MaxUnits;
 			case EINFO_DATA_FIELD.MANA_COST: return s.ManaCost;

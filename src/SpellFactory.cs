@@ -48,6 +48,8 @@ public class SpellFactory
 			case TID.TID_SPELL_MOVE_TO_AREA:
 			case TID.TID_SPELL_ATTACK_BUILDING:
 				return typeof(MoveToAreaSpell);
+			case TID.TID_SPELL_EARTH_QUAKE:
+				return typeof(EarthQuakeSpell);
 			case TID.TID_SPELL_EMPOWER:
 				return typeof(RageSpell);
 			case TID.TID_SPELL_RESURRECTION:

@@ -40,6 +40,11 @@ public class SpellHouse : Building {
             }
 
             SingletonMono<UnitProductionManager>.Instance.OnProduceAUnit += new UnitProductionManager.ProduceAUnit(onProduceResourceHandler);
+
+            // A built spell house loaded with the village is the player's, as one whose construction finishes.
+            if (!battleMapEntityController.isCreating() && !battleMapEntityController.isPreCreating()) {
+                Singleton<DataPersistent>.Instance.getMainPlayer().getAvaliableManaSys().setSpellHouseIDAndLvl(getID(), buildingModel.Level);
+            }
         }
 
         // Any non-empty saved value means the first recharge already happened.

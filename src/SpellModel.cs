@@ -29,6 +29,7 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel
 	public float TriggerTargetPerSec;
 	public int Radius;
 	public int MinRadius;
+	public int Damage;
 
 	// Buffs
 	public float BuffTime;

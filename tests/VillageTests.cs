@@ -175,17 +175,40 @@ public class VillageTests
 		game.run("press " + CONTENTS + "ResearchLabDialog/Top/Production/FinishNowButton", "press " + GameFixture.ACCEPT, "press " + EXIT, "run 2");
 		Assert.Equal(2, (int)Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT));
 
-		finishNow(build("ArmyCategory", "Mana Storage", TID.TID_BUILDING_MANA_STORAGE));
-		Building house = build("ArmyCategory", "Spell House", TID.TID_BUILDING_SPELL_HOUSE);
-		finishNow(house);
+		// After a load of the village (home from the map, as a log-in loads it) the spell house brews: two spells are
+		// equipped and the mana is brewed to full, and the server keeps it for the next load.
+		SpellHouse house = spellsReady(game);
+		SpellEquipped spells = Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped();
+		Assert.True(spells.isEquipped(TID.TID_SPELL_EARTH_QUAKE) && spells.isEquipped(TID.TID_SPELL_EMPOWER));
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		int full = resources.getMaxValue(EResource.MANA);
+		Assert.True(full > 0);
+		Assert.Equal(full, resources.getCurrentValue(EResource.MANA));
+		Assert.False(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
+		goHome();
+		Assert.Equal(full, Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.MANA));
+	}
+
+	/// <summary>
+	/// The spell house (with a mana storage, built where the game puts them if there is none); after a load of the
+	/// village Earthquake and Empower are equipped and the mana is brewed and finished now.
+	/// </summary>
+	public static SpellHouse spellsReady(GameFixture game)
+	{
+		var village = new VillageTests(game);
+		if (map().getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE).Count == 0)
+		{
+			village.finishNow(village.build("ArmyCategory", "Mana Storage", TID.TID_BUILDING_MANA_STORAGE));
+			village.finishNow(village.build("ArmyCategory", "Spell House", TID.TID_BUILDING_SPELL_HOUSE));
+		}
+		village.goHome();
+		var house = (SpellHouse)map().getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
 		game.select(house);
 		game.run("press GUIManager/BuildingsButtons/SpellsButton", "press " + CONTENTS + "SpellDialog/Spells/List/Spell Earth quake",
-			"press " + CONTENTS + "SpellDialog/ButtonRechargeMana");
-		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().isEquipped(TID.TID_SPELL_EARTH_QUAKE));
-		Assert.True(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
-		game.run("press " + CONTENTS + "SpellDialog/Production/FinishNowButton", "press " + EXIT);
-		Assert.True(Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(EResource.MANA));
+			"press " + CONTENTS + "SpellDialog/Spells/List/Spell Empower", "press " + CONTENTS + "SpellDialog/ButtonRechargeMana",
+			"press " + CONTENTS + "SpellDialog/Production/FinishNowButton", "press " + EXIT);
 		game.select(null);
+		return house;
 	}
 
 	[Fact]

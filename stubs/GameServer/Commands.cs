@@ -263,7 +263,10 @@ namespace GameServer
 					JsonObject rq = J.obj(J.obj(st, "pq"), "rq");
 					rq["i"] = arg(0);
 					int n = J.num(rq["n"]);
-					n = name == "TrainMana" ? n + 1 : name == "CancelManaProduction" ? n - Math.Max(1, J.num(J.val(arg(1)))) : 0;
+					// Brewing fills the room left in the mana storages; finishing it now adds the brewed mana.
+					if (name == "FinishNowTrainMana")
+						J.add(p, "ma", n);
+					n = name == "TrainMana" ? manaCapacity(st) - J.num(p["ma"]) : name == "CancelManaProduction" ? n - Math.Max(1, J.num(J.val(arg(1)))) : 0;
 					rq["n"] = J.val(Math.Max(0, n));
 					rq["tl"] = rq["tl"] ?? "0";
 					rq["ct"] = rq["ct"] ?? "0";

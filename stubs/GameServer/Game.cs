@@ -128,6 +128,7 @@ namespace GameServer
 			foreach (JsonObject prod in J.arr(pq, "aq").OfType<JsonObject>())
 				toArmy(st, prod);
 			pq["aq"] = new JsonArray();
+			J.add(J.obj(st, "pi"), "ma", J.num(J.obj(pq, "rq")["n"]));
 			pq["rq"] = new JsonObject();
 			foreach (JsonObject r in J.arr(st, "rq").OfType<JsonObject>())
 				setResearch(st, J.str(r["t"]), J.str(r["l"]));
@@ -421,6 +422,15 @@ namespace GameServer
 			string supportTid = tid("TID_BUILDING_SUPPORT_ARMY");
 			return J.arr(J.obj(state(user), "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == supportTid)
 				.Select(b => (b, J.num(b["l"]) > 0 ? J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]) : 0)).ToList();
+		}
+
+		/// <summary>Mana that the player's built mana storages hold (Data/rules.json).</summary>
+		int manaCapacity(JsonObject st)
+		{
+			JsonArray capacity = dataFile("rules.json")?["manaCapacityPerLevel"] as JsonArray ?? new JsonArray();
+			string storageTid = tid("TID_BUILDING_MANA_STORAGE");
+			return J.arr(J.obj(st, "bm"), "b").OfType<JsonObject>().Where(b => J.str(b["t"]) == storageTid && J.num(b["l"]) > 0)
+				.Sum(b => J.num(capacity[Math.Min(J.num(b["l"]), capacity.Count) - 1]));
 		}
 
 		/// <summary>Donated units that arrived ({"t","l","c"} each) join the target's support armies ("p"), as far as their room goes.</summary>

@@ -48,7 +48,7 @@ namespace GarnoVik.Replay
             replayLog = null;
             AttackItems atkItems = SingletonMono<BattleMap>.Instance.getAttackManager().getAttackItems();
             atkItems.OnItemSpawn += handleOnItemSpawn;
-            // One past the item count, so replay's bounds check skips it as a real action.
+            // Past the item list, so the replay takes it for the end of the battle and no item.
             endBattleBtnCode = atkItems.getNumItems() + 1;
 
             SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onEndBattle;

@@ -129,8 +129,7 @@ namespace GarnoVik.Replay
                 AttackItems atkItems = battleMap.getAttackManager().getAttackItems();
 
                 int indx = battleCMDs[cmdIndx].atkItemIndx;
-                // Indexes past the item list, such as the recorded end button, are skipped but
-                // still consumed.
+                // An index past the item list is the recorded end button: the battle ends there.
                 if (indx < atkItems.getNumItems())
                 {
                     atkItems.performAction(battleCMDs[cmdIndx].atkItemIndx);
@@ -144,6 +143,10 @@ namespace GarnoVik.Replay
                             battleMap.tryToSpawnSpell(battleCMDs[cmdIndx].cell);
                             break;
                     }
+                }
+                else
+                {
+                    battleMap.getAttackManager().getBattleController().endTheBattle();
                 }
                 cmdIndx++;
             }
