@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +10,7 @@ public class BattleTests
 	const string NODE_MENU = "BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/";
 	const string HUD = "AttackObjects/AttackGUIManager/HUD/";
 	const string END = "AttackObjects/AttackGUIManager/EndDialog/";
+	const string BAR = "AttackObjects/AttackGUIManager/UnitsButtonsManager/";
 
 	readonly GameFixture game;
 
@@ -20,6 +23,13 @@ public class BattleTests
 	[Fact]
 	public void aScoutedCampIsAttackedAndWonWithStarsAndItsLootIsAtHome()
 	{
+		// The spell house's mana and two spells after a load of the village; archers and footmen.
+		VillageTests.spellsReady(game);
+		game.run("run 1");
+		game.select(SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0]);
+		game.run("press GUIManager/BuildingsButtons/BarrackTroopsButton", "run 1", "hold GUIManager/DialogManager/Dialogs/Contents/BarrackDialog/UnitButtons/UnitList/Unit Archer 1",
+			"press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit", "run 1");
+		game.select(null);
 		game.trainFootmen(12);
 		int army = player().getAttackSys().getUnitsCount();
 		// A full army camp wins this camp.
@@ -40,10 +50,24 @@ public class BattleTests
 		BattleMap map = SingletonMono<BattleMap>.Instance;
 		BattleController battle = map.getAttackManager().getBattleController();
 
-		game.run("press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)");
-		for (int x = 50; x < 50 + 2 * army; x += 2)
-			game.run($"touch {x} 60");
+		// Both troop kinds and both spells are chosen from the troop bar: Earthquake shakes a building, Empower the troops.
+		IList<AttackItem> items = map.getAttackManager().getAttackItems().getItems();
+		Assert.Equal(4, items.Count);
+		int x = 50;
+		for (int kind = 1; kind <= 2; kind++)
+		{
+			game.run($"press {BAR}SquadsScroll/Squads/SpawnButton(Clone)#{kind}");
+			int count = items[kind - 1].getRemainingCount();
+			for (int n = 0; n < count; n++, x += 2)
+				game.run($"touch {x} 60");
+		}
 		Assert.Equal(army, map.getAttackerTeam().getUnits().Count);
+		Building shaken = map.getDefenderTeam().getBuildings().First(b => !b.isWall);
+		int hp = shaken.hitPoints, mana = map.getAttackManager().getAttackItems().getCurrentMana();
+		game.run($"press {BAR}Spells/SpawnButton(Clone)#1", $"touch {shaken.getCell().x + shaken.getWidth() / 2} {shaken.getCell().y + shaken.getHeight() / 2}",
+			$"press {BAR}Spells/SpawnButton(Clone)#2", "touch 60 60", "run 1");
+		Assert.True(shaken.hitPoints < hp);
+		Assert.Equal(mana - 10, map.getAttackManager().getAttackItems().getCurrentMana());
 		bool shotAt = false;
 		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
 		{
