@@ -17,19 +17,24 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void aWonBattleIsInTheBattleLogAndItsReplayPlaysItToTheSameEndAndGoesHome()
+	public void anAttackEndedEarlyIsInTheBattleLogAndItsReplayEndsWhereItEndedAndGoesHome()
 	{
 		game.trainFootmen(12);
 		int troops = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().getUnitsCount();
 
-		// The whole army attacks the farm and destroys it.
+		// The whole army attacks the farm; the battle is ended with the End button once some gold is taken.
 		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 702 696", "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton",
 			"run 8", "press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
 			"press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)");
 		for (int i = 0; i < troops; i++)
 			game.run($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
+		BattleInfo info = SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().getBattleInfo();
+		for (int sec = 0; sec < 60 && info.getCurResourceReward(EResource.GOLD) == 0; sec++)
+			game.run("run 1");
+		game.run("press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton", "press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton");
 		List<string> battleEnd = runToTheEnd();
-		Assert.Contains(END + "Dialog/Content/StarCounter/Percentage: 100%", battleEnd);
+		string percentage = battleEnd.First(t => t.StartsWith(END + "Dialog/Content/StarCounter/Percentage: "));
+		Assert.DoesNotContain("100%", percentage);
 		game.run("press " + END + "Dialog/Footer/Exit", "run 5", "press GUIManager/HUD/Buttons/HomeButton", "run 5");
 		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
 
@@ -37,7 +42,7 @@ public class ReplayTests
 		game.run("press GUIManager/HUD/Buttons/BattleLogButton", "run 1");
 		string row = CONTENTS + "BattleLogDialog/Attacks/List/BattleLogElement(Clone)";
 		Assert.Contains(row + "/Name: Old_Farm", GameHost.texts(row));
-		Assert.Contains(row + "/Percentage: 100%", GameHost.texts(row));
+		Assert.Contains(row + "/Percentage: " + percentage.Split(": ")[1], GameHost.texts(row));
 		int battles = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getReplays().Count;
 		game.run("press " + row, "run 4");
 		Assert.True(SingletonMono<SceneManager>.Instance.isReplay());
