@@ -910,11 +910,11 @@ public class GUIChat : MonoBehaviour {
 		payload ["d"].AsInt = (int)(replay.getBattlePercentage() * 100);
 		int attCrDif;
 		int defCrDif;
-		// The out parameters come back in defender, attacker order. PCrownsDif holds the first and
-		// ECrownsDif the second.
+		// The out parameters come back in defender, attacker order. PCrownsDif goes with the player
+		// card (the attacker) and ECrownsDif with the enemy card (the defender).
 		replay.getCrownsBattleDiff(out defCrDif, out attCrDif);
-		payload ["PCrownsDif"].AsInt = defCrDif;
-		payload ["ECrownsDif"].AsInt = attCrDif;
+		payload ["PCrownsDif"].AsInt = attCrDif;
+		payload ["ECrownsDif"].AsInt = defCrDif;
 		payload ["player"]["playerName"] = replay.getAttackerName();
 		payload ["player"]["playerLevel"].AsInt = replay.getAttackerLevel();
 		payload ["player"]["playerHonor"].AsInt = replay.getAttackerHonor();

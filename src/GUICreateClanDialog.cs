@@ -225,9 +225,7 @@ public class GUICreateClanDialog : GUIDialogContent {
 
 
 
-		// The scroll gets one more element than there are countries, so onNewCountryElemntInScroll
-		// can be asked for index Count and would index past the list.
-		_selectionCountry.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(realAmount + 1);
+		_selectionCountry.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(realAmount);
 
 	}
 
@@ -627,7 +625,7 @@ public class GUICreateClanDialog : GUIDialogContent {
 
 		_clanInfo.tag = _clanTagInput.text;
 
-		_clanInfo.description = _clanDetailsInput.text;
+		_clanInfo.description = _filter.replaceBadWordsIfNecesary(_clanDetailsInput.text);
 
 	}
 

@@ -50,10 +50,10 @@ public class GUICrownCounter : MonoBehaviour
         int __honorValue = __honor.getPoints();
 
         HonorModel[] __honorModels = HonorModel.getAllExcelRows();
-        // Rows are scanned in table order and the scan stops at the first row whose Points is not
-        // below the player's honor, so later rows are never counted. The comparison is strict:
-        // with honor 200, a row of 200 points is not yet earned.
-        for (int __i = 0; __i < __honorModels.Length && __honorValue > __honorModels[__i].Points; __i++)
+        // Rows are scanned in table order and the scan stops at the first row whose Points is
+        // above the player's honor, so later rows are never counted. With honor 200, a row of 200
+        // points is earned.
+        for (int __i = 0; __i < __honorModels.Length && __honorValue >= __honorModels[__i].Points; __i++)
         {
             if (!__honorModels[__i].IsGemsType)
             {

@@ -503,15 +503,9 @@ public class GUIDonateTroopDialog : GUIDialogContent
       {
         Point point = new Point();
         BigMapExtensions.getCellFromRequest(ref point, cl);
-        // The target must still be on the cell used for the displayed travel time. When the other
-        // answer has already failed (_requestWaiting 1 or less) this returns silently, since that
-        // answer has already cancelled.
+        // The target must still be on the cell used for the displayed travel time.
         if (point.x == -1 || point.y == -1 || point.x != _playerCell.x || (point.y != _playerCell.y))
         {
-          if (_requestWaiting <= 1)
-          {
-            return;
-          }
           cancelRequest(true);
         }
         else

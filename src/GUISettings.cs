@@ -86,9 +86,8 @@ public class GUISettings : GUIDialogContent
 		// Notification colours are reversed from the audio buttons: green means enabled.
 		setText(_notificationButton, isNotificationEnabled ? TID.TID_SETTINGS_ARE_OFF : TID.TID_SETTINGS_ARE_ON);
 
-		// The facebook button is coloured from the notification flag, not from any login state.
-		setButtonColor(_facebookButton, isNotificationEnabled ? Color.green : Color.red);
-		setText(_facebookButton, isNotificationEnabled ? TID.TID_SETTINGS_LOGIN : TID.TID_SETTINGS_LOGOUT);
+		// The facebook button follows the social platform's sign-in, as the cloud button does.
+		OnFbLogIn(SingletonMono<SocialPlatform>.Instance.IsAuthenticatedSuccess());
 
 		// Removed before adding so repeated updateData calls keep exactly one subscription.
 		SingletonMono<SocialPlatform>.Instance.OnStateChanged -= HandleStateChanged;

@@ -39,11 +39,20 @@ public class SocialTests
 		game.run("press GUIManager/HUD/Counters/RightTopCounters/ClanButton", "run 1", "press " + CLAN + "NoClan/CreateClanButton", "run 1");
 		game.run("type " + CREATE + "LeftContent/ClanNameInput Wolves");
 		game.run("type " + CREATE + "LeftContent/ClanTagInput WLF");
+		game.run("type " + CREATE + "LeftContent/ClanDetailsInput no idiot here");
 		game.run("run 1");
 		Assert.Contains("ClanTagCheck: This tag is free.", texts(CREATE));
+		// The country list (its six rows in view) scrolled to its end shows the last country in its last row, to be picked.
+		game.run("press " + CREATE + "LeftContent/CountryButton", "run 0.5");
+		UIInfiniteScroll countries = Object.FindObjectOfType<GUICreateClanDialog>().transform.Find("CountrySelection/Dialog/Mask").GetComponent<UIInfiniteScroll>();
+		countries.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 6 * countries._elementHeight);
+		countries.moveBot();
+		game.run("press " + CREATE + "CountrySelection/Dialog/Mask/AllButtons/Button6", "run 0.5");
+		Assert.Contains("CountryButton/Text: Zimbabwe", texts(CREATE));
 		game.run("press " + CREATE + "CreateClanButton", "run 2");
 
 		Assert.True(me.getClanSys().hasClan());
+		Assert.Equal("no ***** here", me.getClanSys().getClanInfo().description);
 		Assert.Equal(gold - 1000, me.getResourceM().getCurrentValue(EResource.GOLD));
 		Assert.Contains("Name: [WLF] ", texts(EXP + "Name"));
 		game.run("press GUIManager/HUD/Counters/RightTopCounters/ClanButton", "run 1");
@@ -94,7 +103,13 @@ public class SocialTests
 	{
 		game.run("press GUIManager/HUD/Buttons/SettingButton", "run 1", "press " + SETTINGS + "MiddleButtons/Android/GooglePlay/Button", "run 1");
 		Assert.Equal(SocialPlatform.State.AuthFailed, SingletonMono<SocialPlatform>.Instance.GetState());
-		Assert.Contains("GooglePlay/Button/Text: Log in", texts(SETTINGS));
+		// With reminders on or off, both sign-in buttons read the platform's sign-in (toggled twice, back as they were).
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.Contains("GooglePlay/Button/Text: Log in", texts(SETTINGS));
+			Assert.Contains("Facebook/Button/Text: Log in", texts(SETTINGS));
+			game.run("press " + SETTINGS + "BotButtons/Notifications", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1", "press GUIManager/HUD/Buttons/SettingButton", "run 1");
+		}
 
 		// With reminders on and the settings closed, sending the app away from the village leaves the come-back
 		// reminders; coming back (which signs in anew, the hidden settings following) drops them.
@@ -232,5 +247,59 @@ public class SocialTests
 			"press " + RANK + "TopClans/Top/Data/HonorPayoutButton", "run 1");
 		Assert.Contains("ClanHonorPayoutInfo(Clone)/IndividualAmount: ", texts(DIALOGS + "Contents/ClanHonorPayoutDialog"));
 		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
+	}
+
+	[Fact]
+	public void aSharedReplayPutsEachSidesCrownsOnItsCard()
+	{
+		// The attacker won 12 crowns, the defender lost 8 (no caller in the build shares a replay yet).
+		var replay = new GarnoVik.Replay.ReplayLog(SimpleJSON.JSONNode.Parse(
+			"{\"i\":\"shared1\",\"ai\":{\"pi\":{\"pn\":\"Raider\"}},\"dgs\":{\"pi\":{\"pn\":\"Keeper\"}},\"bi\":{\"cr\":{\"a\":12,\"d\":-8}}}"));
+		GUIChat chat = SingletonMono<GUIManager>.Instance.getChat();
+		chat.specialMsgShareReplay(replay, false);
+		game.run("run 1");
+		ChatMessageInfo shared = chat.getChatSys().getAllMessages().Find(m => m.payLoad.replayID == "shared1");
+		Assert.Equal("Raider", shared.playerData.name);
+		Assert.Equal(12, shared.payLoad.playerCrownDiference);
+		Assert.Equal(-8, shared.payLoad.enemyCrownDiference);
+	}
+
+	[Fact]
+	public void anHonorTierIsEarnedAtItsOwnPoints()
+	{
+		// Exactly 400 honor reaches the 400 tier's gems (the first tier's gems collected): the ranking button counts it.
+		Honor honor = Singleton<DataPersistent>.Instance.getMainPlayer().getHonor();
+		int points = honor.getPoints();
+		GUICrownCounter counter = Object.FindObjectOfType<GUICrownCounter>();
+		honor.setHonor(400, 1);
+		counter.updateNotificationBadge();
+		string badge = texts("GUIManager/HUD/Counters/LefttTopCounters/CrownsCounter/RankingButton");
+		honor.setHonor(points, 0); // nothing in the build collects a gems pack
+		counter.updateNotificationBadge();
+		Assert.Contains("NotificationBadgeText: 1", badge);
+	}
+
+	[Fact]
+	public void aDonationIsRefusedWhenTheTargetMovedAfterItsRoomWasConfirmed()
+	{
+		// A send awaits both answers for a target last seen at (10, 10); the room answer comes first, then the
+		// target's cell, now (11, 10): the send is refused and the loading cover goes.
+		var donate = SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.DonateTroopDialog).GetComponent<GUIDonateTroopDialog>();
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		typeof(GUIDonateTroopDialog).GetField("_requestWaiting", flags).SetValue(donate, 2);
+		typeof(GUIDonateTroopDialog).GetField("_cancelSend", flags).SetValue(donate, false);
+		typeof(GUIDonateTroopDialog).GetField("_playerCell", flags).SetValue(donate, new Point(10, 10));
+		typeof(GUIDonateTroopDialog).GetField("_unitsToSend", flags).SetValue(donate, new UnitProfiles());
+		GameObject cover = donate.transform.Find("Bot/BlackBg").gameObject;
+		cover.SetActive(true);
+		foreach (var (handler, reply) in new[] { ("onAnswerSupportDetailsToSend", "{\"occupied\":0,\"total\":5}"), ("onAnswerPlayerPosToSend", "{\"x\":11,\"y\":10}") })
+		{
+			var answer = new Warlanders.Networking.SendCmd(null, Warlanders.Networking.CMD.IdToCell, (System.Action<Warlanders.Networking.ClientAction>)null);
+			answer.setResponseWWW(System.Net.HttpStatusCode.OK, reply);
+			typeof(GUIDonateTroopDialog).GetMethod(handler, flags).Invoke(donate, new object[] { answer });
+		}
+		Assert.False(cover.activeSelf);
+		game.run("frames 2");
+		Assert.Contains("Your clanmate moved", texts("BothGUIManager"));
 	}
 }
