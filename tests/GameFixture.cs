@@ -13,10 +13,12 @@ public class GameFixture : IDisposable
 	public const string ACCEPT = "BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept";
 
 	public readonly bool started;
+	// The folder of the game's client data ("client") and its server's ("server").
+	public readonly string root;
 
 	public GameFixture()
 	{
-		string root = StartTests.newRoot("game");
+		root = StartTests.newRoot("game");
 		Engine.DataPath = Path.Combine(root, "client");
 		PlayerPrefs.SetString("TUTURIAL_STEPS", ((int)TutorialDirector.TutorialStates.FinishTutorial).ToString());
 		PlayerPrefs.Save();

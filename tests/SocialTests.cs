@@ -1,5 +1,3 @@
-using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -222,14 +220,11 @@ public class SocialTests
 		string root = StartTests.newRoot("clan");
 		string address = "127.0.0.1:" + StartTests.freePort();
 		StartTests.runHost(root, address);
-		string data = Path.Combine(root, "server", "gameserver.json");
-		var stored = JsonNode.Parse(File.ReadAllText(data));
-		foreach (var user in stored["users"].AsObject())
+		StartTests.editUsers(root, user =>
 		{
-			user.Value["save"]["TUTURIAL_STEPS"] = "5";
-			user.Value["state"]["pi"]["cr"] = "100";
-		}
-		File.WriteAllText(data, stored.ToJsonString());
+			user["save"]["TUTURIAL_STEPS"] = "5";
+			user["state"]["pi"]["cr"] = "100";
+		});
 
 		string output = StartTests.runHost(root, address, string.Join("\n", "run 2", "press GUIManager/HUD/Counters/RightTopCounters/ClanButton", "run 1",
 			"press " + CLAN + "NoClan/CreateClanButton", "run 1", "type " + CREATE + "LeftContent/ClanNameInput Wolves", "type " + CREATE + "LeftContent/ClanTagInput WLF",

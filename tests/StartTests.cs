@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>The start as a person runs it: the host program twice on one client's saved data and one server's.</summary>
@@ -63,6 +65,29 @@ public class StartTests
 			File.WriteAllText(Path.Combine(root, "client", "PlayerPrefs.txt"), "s\tTUTURIAL_STEPS\t5\n");
 		}
 		return root;
+	}
+
+	/// <summary>A new root with a copy of root's client and server data: a run on it logs in as root's player.</summary>
+	public static string copyOf(string root, string name)
+	{
+		string copy = newRoot(name);
+		foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".tmp")))
+		{
+			string to = Path.Combine(copy, Path.GetRelativePath(root, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		return copy;
+	}
+
+	/// <summary>Changes each user that root's server stored, before a run reads them.</summary>
+	public static void editUsers(string root, Action<JsonNode> edit)
+	{
+		string data = Path.Combine(root, "server", "gameserver.json");
+		var stored = JsonNode.Parse(File.ReadAllText(data));
+		foreach (var user in stored["users"].AsObject())
+			edit(user.Value);
+		File.WriteAllText(data, stored.ToJsonString());
 	}
 
 	public static int freePort()

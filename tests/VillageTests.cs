@@ -185,8 +185,20 @@ public class VillageTests
 		Assert.True(full > 0);
 		Assert.Equal(full, resources.getCurrentValue(EResource.MANA));
 		Assert.False(SingletonMono<UnitProductionManager>.Instance.isProductionOn(house.getID()));
-		goHome();
-		Assert.Equal(full, Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.MANA));
+
+		// A log-in (a second host on a copy of the client's saved credentials and the server's data, the tutorial's last
+		// step there as a played tutorial leaves it) finds the brewed mana in the spell dialog and both spells in an attack.
+		game.trainFootmen(1);
+		string copy = StartTests.copyOf(game.root, "login");
+		StartTests.editUsers(copy, user => user["save"]["TUTURIAL_STEPS"] = "5");
+		string output = StartTests.runHost(copy, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", "run 2",
+			$"touch {house.getCell().x + house.getWidth() / 2} {house.getCell().y + house.getHeight() / 2}", "press GUIManager/BuildingsButtons/SpellsButton",
+			"run 1", "texts " + CONTENTS + "SpellDialog/Mana", "press " + EXIT, "press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 702 696",
+			"press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton", "run 8",
+			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
+			"texts AttackObjects/AttackGUIManager/UnitsButtonsManager/Spells", "quit") + "\n");
+		Assert.Contains($"SpellDialog/Mana/Text: {full}/{full}", output);
+		Assert.Equal(2, output.Split("\n").Count(l => l.StartsWith("AttackObjects/AttackGUIManager/UnitsButtonsManager/Spells/SpawnButton(Clone)/Text: ")));
 	}
 
 	/// <summary>
