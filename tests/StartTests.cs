@@ -67,15 +67,15 @@ public class StartTests
 		return root;
 	}
 
-	/// <summary>A new root with a copy of root's client and server data: a run on it logs in as root's player.</summary>
-	public static string copyOf(string root, string name)
+	/// <summary>A new root with copies of the given "client" and "server" folders: a run on it logs in on what they saved.</summary>
+	public static string copyOf(string name, params string[] folders)
 	{
 		string copy = newRoot(name);
-		foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".tmp")))
+		foreach (string folder in folders)
 		{
-			string to = Path.Combine(copy, Path.GetRelativePath(root, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(file, to);
+			string to = Directory.CreateDirectory(Path.Combine(copy, Path.GetFileName(folder))).FullName;
+			foreach (string file in Directory.GetFiles(folder).Where(f => !f.EndsWith(".tmp")))
+				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
 		}
 		return copy;
 	}

@@ -189,7 +189,7 @@ public class VillageTests
 		// A log-in (a second host on a copy of the client's saved credentials and the server's data, the tutorial's last
 		// step there as a played tutorial leaves it) finds the brewed mana in the spell dialog and both spells in an attack.
 		game.trainFootmen(1);
-		string copy = StartTests.copyOf(game.root, "login");
+		string copy = StartTests.copyOf("login", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));
 		StartTests.editUsers(copy, user => user["save"]["TUTURIAL_STEPS"] = "5");
 		string output = StartTests.runHost(copy, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", "run 2",
 			$"touch {house.getCell().x + house.getWidth() / 2} {house.getCell().y + house.getHeight() / 2}", "press GUIManager/BuildingsButtons/SpellsButton",
