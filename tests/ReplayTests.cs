@@ -19,24 +19,19 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void anAttackEndedEarlyIsInTheBattleLogAndItsReplayEndsWhereItEndedAndGoesHome()
+	public void aWonBattleIsInTheBattleLogAndItsReplayPlaysItToTheSameEndAndGoesHome()
 	{
 		game.trainFootmen(12);
 		int troops = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().getUnitsCount();
 
-		// The whole army attacks the farm; the battle is ended with the End button once some gold is taken.
+		// The whole army attacks the farm and destroys it.
 		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 702 696", "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton",
 			"run 8", "press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
 			"press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)");
 		for (int i = 0; i < troops; i++)
 			game.run($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
-		BattleInfo info = SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().getBattleInfo();
-		for (int sec = 0; sec < 60 && info.getCurResourceReward(EResource.GOLD) == 0; sec++)
-			game.run("run 1");
-		game.run("press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton", "press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton");
 		List<string> battleEnd = runToTheEnd();
-		string percentage = battleEnd.First(t => t.StartsWith(END + "Dialog/Content/StarCounter/Percentage: "));
-		Assert.DoesNotContain("100%", percentage);
+		Assert.Contains(END + "Dialog/Content/StarCounter/Percentage: 100%", battleEnd);
 		game.run("press " + END + "Dialog/Footer/Exit", "run 5", "press GUIManager/HUD/Buttons/HomeButton", "run 5");
 		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
 
@@ -44,7 +39,7 @@ public class ReplayTests
 		game.run("press GUIManager/HUD/Buttons/BattleLogButton", "run 1");
 		string row = CONTENTS + "BattleLogDialog/Attacks/List/BattleLogElement(Clone)";
 		Assert.Contains(row + "/Name: Old_Farm", GameHost.texts(row));
-		Assert.Contains(row + "/Percentage: " + percentage.Split(": ")[1], GameHost.texts(row));
+		Assert.Contains(row + "/Percentage: 100%", GameHost.texts(row));
 		int battles = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getReplays().Count;
 		game.run("press " + row, "run 4");
 		Assert.True(SingletonMono<SceneManager>.Instance.isReplay());
@@ -58,10 +53,11 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void aDefenceIsInTheDefendersBattleLogAndItsReplayEndsWhereTheAttackEnded()
+	public void anAttackOnAnotherPlayerEndedEarlyReplaysToItsEndForTheAttackerAndInTheDefendersLog()
 	{
 		// A second player signs up on the game's server (a host of its own). On a copy of the server's data, some time
-		// later (its session over, its node no longer online), this player logs in and attacks its village with the army.
+		// later (its session over, its node no longer online), this player logs in, attacks its village with the army, ends
+		// the battle early and plays its replay.
 		string defender = StartTests.newRoot("defender", true);
 		StartTests.runHost(defender, URL.HOST + ":" + URL.PORT, "quit\n");
 		string id = File.ReadAllLines(Path.Combine(defender, "client", "PlayerPrefs.txt")).First(l => l.Contains("\tLOGIN_USER_ID\t")).Split('\t')[2];
@@ -82,17 +78,23 @@ public class ReplayTests
 		for (int i = 0; i < troops; i++)
 			attack.Add($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
 		attack.AddRange(new[] { "run 10", "press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton", "press AttackObjects/AttackGUIManager/AttackingHUD/EndBattleButton",
-			"run 5", "texts " + END, "press " + END + "Dialog/Footer/Exit", "run 5", "quit" });
+			"run 5", "texts " + END, "press " + END + "Dialog/Footer/Exit", "run 5", "press GUIManager/HUD/Buttons/HomeButton", "run 5",
+			"press GUIManager/HUD/Buttons/BattleLogButton", "run 1", "?", "press " + CONTENTS + "BattleLogDialog/Attacks/List/BattleLogElement(Clone)", "run 25",
+			"texts " + END, "quit" });
 		string attacked = StartTests.runHost(world, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", attack) + "\n");
 
 		// The defender logs in: its battle log lists the defence, whose replay ends at the percentage and loot of the attack.
 		string row = CONTENTS + "BattleLogDialog/Defenses/List/BattleLogElement(Clone)";
 		string defence = StartTests.runHost(StartTests.copyOf("defence", Path.Combine(defender, "client"), Path.Combine(world, "server")), "127.0.0.1:" + StartTests.freePort(),
 			string.Join("\n", "run 2", "press GUIManager/HUD/Buttons/BattleLogButton", "run 1", "texts " + CONTENTS + "BattleLogDialog", "press " + row, "run 25", "texts " + END, "quit") + "\n");
-		var battleEnd = attacked.Split('\n').Where(l => l.StartsWith(END) && !l.Contains("Footer")).ToList();
+		string[] attackThenReplay = attacked.Split("commands: frames");
+		var battleEnd = attackThenReplay[0].Split('\n').Where(l => l.StartsWith(END) && !l.Contains("Footer")).ToList();
 		string percentage = battleEnd.First(l => l.StartsWith(END + "Dialog/Content/StarCounter/Percentage: ")).Split(": ")[1];
+		Assert.DoesNotContain("100%", percentage);
 		Assert.Contains(row + "/Percentage: " + percentage, defence);
+		// The attacker's own replay of it, from its battle log's attacks, ends there too.
 		Assert.All(battleEnd, l => Assert.Contains(l, defence));
+		Assert.All(battleEnd, l => Assert.Contains(l, attackThenReplay[1]));
 	}
 
 	/// <summary>Runs the battle until its end dialog shows; returns what the dialog shows.</summary>
