@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using PelriTor.IAP;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityStandIn;
 using Xunit;
 
@@ -31,19 +34,35 @@ public class GameFixture : IDisposable
 	{
 		var output = new StringWriter();
 		foreach (string command in commands)
+		{
 			GameHost.command(command, output);
+			// The game asks whether the player is still there 180 s after the last touch of the map (and disconnects 30 s
+			// later); a person at the screen answers it.
+			TextMeshProUGUI title = GameObject.Find("ModalPanel/Panel/Title")?.GetComponent<TextMeshProUGUI>();
+			if (title != null && title.text == TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_ARE_YOU_HERE_TITLE_TEXT))
+				GameHost.command("press ModalPanel/Panel/Ok", output);
+		}
 		return output.ToString();
 	}
 
 	/// <summary>
 	/// Trains footmen as a person does: taps the barrack, holds the footman's button SEC seconds and finishes the
-	/// training now; food packs are bought with gems first while the food is short of a full army camp (25 each).
+	/// training now; food packs are bought with gems first while the food is short of a full army camp (25 each), and
+	/// gems from the store (its report of a paid purchase, which only a test makes) while they run short.
 	/// </summary>
 	public void trainFootmen(int sec)
 	{
 		const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
 		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
 		int food = 25 * (resources.getMaxValue(EResource.POBLATION) - resources.getCurrentValue(EResource.POBLATION));
+		if (resources.getCurrentValue(EResource.GEMS) < 100)
+		{
+			run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/TreasureCategory",
+				"press " + CONTENTS + "GUIShopDialog/Categories/List/TID_BILLING_GEMS_1", "run 1");
+			vg_IAPManagers store = vg_IAPManagers.Instance;
+			store.completePurchase(store.getProductByID("gems_pack_1"), new Product(new ProductMetadata("USD"), Guid.NewGuid().ToString()));
+			run("press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit", "run 1");
+		}
 		for (int i = 0; i < 10 && resources.getCurrentValue(EResource.FOOD) < food; i++)
 			run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/TreasureCategory",
 				"press " + CONTENTS + "GUIShopDialog/Categories/List/Food pack", "press " + ACCEPT, "run 1");

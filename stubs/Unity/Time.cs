@@ -5,9 +5,12 @@ namespace UnityEngine
 	{
 		static float s_LevelLoadTime;
 
-		public static float time { get; private set; }
+		// Kept as doubles, as the engine does, so that float rounding does not pile up over a long run.
+		static double s_Time, s_UnscaledTime;
+
+		public static float time => (float)s_Time;
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
+		public static float unscaledTime => (float)s_UnscaledTime;
 		public static float unscaledDeltaTime { get; private set; }
 		public static float smoothDeltaTime => deltaTime;
 		public static float timeScale { get; set; } = 1f;
@@ -26,16 +29,17 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
+			s_UnscaledTime += dt;
 			deltaTime = System.Math.Min(dt, maximumDeltaTime) * timeScale;
-			time += deltaTime;
+			s_Time += deltaTime;
 		}
 
 		internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = s_LevelLoadTime = 0f;
+			s_Time = s_UnscaledTime = 0;
+			deltaTime = unscaledDeltaTime = s_LevelLoadTime = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 			maximumDeltaTime = 1f / 3f;

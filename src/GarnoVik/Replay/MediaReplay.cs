@@ -129,7 +129,8 @@ namespace GarnoVik.Replay
                 AttackItems atkItems = battleMap.getAttackManager().getAttackItems();
 
                 int indx = battleCMDs[cmdIndx].atkItemIndx;
-                // An index past the item list is the recorded end button: the battle ends there.
+                // An index past the item list is the recorded end of the battle: one ended before it was
+                // won ends there; a won one plays on to its win.
                 if (indx < atkItems.getNumItems())
                 {
                     atkItems.performAction(battleCMDs[cmdIndx].atkItemIndx);
@@ -144,7 +145,7 @@ namespace GarnoVik.Replay
                             break;
                     }
                 }
-                else
+                else if (replayLog.getBattlePercentage() < 1f)
                 {
                     battleMap.getAttackManager().getBattleController().endTheBattle();
                 }
