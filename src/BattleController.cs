@@ -242,7 +242,7 @@ public class BattleController
 		BigMapNodeInfo node = SingletonMono<BigMap>.Instance.getLastVisitedNodeInfo();
 		if (node != null && node.model.TID == TID.TID_BIG_MAP_NODE_PVE_CHEST_A)
 		{
-			ChestModel chest = BaseModel<ChestModel>.getByTID(TID.TID_ITEM_CHEST_BUILDINGS, node.model.Level);
+			ChestModel chest = BaseModel<ChestModel>.getByTID(TID.TID_CHEST_BUILDINGS, node.model.Level);
 			battleInfo.getTotalTreasures()[chest] = 1;
 			if (OnTotalNumTreasuresChanged != null) OnTotalNumTreasuresChanged(chest, 1);
 		}

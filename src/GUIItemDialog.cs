@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Inventory dialog: the full slot list, a category-filtered list, a selection panel and the chest
 /// slot machine. _indexSelected points into the full list or the filtered list, depending on
-/// _filterOpened.
+/// _filterOpened; slotOf turns it into the inventory slot.
 /// </summary>
 public class GUIItemDialog : GUIElement
 {
@@ -226,11 +226,13 @@ public class GUIItemDialog : GUIElement
     public void setRoulleteValues(ItemModel item)
     {
         //remove container from inventory and inventory
+        Item chest = DataPersistent.Instance.getMainPlayer().getItemInventory().getItemByPos(this._indexSelected);
         DataPersistent.Instance.getMainPlayer().getItemInventory().removeItem(this._indexSelected, false);
 
         // The prize is decided and stored before the roulette animation plays; the spin only
-        // reveals it.
-        BattleMap.Instance.createItemAtPosition(AdminID.getNextValidID(), this._indexSelected, item.TID, item.Level, false);
+        // reveals it. The server stores it under the id the client gave it.
+        Item prize = BattleMap.Instance.createItemAtPosition(AdminID.getNextValidID(), this._indexSelected, item.TID, item.Level, false);
+        Warlanders.Networking.Client.sendCmd(Warlanders.Networking.CMD.OpenItem, chest.getID().ToString(), prize.getID().ToString(), ((int)item.TID).ToString(), item.Level.ToString());
 
 
         int aux = _indexSelected;
@@ -357,6 +359,7 @@ public class GUIItemDialog : GUIElement
     public void clickUseToken()
     {
         bool canUseItem = false;
+        this.leaveFilter();
 
         Item item = DataPersistent.Instance.getMainPlayer().getItemInventory().getItemByPos(this._indexSelected);
         // A container is opened as a chest. canUseItem stays false, so the dialog stays open for
@@ -380,7 +383,7 @@ public class GUIItemDialog : GUIElement
 
     public void clickInInfoItem()
     {
-        ItemModel model = DataPersistent.Instance.getMainPlayer().getItemInventory().getItemByPos(this._indexSelected).getModel();
+        ItemModel model = DataPersistent.Instance.getMainPlayer().getItemInventory().getItemByPos(this.slotOf(this._indexSelected)).getModel();
 
         ICommonModel common = model.getModelItemSpawn();
 
@@ -435,8 +438,7 @@ public class GUIItemDialog : GUIElement
 
         for (int i = 0; i < this._itemsFiltered.Count; i++)
         {
-            // Filtered elements are indexed by their position in the filtered list, not by
-            // inventory slot.
+            // Filtered elements are indexed by their position in the filtered list (see slotOf).
             this._elementsFiltered.Add(this.generateItemElement(_itemsFiltered[i], i, this._listFiltered.transform));
         }
 
@@ -444,6 +446,26 @@ public class GUIItemDialog : GUIElement
         this._listFiltered.resize();
         this._botPanel.SetActive(false);
         this._botPanelFiltered.SetActive(true);
+    }
+
+    /// <summary>
+    /// The inventory slot of a position in the list showing.
+    /// </summary>
+    private int slotOf(int index)
+    {
+        return _filterOpened ? DataPersistent.Instance.getMainPlayer().getItemInventory().getAllItems().IndexOf(_itemsFiltered[index]) : index;
+    }
+
+    /// <summary>
+    /// The selected item is selected again in the full list, so _indexSelected is its slot.
+    /// </summary>
+    private void leaveFilter()
+    {
+        if (!_filterOpened)
+            return;
+        int slot = this.slotOf(this._indexSelected);
+        this.clickInCategoryGeneral();
+        this.selectItemPos(slot);
     }
 
     private void clearFilter()
@@ -468,6 +490,7 @@ public class GUIItemDialog : GUIElement
 
     private void acceptDestroy()
     {
+        this.leaveFilter();
         DataPersistent.Instance.getMainPlayer().getItemInventory().destroyItem(_indexSelected);
         this.unselectAll();
 
@@ -589,7 +612,7 @@ public class GUIItemDialog : GUIElement
             this._elementsFiltered[this._indexSelected].setSelected(true);
 
             if (updateSelection)
-                this.updateSelectionPanel(index);
+                this.updateSelectionPanel(this.slotOf(index));
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Warlanders.Networking;
 
 /// <summary>
 /// The main player's items: getMaxNumStorages() slots, of which those from getIndexStartLocked()
@@ -131,6 +132,7 @@ public class ItemInventory
 
 	public void destroyItem(int index)
 	{
+		Client.sendCmd(CMD.DestroyItem, slots[index].getID().ToString());
 		removeItem(index, true);
 	}
 
@@ -139,6 +141,7 @@ public class ItemInventory
 	/// </summary>
 	public void destroyItem(Item item)
 	{
+		Client.sendCmd(CMD.DestroyItem, item.getID().ToString());
 		int index = slots.IndexOf(item);
 		if (index != -1)
 		{

@@ -297,20 +297,26 @@ namespace GameServer
 
 				case "OpenItem":
 				case "UseItem":
+				case "DestroyItem":
 				{
-					JsonObject item = J.byId(J.arr(J.obj(st, "ii"), "i"), arg(0));
+					JsonArray items = J.arr(J.obj(st, "ii"), "i");
+					JsonObject item = J.byId(items, arg(0));
 					if (item == null)
 						return fail(404, "no item " + arg(0));
-					if (name == "OpenItem" && item["c"] is JsonObject content)
+					if (name != "UseItem")
 					{
-						item["t"] = content["t"]?.DeepClone();
-						item["l"] = content["l"]?.DeepClone();
-						item.Remove("c");
+						// OpenItem `chestId,itemId,tid,level`: the chest gives way to the item it held, under the client's id.
+						items.Remove(item);
+						if (name == "OpenItem")
+							items.Add(item = new JsonObject { ["i"] = arg(1), ["t"] = arg(2), ["l"] = arg(3), ["ct"] = "0" });
 					}
-					else if (name == "UseItem")
+					else
 					{
 						item["ct"] = arg(1);
 						item["ei"] = new JsonArray(args.Skip(2).Select(id => (JsonNode)id).ToArray());
+						// A summon card's units join the army (Data/rules.json).
+						if (dataFile("rules.json")?["summonItem"]?[J.str(item["t"])] is JsonObject summon)
+							addUnits(J.arr(st, "au"), J.str(summon["t"]), J.num(summon["c"]));
 					}
 					return ok(item);
 				}
@@ -363,7 +369,7 @@ namespace GameServer
 					foreach (string key in new[] { "g", "f", "s", "ge" })
 						J.add(p, key, J.dbl(cv[key]));
 					if (cv["tt"] != null)
-						addItem(st, J.str(cv["tt"]), J.str(cv["cl"]));
+						addChest(st, J.str(cv["tt"]), J.str(cv["cl"]));
 					caravans.Remove(cv);
 					return ok(resources(p));
 				}
@@ -461,11 +467,12 @@ namespace GameServer
 			return prod;
 		}
 
-		static void addItem(JsonObject st, string t, string l)
+		/// <summary>A chest (a ChestModel TID) goes into the inventory as its item (Data/rules.json "chestItem").</summary>
+		void addChest(JsonObject st, string chestTid, string l)
 		{
 			JsonArray items = J.arr(J.obj(st, "ii"), "i");
 			JsonArray[] idLists = { items, J.arr(J.obj(st, "bm"), "b"), J.arr(J.obj(st, "bm"), "t"), J.arr(J.obj(st, "bm"), "e") };
-			items.Add(new JsonObject { ["i"] = J.val(Db.nextId(idLists)), ["t"] = t, ["l"] = l, ["ct"] = "0" });
+			items.Add(new JsonObject { ["i"] = J.val(Db.nextId(idLists)), ["t"] = J.str(dataFile("rules.json")?["chestItem"]?[chestTid]), ["l"] = l, ["ct"] = "0" });
 		}
 
 		/// <summary>
@@ -489,7 +496,7 @@ namespace GameServer
 			foreach (JsonObject u in (report["u"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 				addUnits(J.arr(st, "au"), J.str(u["t"]), -J.num(u["s"]));
 			if (r["ch"] is JsonObject chest)
-				addItem(st, J.str(chest["t"]), J.str(chest["l"]));
+				addChest(st, J.str(chest["t"]), J.str(chest["l"]));
 
 			JsonObject ry = report["ry"] as JsonObject ?? new JsonObject();
 			// The crown changes the battle log shows: the new crowns against those the replay's players had.

@@ -43,6 +43,7 @@ namespace Warlanders.Networking
         CaravanCreated,
         OpenItem,
         UseItem,
+        DestroyItem,
 
         //army, spells and research
         TrainUnit,
