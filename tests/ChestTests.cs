@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Chests won in play: a treasure camp's chest reaches the inventory, is opened and its card used, kept across a log-in.</summary>
+[Collection("game")]
+public class ChestTests
+{
+	const string NODE_MENU = "BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/";
+	const string BAR = "AttackObjects/AttackGUIManager/UnitsButtonsManager/";
+	const string END = "AttackObjects/AttackGUIManager/EndDialog/";
+	const string ITEMS = "GUIManager/ItemsDialog/";
+	const string SELECTION = ITEMS + "Dialog/Content/SelectionPanel/Content/";
+
+	readonly GameFixture game;
+
+	public ChestTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	/// <summary>Runs the commands, then answers the game's "Are you still there?" when it asks.</summary>
+	void stillThere(params string[] commands)
+	{
+		game.run(commands);
+		if (GameObject.Find("ModalPanel/Panel/Ok") != null)
+			game.run("press ModalPanel/Panel/Ok");
+	}
+
+	static Player player() => Singleton<DataPersistent>.Instance.getMainPlayer();
+
+	/// <summary>A full army of footmen attacks the treasure camp at the cell and wins; back home.</summary>
+	void winCamp(string cell)
+	{
+		game.run("run 1");
+		game.trainFootmen(12);
+		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch " + cell, "press " + NODE_MENU + "AttackButton", "run 8",
+			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
+		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
+		BattleMap map = SingletonMono<BattleMap>.Instance;
+		BattleController battle = map.getAttackManager().getBattleController();
+		game.run($"press {BAR}SquadsScroll/Squads/SpawnButton(Clone)#1");
+		for (int x = 50; map.getAttackManager().getAttackItems().getItems()[0].getRemainingCount() > 0; x += 2)
+			game.run($"touch {x} 60");
+		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
+			stillThere("run 1");
+		Assert.Contains("AttackObjects/AttackGUIManager/HUD/Counters/LeftGroup/TreasureCounter01/Level: Lv 2", GameHost.texts("AttackObjects/AttackGUIManager/HUD"));
+		game.run("run 2");
+		Assert.Contains(END + "Dialog/Header/Text: Victory", GameHost.texts(END));
+		game.run("press " + END + "Dialog/Footer/Exit", "run 10");
+		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
+			game.run("press GUIManager/HUD/Buttons/HomeButton", "run 4");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+	}
+
+	[Fact]
+	public void chestsWonAtTreasureCampsAreOpenedUsedAndDestroyedAndTheNextLogInShowsJustThat()
+	{
+		winCamp("697 699");
+		winCamp("704 706");
+		// The chests came home in the state the server stored after each battle.
+		ItemInventory inventory = player().getItemInventory();
+		Assert.Equal(new[] { TID.TID_ITEM_CHEST_BUILDINGS, TID.TID_ITEM_CHEST_BUILDINGS }, inventory.getAllItemsByCategory(EItemCategory.BUILDINGS).Select(i => i.getTID()));
+		Assert.All(inventory.getAllItemsByCategory(EItemCategory.BUILDINGS), i => Assert.Equal(2, i.getlevel()));
+
+		// One is opened on the slot machine and its card used (a tower is placed), the other thrown away.
+		int towers = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count;
+		game.run("press GUIManager/HUD/Buttons/InventoryButton", "run 1");
+		Assert.Contains(SELECTION + "Name: Buildings Chest", GameHost.texts(ITEMS));
+		game.run("press " + SELECTION + "UseButton", "run 4");
+		Assert.Contains(ITEMS + "RouletteInfo/Name: Archer Tower Card", GameHost.texts(ITEMS + "RouletteInfo"));
+		game.run("press " + ITEMS + "RouletteInfo/Exit", "press " + SELECTION + "UseButton", "run 1", "press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite");
+		game.acceptIfAsked();
+		Assert.Equal(towers + 1, SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count);
+		game.run("press GUIManager/HUD/Buttons/InventoryButton", "run 1", "press " + SELECTION + "DestroyButton", "press " + GameFixture.ACCEPT, "run 1");
+		var shown = GameHost.texts(ITEMS + "Dialog/Content/TopPanel");
+		game.run("press " + ITEMS + "Dialog/Exit", "run 1");
+		Assert.Empty(inventory.getAllItemsByCategory(EItemCategory.BUILDINGS));
+		Assert.Contains(shown, t => t.EndsWith("Defense/amount: 1/1"));
+
+		// A log-in (a second host on copies of the game's data) shows the same: no chest, the card active, the same army.
+		string copy = StartTests.copyOf("chests", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));
+		StartTests.editUsers(copy, user => user["save"]["TUTURIAL_STEPS"] = "5");
+		string output = StartTests.runHost(copy, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", "run 2",
+			"press GUIManager/HUD/Buttons/InventoryButton", "run 1", "texts " + ITEMS, "quit") + "\n");
+		foreach (string line in shown)
+			Assert.Contains(line, output);
+		Assert.DoesNotContain("ItemElementNormal", output);
+	}
+}
