@@ -88,4 +88,27 @@ public class ChestTests
 			Assert.Contains(line, output);
 		Assert.DoesNotContain("ItemElementNormal", output);
 	}
+
+	[Fact]
+	public void anItemChosenWithAFilterOnIsTheOneShownAndOpened()
+	{
+		// A troops chest in the first slot and a buildings chest after it, as a caravan adds them.
+		game.run("run 1");
+		BattleMap map = SingletonMono<BattleMap>.Instance;
+		Item units = map.createItemAndAddInventory(AdminID.getNextValidID(), 0, TID.TID_ITEM_CHEST_UNITS, 1, true);
+		map.createItemAndAddInventory(AdminID.getNextValidID(), 0, TID.TID_ITEM_CHEST_BUILDINGS, 1, true);
+
+		// The Defense filter lists the buildings chest alone; chosen there, it is shown and opened.
+		game.run("press GUIManager/HUD/Buttons/InventoryButton", "run 1", "press " + ITEMS + "Dialog/Content/TopPanel/Defense",
+			"press " + ITEMS + "Dialog/Content/BotPanelFiltered/Scroll/List/ItemElement(Clone)", "run 1");
+		Assert.Contains(SELECTION + "Name: Buildings Chest", GameHost.texts(SELECTION));
+		game.run("press " + SELECTION + "UseButton", "run 4");
+		Assert.Contains(ITEMS + "RouletteInfo/Name: Archer Tower Card", GameHost.texts(ITEMS + "RouletteInfo"));
+		Assert.Contains(units, player().getItemInventory().getAllItems());
+
+		// Both thrown away again.
+		game.run("press " + ITEMS + "RouletteInfo/Exit", "press " + SELECTION + "DestroyButton", "press " + GameFixture.ACCEPT, "press " + ITEMS + "Dialog/Exit",
+			"press GUIManager/HUD/Buttons/InventoryButton", "run 1", "press " + SELECTION + "DestroyButton", "press " + GameFixture.ACCEPT, "press " + ITEMS + "Dialog/Exit", "run 1");
+		Assert.DoesNotContain(units, player().getItemInventory().getAllItems());
+	}
 }
