@@ -18,6 +18,7 @@ public class ClaimQuestReward {
 		// -1 clears the quest giver's selection before the next time is set up.
 		qh.setSelected(-1);
 		qh.setupNextTimeAvaliable();
+		getQuestReward(questSys, quest);
 	}
 	
 	private void getQuestReward(QuestSys questSys, Quest quest) {

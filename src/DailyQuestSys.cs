@@ -59,8 +59,8 @@ public class DailyQuestSys : QuestSys {
   }
 
   /// <summary>
-  /// Below the unlock level this returns early, leaving questGuyHistory unset and the state
-  /// Disabled. Otherwise it takes one of three paths: resume the selected quest with the saved
+  /// Below the unlock level this keeps the history and returns early, leaving the state Disabled.
+  /// Otherwise it takes one of three paths: resume the selected quest with the saved
   /// progress, start the default quest if the next-available time has passed, or wait on a timer.
   /// </summary>
   public void init(QuestHistory questGuyH, int actionCount) {
@@ -68,8 +68,8 @@ public class DailyQuestSys : QuestSys {
     int playerLevel = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel();
     int minLevel = BaseModel<GlobalsModel>.FindByName("DAILY_QUEST_UNLOCK_PLAYER_LEVEL", 1).NumberValue;
     bool playerVisited = playerLevel >= minLevel;
-    if (!playerVisited) return;
     this.questGuyHistory = questGuyH;
+    if (!playerVisited) return;
     bool isDoingAQuest = this.questGuyHistory.isDoingAQuest();
     if (isDoingAQuest) {
       int selected = this.questGuyHistory.getSelected();

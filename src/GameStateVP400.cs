@@ -871,8 +871,14 @@ public class GameStateVP400
 		questNode ["qi"] = qh.getQuestInfo ().ToString();
 		questNode ["ct"] = qh.getNextAvailableQuestCt ().ToString();
 		// The progress value is saved only while a quest is in progress, otherwise it is zero. "r"
-		// is always written empty.
+		// holds the round's quests as loadQuestSys reads them.
 		questNode ["c"] = isDoing ? questSys.getCurQuest ().getValue ().ToString() : "0";
+		foreach (QuestModel qm in qh.getQuestRound ()) {
+			SimpleJSON.JSONNode qmNode = new SimpleJSON.JSONClass ();
+			qmNode ["t"] = qm.TID.ToStringAsInt ();
+			qmNode ["l"] = qm.Level.ToString ();
+			qsArrN.Add (qmNode);
+		}
 		questNode ["r"] = qsArrN;
 		return questNode;
 	}

@@ -170,7 +170,26 @@ public class QuestModel : BaseModel<QuestModel>
     public static bool fillRandomGivenPlayerLevel(int playerLvl, QuestHistory qHis)
     {
         bool result = false;
-
+        // Each daily quest at the player's level, or at its last level below it.
+        IList<QuestModel> forLevel = new List<QuestModel>();
+        foreach (QuestModel row in getAllExcelRowsFirstLevel())
+        {
+            if (row.IsDailyQuest)
+            {
+                IList<QuestModel> levels = getAllLevelsByTID(row.TID);
+                forLevel.Add(levels[Mathf.Clamp(playerLvl, 1, levels.Count) - 1]);
+            }
+        }
+        // A slot being done or done keeps its quest; the others get one of the level unless they hold one.
+        QuestModel[] round = qHis.getQuestRound();
+        for (int i = 0; i < round.Length && i <= 2 && forLevel.Count > 0; i++)
+        {
+            if (i != qHis.getSelected() && !qHis.isComplete(i) && !forLevel.Contains(round[i]))
+            {
+                round[i] = forLevel[UnityEngine.Random.Range(0, forLevel.Count)];
+                result = true;
+            }
+        }
         return result;
     }
 
