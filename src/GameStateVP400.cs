@@ -18,7 +18,7 @@ public class GameStateVP400
 		byte questInfo = (byte)node["qi"].AsInt;
 		int currentValue = node ["c"].AsInt;
 		int nextAvalTime = node ["ct"].AsInt;
-		QuestModel[] qms = new QuestModel[1];
+		QuestModel[] qms = new QuestModel[qsArrN != null && qsArrN.Count > 1 ? qsArrN.Count : 1];
 		QuestModel defQuests = BaseModel<QuestModel>.findByProperty("IsDailyQuest", true, 1);
 		if(qsArrN != null){ 
 			int i = 0;

@@ -133,7 +133,7 @@ public class QuestGuy : MonoBehaviour
 
     private void confirmAcceptTheQuest()
     {
-        bool doingAQuest = questSys.isDoingAQuest();
+        bool doingAQuest = questSys.isDoingAQuest() || questSys.isThereAnyQuestToClaim();
         if (doingAQuest)
         {
             // A finished quest is claimed rather than cancelled, so its reward is not lost when

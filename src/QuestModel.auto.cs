@@ -180,16 +180,21 @@ public class QuestModel : BaseModel<QuestModel>
                 forLevel.Add(levels[Mathf.Clamp(playerLvl, 1, levels.Count) - 1]);
             }
         }
-        // A slot being done or done keeps its quest; the others get one of the level unless they hold one.
-        QuestModel[] round = qHis.getQuestRound();
-        for (int i = 0; i < round.Length && i <= 2 && forLevel.Count > 0; i++)
+        // A slot being done or done keeps its quest, and so does one that holds a quest of the level.
+        QuestModel[] old = qHis.getQuestRound();
+        QuestModel[] round = new QuestModel[3];
+        for (int i = 0; i < round.Length && forLevel.Count > 0; i++)
         {
-            if (i != qHis.getSelected() && !qHis.isComplete(i) && !forLevel.Contains(round[i]))
+            if (i < old.Length && (i == qHis.getSelected() || qHis.isComplete(i) || forLevel.Contains(old[i])))
+                round[i] = old[i];
+            else
             {
                 round[i] = forLevel[UnityEngine.Random.Range(0, forLevel.Count)];
                 result = true;
             }
         }
+        if (result)
+            qHis.setQuestRound(round);
         return result;
     }
 
