@@ -1,5 +1,4 @@
 using System.Linq;
-using PelriTor.Framework.TriggerSys;
 using PelriTor.IAP;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -11,7 +10,6 @@ public class MetaTests
 {
 	const string HUD = "GUIManager/HUD/Buttons/";
 	const string DIALOGS = "GUIManager/DialogManager/Dialogs/";
-	const string CHAPTER = DIALOGS + "Contents/ChapterInfoDialog/";
 
 	readonly GameFixture game;
 
@@ -28,33 +26,6 @@ public class MetaTests
 	static int gems()
 	{
 		return player().getResourceM().getCurrentValue(EResource.GEMS);
-	}
-
-	[Fact]
-	public void aChapterQuestIsAcceptedOnTheMapCompletedInBattleAndItsGemsClaimed()
-	{
-		AreaQuestSys quests = player().getChapterPerArea().getQuestSys();
-		game.run("run 3", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1");
-		Assert.Contains(DIALOGS + "ImageBg/Headers/Text: The Green Valley", GameHost.texts(DIALOGS));
-
-		game.run("press " + CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton4", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
-		Assert.True(quests.isDoingAQuest());
-		Assert.Equal("Chapter 1 quest 1", quests.getCurQuest().getName());
-
-		// What the battle reports when the attack on a camp the quest targets takes a star.
-		player().getTriggerSys().trigger((int)TAction.attack_specific_quest_target, "Bandit Camp", 1, 1);
-		Assert.True(quests.isThereAnyQuestToClaim());
-
-		int before = gems();
-		game.run("press " + HUD + "QuestLogButton", "run 1");
-		Assert.Contains(CHAPTER + "QuestInfoGUI/AcceptQuestButton/Text: Claim", GameHost.texts(CHAPTER));
-		game.run("press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
-		Assert.Equal(before + 10, gems());
-		Assert.False(quests.isDoingAQuest() || quests.isThereAnyQuestToClaim());
-		Assert.Equal(1, quests.getQuestCounter());
-
-		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "press " + HUD + "HomeButton", "run 4");
-		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
 	}
 
 	[Fact]

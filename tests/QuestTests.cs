@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,9 +22,9 @@ public class QuestTests
 
 	static Player player() => Singleton<DataPersistent>.Instance.getMainPlayer();
 
-	static AreaQuestSys quests() => player().getChapterPerArea().getQuestSys();
+	static int gems() => player().getResourceM().getCurrentValue(EResource.GEMS);
 
-	static void dump(string name, string text) => File.WriteAllText("/tmp/q15/" + name, text);
+	static AreaQuestSys quests() => player().getChapterPerArea().getQuestSys();
 
 	/// <summary>Runs SEC seconds, answering "Are you still there?" when it asks.</summary>
 	void run(int sec)
@@ -75,7 +74,6 @@ public class QuestTests
 	public void aChapterQuestADailyBountyAndTheQuestGuysQuestArePlayedInBattlesAndClaimed()
 	{
 		const string BUTTONS = CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton";
-		ResourceManager resources = player().getResourceM();
 		game.run("run 3", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1");
 		game.run("press " + BUTTONS + "4", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 		Assert.Equal("Chapter 1 quest 1", quests().getCurQuest().getName());
@@ -83,13 +81,11 @@ public class QuestTests
 		// The chapter quest's camp is won; its claim gives its gems.
 		win(696, 701);
 		Assert.True(quests().isThereAnyQuestToClaim());
-		int gems = resources.getCurrentValue(EResource.GEMS);
+		int before = gems();
 		game.run("press " + HUD + "QuestLogButton", "run 1");
 		Assert.Contains(CHAPTER + "QuestInfoGUI/AcceptQuestButton/Text: Claim", GameHost.texts(CHAPTER));
 		game.run("press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
-		dump("claim1", game.run("texts BothGUIManager", "texts " + CHAPTER));
-		game.acceptIfAsked();
-		Assert.Equal(gems + 10, resources.getCurrentValue(EResource.GEMS));
+		Assert.Equal(before + 10, gems());
 		Assert.Equal(1, quests().getQuestCounter());
 
 		// A daily bounty that a won battle fulfils: to win one battle, else to deploy troops.
@@ -112,16 +108,15 @@ public class QuestTests
 		game.run("press QuestGuy/Offer2", "press QuestGuy/AcceptButton");
 		game.acceptIfAsked();
 		run(6);
-		DailyQuestSys daily = player().getDailyQuestSys();
-		Assert.True(daily.isDoingAQuest());
+		Assert.True(player().getDailyQuestSys().isDoingAQuest());
 
 		// The bounty's won battle, then its claim and its gems.
 		win(697, 697);
-		Assert.True(quests().isThereAnyQuestToClaim() && daily.isThereAnyQuestToClaim());
-		gems = resources.getCurrentValue(EResource.GEMS);
+		Assert.True(quests().isThereAnyQuestToClaim() && player().getDailyQuestSys().isThereAnyQuestToClaim());
+		before = gems();
 		game.run("press " + HUD + "QuestLogButton", "run 1", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
 		game.acceptIfAsked();
-		Assert.Equal(gems + QuestChapterModel.FindByName("Chapter 1").getRewardLoot(bountyModel.QualityTag, TID.TID_GEMS), resources.getCurrentValue(EResource.GEMS));
+		Assert.Equal(before + QuestChapterModel.FindByName("Chapter 1").getRewardLoot(bountyModel.QualityTag, TID.TID_GEMS), gems());
 		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 
 		// Taking the quest guy's next offer claims the finished one: its reward march goes to the village and arrives.
@@ -131,7 +126,7 @@ public class QuestTests
 		game.run("press QuestGuy/Offer3", "press QuestGuy/AcceptButton");
 		game.acceptIfAsked();
 		run(2);
-		Assert.Equal(2, daily.getQuestGuyHistory().getSelected());
+		Assert.Equal(2, player().getDailyQuestSys().getQuestGuyHistory().getSelected());
 		MovableItem reward = moves.getMovableItems().Single(m => m.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_RESOURCE);
 		Assert.Equal(player().getPlayerInfo().getMapCell(), reward.getMoveInfo().dest);
 		for (int sec = 0; sec < 600 && moves.getMovableItems().Contains(reward); sec += 10)
