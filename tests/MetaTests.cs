@@ -1,4 +1,5 @@
 using System.Linq;
+using PelriTor.Framework.TriggerSys;
 using PelriTor.IAP;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -43,11 +43,8 @@ public class QuestTests
 		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
 			game.run("press " + HUD + "HomeButton", "run 4");
 		game.trainFootmen(12);
-		game.run("press " + HUD + "MapButton", "run 4", $"touch {x} {y}");
-		string d = dbg(x, y);
-		game.run("press " + NODE_MENU + "AttackButton", "run 8",
+		game.run("press " + HUD + "MapButton", "run 4", $"touch {x} {y}", "press " + NODE_MENU + "AttackButton", "run 8",
 			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
-		dump("attack", game.run("gui", "objects BigMap/Map/WorldGUI", "texts BothGUIManager") + d);
 		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
 		BattleMap map = SingletonMono<BattleMap>.Instance;
 		game.run("press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)#1");
@@ -61,13 +58,6 @@ public class QuestTests
 		game.run("press " + END + "Dialog/Footer/Exit");
 		run(10);
 		Assert.True(SingletonMono<SceneManager>.Instance.isBigMapScene());
-	}
-
-	static string dbg(int x, int y)
-	{
-		var ni = SingletonMono<BigMap>.Instance.getGraph().getNodeInfo(new Point(x, y));
-		var qs = player().getChapterPerArea().getQuestSys();
-		return ni.model.Name + " L" + ni.model.Level + " target=" + qs.isNodeATargetOfQuestSys(ni) + " state=" + qs.getState() + " shield=" + ni.shieldCompleteTime + " now=" + SingletonMono<GlobalTimePlanner>.Instance.nowSec();
 	}
 
 	[Fact]
