@@ -18,7 +18,7 @@ public class GameStateVP400
 		byte questInfo = (byte)node["qi"].AsInt;
 		int currentValue = node ["c"].AsInt;
 		int nextAvalTime = node ["ct"].AsInt;
-		QuestModel[] qms = new QuestModel[1];
+		QuestModel[] qms = new QuestModel[qsArrN != null && qsArrN.Count > 1 ? qsArrN.Count : 1];
 		QuestModel defQuests = BaseModel<QuestModel>.findByProperty("IsDailyQuest", true, 1);
 		if(qsArrN != null){ 
 			int i = 0;
@@ -871,8 +871,14 @@ public class GameStateVP400
 		questNode ["qi"] = qh.getQuestInfo ().ToString();
 		questNode ["ct"] = qh.getNextAvailableQuestCt ().ToString();
 		// The progress value is saved only while a quest is in progress, otherwise it is zero. "r"
-		// is always written empty.
+		// holds the round's quests as loadQuestSys reads them.
 		questNode ["c"] = isDoing ? questSys.getCurQuest ().getValue ().ToString() : "0";
+		foreach (QuestModel qm in qh.getQuestRound ()) {
+			SimpleJSON.JSONNode qmNode = new SimpleJSON.JSONClass ();
+			qmNode ["t"] = qm.TID.ToStringAsInt ();
+			qmNode ["l"] = qm.Level.ToString ();
+			qsArrN.Add (qmNode);
+		}
 		questNode ["r"] = qsArrN;
 		return questNode;
 	}

@@ -170,7 +170,31 @@ public class QuestModel : BaseModel<QuestModel>
     public static bool fillRandomGivenPlayerLevel(int playerLvl, QuestHistory qHis)
     {
         bool result = false;
-
+        // Each daily quest at the player's level, or at its last level below it.
+        IList<QuestModel> forLevel = new List<QuestModel>();
+        foreach (QuestModel row in getAllExcelRowsFirstLevel())
+        {
+            if (row.IsDailyQuest)
+            {
+                IList<QuestModel> levels = getAllLevelsByTID(row.TID);
+                forLevel.Add(levels[Mathf.Clamp(playerLvl, 1, levels.Count) - 1]);
+            }
+        }
+        // A slot being done or done keeps its quest, and so does one that holds a quest of the level.
+        QuestModel[] old = qHis.getQuestRound();
+        QuestModel[] round = new QuestModel[3];
+        for (int i = 0; i < round.Length && forLevel.Count > 0; i++)
+        {
+            if (i < old.Length && (i == qHis.getSelected() || qHis.isComplete(i) || forLevel.Contains(old[i])))
+                round[i] = old[i];
+            else
+            {
+                round[i] = forLevel[UnityEngine.Random.Range(0, forLevel.Count)];
+                result = true;
+            }
+        }
+        if (result)
+            qHis.setQuestRound(round);
         return result;
     }
 
