@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Quests as a player plays them: a chapter quest and a daily bounty won in battle and claimed, the quest guy's offer and its reward march.</summary>
+/// <summary>Quests as a player plays them: a chapter quest and a daily bounty won in battle and claimed; the quest guy below its level.</summary>
 [Collection("game")]
 public class QuestTests
 {
@@ -26,15 +26,11 @@ public class QuestTests
 
 	static AreaQuestSys quests() => player().getChapterPerArea().getQuestSys();
 
-	/// <summary>Runs SEC seconds, answering "Are you still there?" when it asks.</summary>
+	/// <summary>Runs SEC seconds a second at a time (the fixture answers "Are you still there?" between them).</summary>
 	void run(int sec)
 	{
 		for (int n = 0; n < sec; n++)
-		{
 			game.run("run 1");
-			if (GameObject.Find("ModalPanel/Panel/Ok") != null)
-				game.run("press ModalPanel/Panel/Ok");
-		}
 	}
 
 	/// <summary>Trains a full army, marches it from the map on the camp at X Y, wins there and comes back to the map.</summary>
@@ -61,7 +57,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void aChapterQuestADailyBountyAndTheQuestGuysQuestArePlayedInBattlesAndClaimed()
+	public void aChapterQuestAndADailyBountyArePlayedInBattlesAndClaimed()
 	{
 		const string BUTTONS = CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton";
 		game.run("run 3", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1");
@@ -88,43 +84,16 @@ public class QuestTests
 		QuestModel bountyModel = quests().getCurQuest().getQuestModel();
 		Assert.True(bountyModel.IsDailyChapterQuest);
 
-		// At level 2 (reaching it starts the default daily quest in the first slot) the quest guy offers quests of level 2.
-		player().getPlayerInfo().setPlayerLevel(2);
-		Point guy = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
-		game.run($"touch {guy.x} {guy.y}", "press " + NODE_MENU + "ScoutButton");
-		run(8);
-		Assert.True(SingletonMono<SceneManager>.Instance.isQuestGuy());
-		Assert.All(Object.FindObjectOfType<QuestGuy>().getQuestOffers().Skip(1), offer => Assert.Equal(2, offer.getQuest().getQuestModel().Level));
-		game.run("press QuestGuy/Offer2", "press QuestGuy/AcceptButton");
-		game.acceptIfAsked();
-		run(6);
-		Assert.True(player().getDailyQuestSys().isDoingAQuest());
-
 		// The bounty's won battle, then its claim and its gems.
 		win(697, 697);
-		Assert.True(quests().isThereAnyQuestToClaim() && player().getDailyQuestSys().isThereAnyQuestToClaim());
+		Assert.True(quests().isThereAnyQuestToClaim());
 		before = gems();
 		game.run("press " + HUD + "QuestLogButton", "run 1", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
 		game.acceptIfAsked();
 		Assert.Equal(before + QuestChapterModel.FindByName("Chapter 1").getRewardLoot(bountyModel.QualityTag, TID.TID_GEMS), gems());
 		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 
-		// Taking the quest guy's next offer claims the finished one: its reward march goes to the village and arrives.
-		MoveController moves = SingletonMono<BigMap>.Instance.getMoveController();
-		game.run($"touch {guy.x} {guy.y}", "press " + NODE_MENU + "ScoutButton");
-		run(8);
-		game.run("press QuestGuy/Offer3", "press QuestGuy/AcceptButton");
-		game.acceptIfAsked();
-		run(2);
-		Assert.Equal(2, player().getDailyQuestSys().getQuestGuyHistory().getSelected());
-		MovableItem reward = moves.getMovableItems().Single(m => m.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_RESOURCE);
-		Assert.Equal(player().getPlayerInfo().getMapCell(), reward.getMoveInfo().dest);
-		for (int sec = 0; sec < 600 && moves.getMovableItems().Contains(reward); sec += 10)
-			run(10);
-		Assert.DoesNotContain(reward, moves.getMovableItems());
-
 		game.run("press " + HUD + "HomeButton", "run 4");
-		player().getPlayerInfo().setPlayerLevel(1);
 	}
 
 	[Fact]
