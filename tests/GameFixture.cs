@@ -47,7 +47,7 @@ public class GameFixture : IDisposable
 
 	/// <summary>
 	/// Trains footmen as a person does: taps the barrack, holds the footman's button SEC seconds and finishes the
-	/// training now; food packs are bought with gems first while the food is short of a full army camp (25 each), and
+	/// training now, unless the army camps are full; food packs are bought with gems first while the food is short of a full army camp (25 each), and
 	/// gems from the store (its report of a paid purchase, which only a test makes) while they run short.
 	/// </summary>
 	public void trainFootmen(int sec)
@@ -55,6 +55,9 @@ public class GameFixture : IDisposable
 		const string CONTENTS = "GUIManager/DialogManager/Dialogs/Contents/";
 		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
 		int food = 25 * (resources.getMaxValue(EResource.POBLATION) - resources.getCurrentValue(EResource.POBLATION));
+		// A full army trains nothing more (what is queued then waits in the barrack).
+		if (food <= 0)
+			return;
 		if (resources.getCurrentValue(EResource.GEMS) < 100)
 		{
 			run("press GUIManager/HUD/Buttons/ShopButton", "press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/TreasureCategory",
