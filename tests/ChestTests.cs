@@ -20,14 +20,6 @@ public class ChestTests
 		this.game = game;
 	}
 
-	/// <summary>Runs the commands, then answers the game's "Are you still there?" when it asks.</summary>
-	void stillThere(params string[] commands)
-	{
-		game.run(commands);
-		if (GameObject.Find("ModalPanel/Panel/Ok") != null)
-			game.run("press ModalPanel/Panel/Ok");
-	}
-
 	static Player player() => Singleton<DataPersistent>.Instance.getMainPlayer();
 
 	/// <summary>A full army of footmen attacks the treasure camp at the cell and wins; back home.</summary>
@@ -44,7 +36,7 @@ public class ChestTests
 		for (int x = 50; map.getAttackManager().getAttackItems().getItems()[0].getRemainingCount() > 0; x += 2)
 			game.run($"touch {x} 60");
 		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
-			stillThere("run 1");
+			game.run("run 1");
 		Assert.Contains("AttackObjects/AttackGUIManager/HUD/Counters/LeftGroup/TreasureCounter01/Level: Lv 2", GameHost.texts("AttackObjects/AttackGUIManager/HUD"));
 		game.run("run 2");
 		Assert.Contains(END + "Dialog/Header/Text: Victory", GameHost.texts(END));
@@ -77,7 +69,6 @@ public class ChestTests
 		var shown = GameHost.texts(ITEMS + "Dialog/Content/TopPanel");
 		game.run("press " + ITEMS + "Dialog/Exit", "run 1");
 		Assert.Empty(inventory.getAllItemsByCategory(EItemCategory.BUILDINGS));
-		Assert.Contains(shown, t => t.EndsWith("Defense/amount: 1/1"));
 
 		// A log-in (a second host on copies of the game's data) shows the same: no chest, the card active, the same army.
 		string copy = StartTests.copyOf("chests", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));

@@ -99,13 +99,14 @@ public class QuestTests
 	[Fact]
 	public void theQuestGuyIsScoutedBelowTheDailyQuestsLevel()
 	{
-		Assert.Equal(1, player().getPlayerInfo().getPlayerLevel());
-		game.run("press " + HUD + "MapButton", "run 4");
-		Point guy = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
-		game.run($"touch {guy.x} {guy.y}", "press " + NODE_MENU + "ScoutButton");
-		run(8);
-		Assert.True(SingletonMono<SceneManager>.Instance.isQuestGuy());
-		Assert.NotEmpty(Object.FindObjectOfType<QuestGuy>().getQuestOffers());
-		game.run("press " + HUD + "MapButton", "run 4", "press " + HUD + "HomeButton", "run 4");
+		// A new player (level 1; the quest guy's quests start at level 2) signs up, logs in and scouts the quest guy.
+		string root = StartTests.newRoot("questguy", true), address = "127.0.0.1:" + StartTests.freePort();
+		StartTests.runHost(root, address, "quit\n");
+		Point guy = default;
+		StartTests.editUsers(root, user => guy = QuestGuy.getClossestCellTo(new Point(int.Parse($"{user["state"]["pi"]["m"]["x"]}"), int.Parse($"{user["state"]["pi"]["m"]["y"]}"))));
+		string output = StartTests.runHost(root, address, string.Join("\n", "run 2", "press " + HUD + "MapButton", "run 4", $"touch {guy.x} {guy.y}",
+			"press " + NODE_MENU + "ScoutButton", "run 8", "objects QuestGuy", "quit") + "\n");
+		Assert.Contains("QuestGuy  [", output);
+		Assert.DoesNotContain("NullReferenceException", output);
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -381,6 +382,10 @@ namespace UnityStandIn
 					foreach (var c in t.m_GameObject.m_Components.ToArray())
 						if (c is MonoBehaviour mb) EndBehaviour(mb);
 				if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+				// What an OnDestroy moved out of the tree (back into a pool) lives on, as in the engine.
+				var kept = GameObject.Collect<Transform>(go, true, true, true);
+				foreach (var t in tree.Except(kept)) t.m_GameObject.m_Dying = false;
+				tree = kept;
 				foreach (var t in tree)
 				{
 					foreach (var c in t.m_GameObject.m_Components) c.m_Destroyed = true;
