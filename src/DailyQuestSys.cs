@@ -73,7 +73,9 @@ public class DailyQuestSys : QuestSys {
     bool isDoingAQuest = this.questGuyHistory.isDoingAQuest();
     if (isDoingAQuest) {
       int selected = this.questGuyHistory.getSelected();
-      Quest selectedQ = new Quest(this.questGuyHistory.getQuestRound()[selected], actionCount);
+      QuestModel selectedM = this.questGuyHistory.getQuestRound()[selected];
+      // A quest the history marks complete comes back complete, to be claimed.
+      Quest selectedQ = new Quest(selectedM, this.questGuyHistory.isComplete(selected) ? selectedM.ActionCount : actionCount);
       acceptQuest(selectedQ);
     }
     else if (SingletonMono<GlobalTimePlanner>.Instance.isComplete(this.questGuyHistory.getNextAvailableQuestCt())) {
