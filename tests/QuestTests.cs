@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Quests as a player plays them: a chapter quest and a daily bounty won in battle and claimed; the quest guy below its level.</summary>
+/// <summary>Quests as a player plays them: a chapter quest and a daily bounty won in battle and claimed; the quest guy below its level, and at
+/// level 2 its quest won in battle and its reward march home.</summary>
 [Collection("game")]
 public class QuestTests
 {
@@ -107,5 +111,44 @@ public class QuestTests
 		Assert.True(SingletonMono<SceneManager>.Instance.isQuestGuy());
 		Assert.NotEmpty(Object.FindObjectOfType<QuestGuy>().getQuestOffers());
 		game.run("press " + HUD + "MapButton", "run 4", "press " + HUD + "HomeButton", "run 4");
+	}
+
+	[Fact]
+	public void theQuestGuysQuestAtLevel2IsWonAndItsRewardMarchReachesTheVillage()
+	{
+		// A log-in at level 2 (a copy of the game's data, its chapter not begun): the chapter quest makes the bandit camp
+		// a target, the quest guy's offer is taken, the camp is won, and the next offer claims it and sends the reward.
+		game.trainFootmen(12);
+		Point guy = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
+		string copy = StartTests.copyOf("questguy", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));
+		StartTests.editUsers(copy, user =>
+		{
+			user["save"]["TUTURIAL_STEPS"] = "5";
+			user["node"]["o"] = "0";
+			user["state"]["pi"]["l"] = "2";
+			user["state"]["aqst"] = new JsonArray();
+		});
+		const string MARCH = "BigMap/Map/WorldGUI/MovableItemsContainer/BigMapMovableItem(Clone)";
+		string scout = $"touch {guy.x} {guy.y}\npress {NODE_MENU}ScoutButton\nrun 8";
+		var commands = new List<string> { "run 2", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1",
+			"press " + CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton4", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1",
+			scout, "press QuestGuy/Offer2", "press QuestGuy/AcceptButton", "press " + GameFixture.ACCEPT, "run 6", "touch 693 698",
+			"press " + NODE_MENU + "AttackButton", "run 8", "press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
+			"press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)#1" };
+		for (int i = player().getAttackSys().getUnitsCount(); i > 0; i--)
+			commands.Add($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
+		string wait = string.Concat(Enumerable.Repeat("run 20\npress ModalPanel/Panel/Ok\n", 4));
+		commands.AddRange(new[] { wait, "press " + END + "Dialog/Footer/Exit", "run 10", "objects " + HUD + "QuestGuyButton/claimRewardGO",
+			scout, "press QuestGuy/Offer3", "press QuestGuy/AcceptButton", "run 2", "objects " + MARCH + "/nameText", "texts GUIMarchButtonsDispatcher",
+			wait, "?", "objects " + MARCH, "texts " + HUD, "quit" });
+		string[] output = StartTests.runHost(copy, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", commands) + "\n").Split("commands: frames");
+		Assert.Contains("QuestGuyButton/claimRewardGO", output[0]);
+		Assert.Contains(MARCH, output[0]);
+		Assert.Contains("ResourceMarchButton(Clone)/Time: ", output[0]);
+		Assert.DoesNotContain(MARCH, output[1]);
+		Assert.Contains("QuestGuyButton/counterText: 0/1", output[1]);
+		// The offers taken were of level 2, as the client stored them.
+		var round = JsonNode.Parse(File.ReadAllText(Path.Combine(copy, "server", "gameserver.json")))["users"][player().getPlayerInfo().getPlayerID()]["state"]["qst"]["r"].AsArray();
+		Assert.All(round.Skip(1), quest => Assert.Equal("2", (string)quest["l"]));
 	}
 }
