@@ -107,7 +107,11 @@ public class QuestTests
 		string root = StartTests.newRoot("questguy", true), address = "127.0.0.1:" + StartTests.freePort();
 		StartTests.runHost(root, address, "quit\n");
 		Point guy = default;
-		StartTests.editUsers(root, user => guy = QuestGuy.getClossestCellTo(new Point(int.Parse($"{user["state"]["pi"]["m"]["x"]}"), int.Parse($"{user["state"]["pi"]["m"]["y"]}"))));
+		StartTests.editUsers(root, user =>
+		{
+			user["save"]["TUTURIAL_STEPS"] = "5";
+			guy = QuestGuy.getClossestCellTo(new Point(int.Parse($"{user["state"]["pi"]["m"]["x"]}"), int.Parse($"{user["state"]["pi"]["m"]["y"]}")));
+		});
 		string output = StartTests.runHost(root, address, string.Join("\n", "run 2", "press " + HUD + "MapButton", "run 4", $"touch {guy.x} {guy.y}",
 			"press " + NODE_MENU + "ScoutButton", "run 8", "objects QuestGuy", "quit") + "\n");
 		Assert.Contains("QuestGuy  [", output);
