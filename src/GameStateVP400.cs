@@ -1159,6 +1159,9 @@ public class GameStateVP400
 			mainPlayerScoutSys.setBigMapMoveInfo (ca);
 			mainPlayerSupportSys.setBigMapMoveInfo (da);
 			baseSys.setBigMapMoveInfo (ea);
+			// The previous player's army and mana stop taking the production events, which the new ones take.
+			pRef.getAttackSys ().dispose ();
+			UnitProductionManager.Instance.OnProduceAUnit -= pRef.getAvaliableManaSys ().onProduceAUnitHandler;
 		}
 
 		ItemInventory mainPlayerItemInventory = new ItemInventory ();

@@ -9,8 +9,7 @@ public class ManaSys   {
 	private int spellHouseID;
 	private int spellHouseLvl;
 	public ManaSys(){
-		// Subscribes in the constructor and never unsubscribes, so each instance keeps getting
-		// production events for as long as the manager holds it.
+		// Subscribes in the constructor; a reload of the main player unsubscribes the previous one (GameStateVP400).
 		UnitProductionManager.Instance.OnProduceAUnit+= onProduceAUnitHandler;
 	}
 	

@@ -7,9 +7,6 @@ using Xunit;
 [Collection("game")]
 public class ChestTests
 {
-	const string NODE_MENU = "BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/";
-	const string BAR = "AttackObjects/AttackGUIManager/UnitsButtonsManager/";
-	const string END = "AttackObjects/AttackGUIManager/EndDialog/";
 	const string ITEMS = "GUIManager/ItemsDialog/";
 	const string SELECTION = ITEMS + "Dialog/Content/SelectionPanel/Content/";
 
@@ -22,25 +19,10 @@ public class ChestTests
 
 	static Player player() => Singleton<DataPersistent>.Instance.getMainPlayer();
 
-	/// <summary>A full army of footmen attacks the treasure camp at the cell and wins; back home.</summary>
+	/// <summary>The treasure camp at the cell is won (its level 2 chest at stake); back home.</summary>
 	void winCamp(string cell)
 	{
-		game.run("run 1");
-		game.trainFootmen(12);
-		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch " + cell, "press " + NODE_MENU + "AttackButton", "run 8",
-			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
-		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
-		BattleMap map = SingletonMono<BattleMap>.Instance;
-		BattleController battle = map.getAttackManager().getBattleController();
-		game.run($"press {BAR}SquadsScroll/Squads/SpawnButton(Clone)#1");
-		for (int x = 50; map.getAttackManager().getAttackItems().getItems()[0].getRemainingCount() > 0; x += 2)
-			game.run($"touch {x} 60");
-		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
-			game.run("run 1");
-		Assert.Contains("AttackObjects/AttackGUIManager/HUD/Counters/LeftGroup/TreasureCounter01/Level: Lv 2", GameHost.texts("AttackObjects/AttackGUIManager/HUD"));
-		game.run("run 2");
-		Assert.Contains(END + "Dialog/Header/Text: Victory", GameHost.texts(END));
-		game.run("press " + END + "Dialog/Footer/Exit", "run 10");
+		Assert.Contains("AttackObjects/AttackGUIManager/HUD/Counters/LeftGroup/TreasureCounter01/Level: Lv 2", game.winCamp(cell));
 		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
 			game.run("press GUIManager/HUD/Buttons/HomeButton", "run 4");
 		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using PelriTor.IAP;
 using TMPro;
 using UnityEngine;
@@ -76,6 +77,38 @@ public class GameFixture : IDisposable
 		acceptIfAsked();
 		run("press GUIManager/DialogManager/Dialogs/ImageBg/Headers/Exit", "run 1");
 		select(null);
+	}
+
+	/// <summary>
+	/// Trains a full army (home first when on the map, once the army is back), marches it from the map on the camp at the cell ("X Y"), sends
+	/// every footman from the troop bar, wins there and leaves the end dialog; returns the battle HUD's texts at the end.
+	/// </summary>
+	public string[] winCamp(string cell)
+	{
+		const string END = "AttackObjects/AttackGUIManager/EndDialog/";
+		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
+			run("press GUIManager/HUD/Buttons/HomeButton", "run 4");
+		// The army home from an earlier battle's march first.
+		for (int sec = 0; sec < 300 && !Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().isAtMyBase(); sec += 5)
+			run("run 5");
+		trainFootmen(12);
+		run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch " + cell, "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton", "run 8",
+			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
+		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
+		BattleMap map = SingletonMono<BattleMap>.Instance;
+		BattleController battle = map.getAttackManager().getBattleController();
+		run("press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)#1");
+		for (int x = 50; map.getAttackManager().getAttackItems().getItems()[0].getRemainingCount() > 0; x += 2)
+			run($"touch {x} 60");
+		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
+			run("run 1");
+		string[] hud = GameHost.texts("AttackObjects/AttackGUIManager/HUD").ToArray();
+		run("run 1", "run 1");
+		Assert.Contains(END + "Dialog/Header/Text: Victory", GameHost.texts(END));
+		run("press " + END + "Dialog/Footer/Exit");
+		for (int sec = 0; sec < 10; sec++)
+			run("run 1");
+		return hud;
 	}
 
 	/// <summary>Accepts the confirmation dialog when one asks.</summary>

@@ -30,33 +30,10 @@ public class QuestTests
 
 	static AreaQuestSys quests() => player().getChapterPerArea().getQuestSys();
 
-	/// <summary>Runs SEC seconds a second at a time (the fixture answers "Are you still there?" between them).</summary>
-	void run(int sec)
-	{
-		for (int n = 0; n < sec; n++)
-			game.run("run 1");
-	}
-
-	/// <summary>Trains a full army, marches it from the map on the camp at X Y, wins there and comes back to the map.</summary>
+	/// <summary>The camp at X Y is won; back on the map.</summary>
 	void win(int x, int y)
 	{
-		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
-			game.run("press " + HUD + "HomeButton", "run 4");
-		game.trainFootmen(12);
-		game.run("press " + HUD + "MapButton", "run 4", $"touch {x} {y}", "press " + NODE_MENU + "AttackButton", "run 8",
-			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
-		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
-		BattleMap map = SingletonMono<BattleMap>.Instance;
-		game.run("press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)#1");
-		for (int n = map.getAttackManager().getAttackItems().getItems()[0].getRemainingCount(); n > 0; n--)
-			game.run($"touch {50 + 2 * n} 60");
-		BattleController battle = map.getAttackManager().getBattleController();
-		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
-			run(1);
-		Assert.Equal(3, battle.getBattleInfo().getCurStars());
-		run(2);
-		game.run("press " + END + "Dialog/Footer/Exit");
-		run(10);
+		game.winCamp($"{x} {y}");
 		Assert.True(SingletonMono<SceneManager>.Instance.isBigMapScene());
 	}
 

@@ -224,6 +224,31 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void aUnitMadeAfterTheVillageIsLoadedAnewCountsOnce()
+	{
+		spellsReady(game);
+		// Home from a scout the village is loaded anew, with a new player; the previous one no longer takes the barrack's and
+		// the spell house's production: a footman made is one body, a unit of mana one mana.
+		game.run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch 703 700", "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/ScoutButton", "run 6",
+			"press AttackObjects/AttackGUIManager/HUD/MapButton", "run 6", "press GUIManager/HUD/Buttons/HomeButton", "run 4");
+		Assert.True(SingletonMono<SceneManager>.Instance.isVillage());
+		UnitProductionManager production = SingletonMono<UnitProductionManager>.Instance;
+		Building barrack = map().getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+		int bodies = map().getAttackerTeam().getUnits().Count;
+		production.addProduction(barrack.getID(), 1, AdminID.getNextValidID(), TID.TID_FOOTMAN, 1, 20, SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 20, false);
+		production.finishOneUnitOfTheProductionInProgress(barrack.getID());
+		Assert.Equal(bodies + 1, map().getAttackerTeam().getUnits().Count);
+
+		Building house = map().getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
+		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+		resources.setCurrentValue(EResource.MANA, 0);
+		production.addResourceProduction(house.getID(), 1, TID.TID_BUILDING_SPELL_HOUSE, TID.TID_MANA, 1,
+			SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 1, 1);
+		game.run("run 3");
+		Assert.Equal(1, resources.getCurrentValue(EResource.MANA));
+	}
+
+	[Fact]
 	public void aSmallTreeIsRemovedForItsCostFinishedNowAndStaysGoneAtTheNextLoad()
 	{
 		ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
