@@ -79,6 +79,14 @@ public class GameFixture : IDisposable
 		select(null);
 	}
 
+	/// <summary>Waits for the army to be home from an earlier battle's march, then trains it full.</summary>
+	public void fullArmyAtHome()
+	{
+		for (int sec = 0; sec < 300 && !Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().isAtMyBase(); sec += 5)
+			run("run 5");
+		trainFootmen(12);
+	}
+
 	/// <summary>
 	/// Trains a full army (home first when on the map, once the army is back), marches it from the map on the camp at the cell ("X Y"), sends
 	/// every footman from the troop bar, wins there and leaves the end dialog; returns the battle HUD's texts at the end.
@@ -88,10 +96,7 @@ public class GameFixture : IDisposable
 		const string END = "AttackObjects/AttackGUIManager/EndDialog/";
 		if (SingletonMono<SceneManager>.Instance.isBigMapScene())
 			run("press GUIManager/HUD/Buttons/HomeButton", "run 4");
-		// The army home from an earlier battle's march first.
-		for (int sec = 0; sec < 300 && !Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().isAtMyBase(); sec += 5)
-			run("run 5");
-		trainFootmen(12);
+		fullArmyAtHome();
 		run("press GUIManager/HUD/Buttons/MapButton", "run 4", "touch " + cell, "press BigMap/Map/WorldGUI/PVEBigMapNodeSelectedGUI/Buttons/AttackButton", "run 8",
 			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8");
 		Assert.True(SingletonMono<SceneManager>.Instance.isAttack());

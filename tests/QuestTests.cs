@@ -101,9 +101,7 @@ public class QuestTests
 		// A log-in at level 2 (a copy of the game's data, its chapter not begun): the chapter quest makes the bandit camp
 		// a target, the quest guy's offer is taken, the camp is won, and the next offer claims it and sends the reward.
 		// The army home from the earlier battles' marches, and full.
-		for (int sec = 0; sec < 300 && !player().getAttackSys().isAtMyBase(); sec += 5)
-			game.run("run 5");
-		game.trainFootmen(12);
+		game.fullArmyAtHome();
 		Point guy = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
 		string copy = StartTests.copyOf("questguy", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));
 		StartTests.editUsers(copy, user =>
