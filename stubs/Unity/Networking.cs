@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW, WWWForm and UnityWebRequest: real HTTP with System.Net.Http (file paths are read from disk), done when the task is.
+// Stand-in for Unity's WWW, WWWForm and UnityWebRequest: real HTTP with System.Net.Http, one request at a time per server in the order sent (file paths are read from disk), done when the task is.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,36 +84,45 @@ namespace UnityEngine.Networking
 		public Dictionary<string, string> Headers = new Dictionary<string, string>();
 
 		static readonly HttpClient s_Http = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+		// The last request to each server: the next one goes once it is answered, so a server gets them in the order sent.
+		static readonly Dictionary<string, Task<HttpResult>> s_LastPerServer = new Dictionary<string, Task<HttpResult>>();
 
 		public static Task<HttpResult> Send(string method, string url, byte[] body, IDictionary<string, string> headers, int timeoutSeconds = 0)
 		{
 			if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 				return Task.FromResult(ReadFile(url));
-			return Task.Run(async () =>
+			string server = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.Authority : url;
+			lock (s_LastPerServer)
 			{
-				var r = new HttpResult();
-				try
+				s_LastPerServer.TryGetValue(server, out Task<HttpResult> previous);
+				return s_LastPerServer[server] = Task.Run(async () =>
 				{
-					var req = new HttpRequestMessage(new HttpMethod(method), url);
-					if (body != null) req.Content = new ByteArrayContent(body);
-					if (headers != null)
-						foreach (var h in headers)
-						{
-							if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) { req.Content ??= new ByteArrayContent(new byte[0]); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
-							else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						}
-					using var cts = new System.Threading.CancellationTokenSource();
-					if (timeoutSeconds > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeoutSeconds));
-					using var resp = await s_Http.SendAsync(req, cts.Token);
-					r.Code = (long)resp.StatusCode;
-					r.Reason = resp.ReasonPhrase ?? "";
-					r.Data = await resp.Content.ReadAsByteArrayAsync();
-					foreach (var h in resp.Headers) r.Headers[h.Key] = string.Join(", ", h.Value);
-					foreach (var h in resp.Content.Headers) r.Headers[h.Key] = string.Join(", ", h.Value);
-				}
-				catch (Exception e) { r.Error = e is OperationCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message; }
-				return r;
-			});
+					if (previous != null)
+						await previous;
+					var r = new HttpResult();
+					try
+					{
+						var req = new HttpRequestMessage(new HttpMethod(method), url);
+						if (body != null) req.Content = new ByteArrayContent(body);
+						if (headers != null)
+							foreach (var h in headers)
+							{
+								if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) { req.Content ??= new ByteArrayContent(new byte[0]); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
+								else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+							}
+						using var cts = new System.Threading.CancellationTokenSource();
+						if (timeoutSeconds > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeoutSeconds));
+						using var resp = await s_Http.SendAsync(req, cts.Token);
+						r.Code = (long)resp.StatusCode;
+						r.Reason = resp.ReasonPhrase ?? "";
+						r.Data = await resp.Content.ReadAsByteArrayAsync();
+						foreach (var h in resp.Headers) r.Headers[h.Key] = string.Join(", ", h.Value);
+						foreach (var h in resp.Content.Headers) r.Headers[h.Key] = string.Join(", ", h.Value);
+					}
+					catch (Exception e) { r.Error = e is OperationCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message; }
+					return r;
+				});
+			}
 		}
 
 		static HttpResult ReadFile(string url)
