@@ -89,7 +89,7 @@ public class GameFixture : IDisposable
 
 	/// <summary>
 	/// Trains a full army (home first when on the map, once the army is back), marches it from the map on the camp at the cell ("X Y"), sends
-	/// every footman from the troop bar, wins there and leaves the end dialog; returns the battle HUD's texts at the end.
+	/// every footman from the troop bar, wins there with three stars and leaves the end dialog; returns the battle HUD's texts at the end.
 	/// </summary>
 	public string[] winCamp(string cell)
 	{
@@ -107,6 +107,7 @@ public class GameFixture : IDisposable
 			run($"touch {x} 60");
 		for (int sec = 0; sec < 180 && !battle.isBattleEnded(); sec++)
 			run("run 1");
+		Assert.Equal(3, battle.getBattleInfo().getCurStars());
 		string[] hud = GameHost.texts("AttackObjects/AttackGUIManager/HUD").ToArray();
 		run("run 1", "run 1");
 		Assert.Contains(END + "Dialog/Header/Text: Victory", GameHost.texts(END));
