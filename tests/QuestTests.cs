@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -55,18 +56,22 @@ public class QuestTests
 		Assert.Equal(before + 10, gems());
 		Assert.Equal(1, quests().getQuestCounter());
 
-		// A daily bounty that a won battle fulfils: to win one battle, else to deploy troops.
-		string task = CHAPTER + "QuestInfoGUI/TaskText: ";
+		// The daily bounty that the fewest won battles fulfil (the three ask three different actions): to win N battles, or to
+		// deploy N troops, a full army in each battle.
 		string[] tasks = Enumerable.Range(1, 3).Select(n => game.run("press " + BUTTONS + n, "run 1", "texts " + CHAPTER + "QuestInfoGUI")).ToArray();
-		int bounty = 1 + System.Array.FindIndex(tasks, t => t.Contains(task + "Win 1 "));
-		if (bounty == 0)
-			bounty = 1 + System.Array.FindIndex(tasks, t => t.Contains(task + "Deploy"));
+		int army = player().getResourceM().getMaxValue(EResource.POBLATION);
+		int[] battles = tasks.Select(t => Regex.Match(t, "TaskText: (Win|Deploy) (\\d+) ")).Select(ask => !ask.Success ? int.MaxValue
+			: ask.Groups[1].Value == "Win" ? int.Parse(ask.Groups[2].Value) : (int.Parse(ask.Groups[2].Value) + army - 1) / army).ToArray();
+		int bounty = 1 + System.Array.IndexOf(battles, battles.Min());
 		game.run("press " + BUTTONS + bounty, "run 1", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 		QuestModel bountyModel = quests().getCurQuest().getQuestModel();
 		Assert.True(bountyModel.IsDailyChapterQuest);
 
-		// The bounty's won battle, then its claim and its gems.
+		// The bounty's won battles, at two camps (a camp stays under attack four minutes from its battle's start), then its
+		// claim and its gems.
 		win(697, 697);
+		if (battles.Min() > 1)
+			win(702, 696);
 		Assert.True(quests().isThereAnyQuestToClaim());
 		before = gems();
 		game.run("press " + HUD + "QuestLogButton", "run 1", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1");
