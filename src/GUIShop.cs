@@ -492,6 +492,7 @@ public class GUIShop : GUIDialogContent {
         info.headerText = TID.TID_BUY_SHIELD_TEXT_HEADER;
         info.mainText = TID.TID_BUY_SHIELD_TEXT_HEADER;
         KeyValuePair<string, string> pair = new KeyValuePair<string, string>("<current>", commonModel.getCost().ToString() );
+        info.headerParameters.Add(pair);
         info.mainTextParameters.Add(pair);
         info.oneButton = true;
         info.acceptMethod = acceptButtonShieldSpendingGems;

@@ -37,11 +37,13 @@ public class UHFirstChest : UserHelperStateMachine
         base.init();
     }
 
-    public override void finish()
+    public override void nextState()
     {
-        base.finish();
-        // The flag is written both locally and on the server, so the helper is not started again.
-        Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "1", SaveSys.Mode.LocalAndServer);
+        base.nextState();
+        // Only the helper's own end (the items dialog opened) writes the flag, locally and on the server, so the
+        // helper is not started again; leaving the village stops it through finish alone.
+        if (isFinish())
+            Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "1", SaveSys.Mode.LocalAndServer);
     }
 }
 

@@ -113,7 +113,7 @@ public class UserHelperManager : SingletonMono<UserHelperManager>
 
     private void initStateMachines()
     {
-        // The first-chest helper starts until its finish writes "1" to CHEST_COLLECTED.
+        // The first-chest helper starts until its own end writes "1" to CHEST_COLLECTED.
         if(!Singleton<SaveSys>.Instance.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local).Equals("1"))
         {
             UHFirstChest userHelper = new UHFirstChest();

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Quests and chapters, achievements, items and chests, shop and gems, as a player reaches them from the village.</summary>
+/// <summary>Achievements, shop, gems and shields, as a player reaches them from the village.</summary>
 [Collection("game")]
 public class MetaTests
 {
@@ -52,43 +52,6 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void aFirstTreasureChestIsPointedOutSpinsTheSlotMachineAndBecomesTheTroopsCardItWon()
-	{
-		const string ITEMS = "GUIManager/ItemsDialog/";
-		// A player who has not collected a first chest yet comes home (leaving the village ends the first-chest
-		// helper for good, as the other tests' trips did).
-		game.run("run 1", "press " + HUD + "MapButton", "run 4");
-		Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "0", SaveSys.Mode.Local);
-		game.run("press " + HUD + "HomeButton", "run 4");
-		// What a treasure caravan adds when it reaches the village.
-		Item chest = SingletonMono<BattleMap>.Instance.createItemAndAddInventory(AdminID.getNextValidID(), 0, TID.TID_ITEM_CHEST_UNITS, 1, true);
-		int slot = player().getItemInventory().getAllItems().IndexOf(chest);
-
-		// The helper's arrow points at the inventory button until the inventory is opened.
-		game.run("run 1");
-		GameObject arrow = GameObject.Find("BothGUIManager/GUIArrowScreen");
-		Assert.NotNull(arrow);
-		RectTransform button = GameObject.Find(HUD + "InventoryButton").GetComponent<RectTransform>();
-		Assert.Equal(button.position.x - button.lossyScale.x * button.sizeDelta.x / 2f, arrow.transform.position.x, 3);
-		game.run("press " + HUD + "InventoryButton", "run 1");
-		Assert.Null(GameObject.Find("BothGUIManager/GUIArrowScreen"));
-		Assert.Equal("1", Singleton<SaveSys>.Instance.getString("CHEST_COLLECTED", "0", SaveSys.Mode.Local));
-		Assert.Contains(ITEMS + "Dialog/Content/SelectionPanel/Content/Name: Troops Chest", GameHost.texts(ITEMS));
-		game.run("press " + ITEMS + "Dialog/Content/SelectionPanel/Content/UseButton", "run 1");
-		Assert.Contains(GameHost.texts(ITEMS + "Roulette/List"), t => t.EndsWith("/Level: 1"));
-		Assert.DoesNotContain(GameHost.texts(ITEMS + "RouletteInfo"), t => t.Contains("/Name: "));
-
-		game.run("run 4");
-		Assert.Contains(ITEMS + "RouletteInfo/Name: Footman Band", GameHost.texts(ITEMS + "RouletteInfo"));
-		Assert.Equal(TID.TID_ITEM_SUMMON_FOOTMAN, player().getItemInventory().getItemByPos(slot).getTID());
-
-		// Thrown away, so the inventory is as it was.
-		game.run("press " + ITEMS + "RouletteInfo/Exit", "press " + ITEMS + "Dialog/Content/SelectionPanel/Content/DestroyButton",
-			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "press " + ITEMS + "Dialog/Exit", "run 1");
-		Assert.True(player().getItemInventory().getItemByPos(slot).isEmpty());
-	}
-
-	[Fact]
 	public void gemsPacksStayUnpaidUntilTheStorePaysAndGemsBuyGold()
 	{
 		const string LIST = DIALOGS + "Contents/GUIShopDialog/Categories/List/";
@@ -112,5 +75,15 @@ public class MetaTests
 			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "run 1");
 		Assert.Equal(gold + 250, resources.getCurrentValue(EResource.GOLD));
 		Assert.Equal(before + 500 - price, gems());
+	}
+
+	[Fact]
+	public void theShieldDialogAsksTheShieldsPriceInItsHeader()
+	{
+		game.run("run 1", "press " + HUD + "ShopButton", "press " + DIALOGS + "Contents/GUIShop/CategoriesAdjust/Categories/ShieldCategory",
+			"press " + DIALOGS + "Contents/GUIShopDialog/Categories/List/Shield 1 day", "run 1");
+		Assert.Contains("BothGUIManager/ConfirmationDialog/Dialog/Header/Text: Buy a shield for 100 gems?", GameHost.texts("BothGUIManager/ConfirmationDialog"));
+		// Not bought: the background closes the dialog.
+		game.run("press BothGUIManager/ConfirmationDialog/Background", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 	}
 }

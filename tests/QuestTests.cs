@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Quests as a player plays them: a chapter quest and a daily bounty won in battle and claimed; the quest guy below its level, and at
-/// level 2 its quest won in battle and its reward march home.</summary>
+/// level 2 its quest won in a battle against a player and its reward march home.</summary>
 [Collection("game")]
 public class QuestTests
 {
@@ -101,42 +101,57 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void theQuestGuysQuestAtLevel2IsWonAndItsRewardMarchReachesTheVillage()
+	public void theQuestGuysQuestAtLevel2IsWonAgainstAPlayerAndItsRewardMarchReachesTheVillage()
 	{
-		// A log-in at level 2 (a copy of the game's data, its chapter not begun): the chapter quest makes the bandit camp
-		// a target, the quest guy's offer is taken, the camp is won, and the next offer claims it and sends the reward.
+		// Another player signs up beside the village (on a copy of the game's server). A log-in at level 2 (a copy of the
+		// game's data with that server) doing a chapter bounty to win two battles: the quest guy's offer is taken, the
+		// other player's village is won, which takes crowns, and the next offer claims it and sends the reward.
 		// The army home from the earlier battles' marches, and full.
 		game.fullArmyAtHome();
 		Point guy = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
-		string copy = StartTests.copyOf("questguy", Path.Combine(game.root, "client"), Path.Combine(game.root, "server"));
+		string rival = StartTests.copyOf("rival", Path.Combine(game.root, "server"));
+		StartTests.runHost(rival, "127.0.0.1:" + StartTests.freePort(), "quit\n");
+		string copy = StartTests.copyOf("questguy", Path.Combine(game.root, "client"), Path.Combine(rival, "server"));
+		string me = player().getPlayerInfo().getPlayerID(), rivalCell = null, rivalName = null;
 		StartTests.editUsers(copy, user =>
 		{
 			user["save"]["TUTURIAL_STEPS"] = "5";
 			user["node"]["o"] = "0";
 			user["state"]["pi"]["l"] = "2";
-			user["state"]["aqst"] = new JsonArray();
+			if ((string)user["state"]["pi"]["pid"] != me)
+			{
+				rivalCell = $"{user["state"]["pi"]["m"]["x"]} {user["state"]["pi"]["m"]["y"]}";
+				rivalName = (string)user["state"]["pi"]["pn"];
+			}
+			else
+				user["state"]["aqst"] = JsonNode.Parse($$"""[{"t":"{{(int)TID.TID_CHAPTER_1}}","l":"1","p":[],"d":"0","c":"0","daq":{"dd":"1","ct":"0","ar":[""" +
+					string.Join(",", new[] { TID.TID_QUEST_DAILY_GOLD_4, TID.TID_QUEST_DAILY_GOLD_2, TID.TID_QUEST_DAILY_GOLD_3 }.Select(q => $$"""{"rt":"{{(int)TID.TID_GEMS}}","t":"{{(int)q}}"}""")) + "]}}]");
 		});
 		const string MARCH = "BigMap/Map/WorldGUI/MovableItemsContainer/BigMapMovableItem(Clone)";
 		string scout = $"touch {guy.x} {guy.y}\npress {NODE_MENU}ScoutButton\nrun 8";
-		var commands = new List<string> { "run 2", "press " + HUD + "MapButton", "run 4", "press " + HUD + "QuestAvaliableButton", "run 1",
-			"press " + CHAPTER + "ChapterInfoGUI/Scroll/Scrolleable/Buttons/QuestButton4", "press " + CHAPTER + "QuestInfoGUI/AcceptQuestButton", "run 1",
-			scout, "press QuestGuy/Offer2", "press QuestGuy/AcceptButton", "press " + GameFixture.ACCEPT, "run 6", "touch 693 698",
-			"press " + NODE_MENU + "AttackButton", "run 8", "press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8",
+		var commands = new List<string> { "run 2", "press " + HUD + "MapButton", "run 4", scout, "press QuestGuy/Offer2", "press QuestGuy/AcceptButton",
+			"press " + GameFixture.ACCEPT, "run 6", "touch " + rivalCell, "press " + NODE_MENU + "AttackButton", "run 8",
+			"press BigMap/Map/WorldGUI/PVEMovableItemSelectedGUI/Buttons/BattleButton", "run 8", "texts AttackObjects/AttackGUIManager/HUD/Texts",
 			"press AttackObjects/AttackGUIManager/UnitsButtonsManager/SquadsScroll/Squads/SpawnButton(Clone)#1" };
 		for (int i = player().getAttackSys().getUnitsCount(); i > 0; i--)
 			commands.Add($"touch {50 + 2 * (i % 20)} {60 + 2 * (i / 20)}");
 		string wait = string.Concat(Enumerable.Repeat("run 20\npress ModalPanel/Panel/Ok\n", 4));
 		commands.AddRange(new[] { wait, "press " + END + "Dialog/Footer/Exit", "run 10", "objects " + HUD + "QuestGuyButton/claimRewardGO",
+			"press " + HUD + "QuestLogButton", "run 1", "texts " + CHAPTER + "QuestInfoGUI", "press " + DIALOGS + "ImageBg/Headers/Exit", "run 1",
 			scout, "press QuestGuy/Offer3", "press QuestGuy/AcceptButton", "run 2", "objects " + MARCH + "/nameText", "texts GUIMarchButtonsDispatcher",
 			wait, "?", "objects " + MARCH, "texts " + HUD, "quit" });
 		string[] output = StartTests.runHost(copy, "127.0.0.1:" + StartTests.freePort(), string.Join("\n", commands) + "\n").Split("commands: frames");
+		Assert.Contains("Defender/NamePlayerText: " + rivalName, output[0]);
 		Assert.Contains("QuestGuyButton/claimRewardGO", output[0]);
+		// The bounty counted the win once.
+		Assert.Contains(CHAPTER + "QuestInfoGUI/TaskText: Win 2 battle(s).", output[0]);
+		Assert.DoesNotContain(CHAPTER + "QuestInfoGUI/AcceptQuestButton/Text: Claim", output[0]);
 		Assert.Contains(MARCH, output[0]);
 		Assert.Contains("ResourceMarchButton(Clone)/Time: ", output[0]);
 		Assert.DoesNotContain(MARCH, output[1]);
-		Assert.Contains("QuestGuyButton/counterText: 0/1", output[1]);
+		Assert.Contains("QuestGuyButton/counterText: 0/10", output[1]);
 		// The offers taken were of level 2, as the client stored them.
-		var round = JsonNode.Parse(File.ReadAllText(Path.Combine(copy, "server", "gameserver.json")))["users"][player().getPlayerInfo().getPlayerID()]["state"]["qst"]["r"].AsArray();
+		var round = JsonNode.Parse(File.ReadAllText(Path.Combine(copy, "server", "gameserver.json")))["users"][me]["state"]["qst"]["r"].AsArray();
 		Assert.All(round.Skip(1), quest => Assert.Equal("2", (string)quest["l"]));
 	}
 }

@@ -31,6 +31,7 @@ namespace PelriTor.Framework.TriggerSys
 		kill_troop = 1 << 12,
 		destroy_unit = 1 << 13,
 		win_rank = 1 << 14,
+		take_crowns = win_rank,
 		ach_upgrade = 1 << 20,
 		ach_research = 1 << 24,
 		ach_finish_quest = 1 << 25,
@@ -39,7 +40,6 @@ namespace PelriTor.Framework.TriggerSys
 		ach_finish_daily_quest = 1 << 28,
 		ACTION_COMPLETE_DAILY_QUEST = ach_finish_daily_quest,
 		ach_reach_crowns = 1 << 29,
-		take_crowns = ach_reach_crowns,
 		teleport_next_area = 1 << 30,
 		unlock_daily_quest = int.MinValue
 	}
