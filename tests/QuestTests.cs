@@ -151,7 +151,8 @@ public class QuestTests
 		Assert.DoesNotContain(MARCH, output[1]);
 		Assert.Contains("QuestGuyButton/counterText: 0/10", output[1]);
 		// The offers taken were of level 2, as the client stored them.
-		var round = JsonNode.Parse(File.ReadAllText(Path.Combine(copy, "server", "gameserver.json")))["users"][me]["state"]["qst"]["r"].AsArray();
-		Assert.All(round.Skip(1), quest => Assert.Equal("2", (string)quest["l"]));
+		var state = JsonNode.Parse(File.ReadAllText(Path.Combine(copy, "server", "gameserver.json")))["users"][me]["state"];
+		Assert.All(state["qst"]["r"].AsArray().Skip(1), quest => Assert.Equal("2", (string)quest["l"]));
+		Assert.Equal("1", (string)state["aqst"][0]["c"]);
 	}
 }
