@@ -613,13 +613,28 @@ public class AchievementSys
     }
 
     /// <summary>
-    /// Clears listeners only; scene and level-up subscriptions and triggers stay registered.
+    /// Clears listeners, scene and level-up subscriptions, and the registered triggers.
     /// </summary>
     public void dispose()
     {
         onFinishAchievement = null;
         onClaimAchievement = null;
         onFinishLoad = null;
+
+        SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
+        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+        {
+            Singleton<DataPersistent>.Instance.getMainPlayer().OnPlayerLevelUp -= OnPlayerLevelUp;
+            if (_triggerList != null)
+            {
+                TriggerSys triggerS = Singleton<DataPersistent>.Instance.getMainPlayer().getTriggerSys();
+                for (int a = _triggerList.Count - 1; a >= 0; --a)
+                {
+                    triggerS.removeTrigger(_triggerList[a]);
+                }
+                _triggerList.Clear();
+            }
+        }
     }
 
     #region triggerResponses
