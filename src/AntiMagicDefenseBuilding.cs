@@ -59,8 +59,8 @@ public class AntiMagicDefenseBuilding : DefenseBuilding
 
     //--------------------------------------------------------------------
     public bool canSpawnSpellAt(Point p) {
-        // True when the defence is active and the spell cell lies outside its attack range, so one
-        // cell cannot be inside range and also allowed.
-        return this.defenseActive && !this.sensoryMem.getCombatRangeBehavior ().isTargetDetectable (this.getBlockingPivotCell (), this.cellsCollW, this.cellsCollH, p, 1, 1, this.buildingModel.AttackRange);
+        // True when the defence is inactive or the spell cell lies outside its attack range, so an
+        // active tower never allows a cell inside its range.
+        return !this.defenseActive || !this.sensoryMem.getCombatRangeBehavior ().isTargetDetectable (this.getBlockingPivotCell (), this.cellsCollW, this.cellsCollH, p, 1, 1, this.buildingModel.AttackRange);
     }
 }
