@@ -26,9 +26,9 @@ public class ArmyCamp : Building, IUnitHolder
 	{
 		bool res = base.init (world, buildingInfo, team, cell, level, id);
 
-        // Capacity starts from the model's housing space and is refreshed from it again when an
-        // upgrade finishes.
-        this.capacity = new CapacityResource (buildingInfo.HousingSpace);
+        // Capacity starts from the model's housing space (zero for a camp still being placed, so
+        // finishing it adds its whole space) and is refreshed from it again when an upgrade finishes.
+        this.capacity = new CapacityResource (this.battleMapEntityController.isPreCreating () ? 0 : buildingInfo.HousingSpace);
         this.holdedUnitsInfo = new List<UnitHolderInfo> ();
 
         // Upgrade, population and build listeners, and the counter text, exist only in the village
@@ -154,7 +154,7 @@ public class ArmyCamp : Building, IUnitHolder
 
             // The previous capacity is read before the max changes so the population max grows by
             // only the difference, e.g. 20 to 25 adds 5.
-            int prevCap = this.getCapacity ();
+            int prevCap = this.getMaxCapacity ();
 
             //Update army camp capacity
             this.capacity.setMaxCapacity (this.buildingModel.HousingSpace);
