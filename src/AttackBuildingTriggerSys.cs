@@ -100,6 +100,7 @@ public class AttackBuildingTriggerSys
 			int nextIndxCloserABTrigger = getIndxClossestAttackBuildingTrigger();
 			if(nextIndxCloserABTrigger == -1)
 			{
+				clossestABTrigger = null;
 				affectedByABTrigger = false;
 			}
 			else
