@@ -155,8 +155,8 @@ public class AttackItems {
     }
 
 	/// <summary>
-	/// Takes the dropped unit's housing space off the food counter, then tops up every unit item so
-	/// its remaining count matches what the counter still affords.
+	/// Takes the dropped unit's housing space off the food counter, then spawns from every unit item
+	/// whose remaining count exceeds what the counter still affords, until the two match.
 	/// </summary>
 	public void reduceAllSpawn(TID tid, int level, Point cell) {
 
@@ -174,9 +174,8 @@ public class AttackItems {
 				float miniFC = BaseModel<UnitModel>.getByTID(miniTid, miniLvl).HousingSpace;
 				// Integer division: a counter of 25 and housing space 10 gives 2 units left.
 				int remainingCount = (int)(SingletonMono<DebugSquads>.Instance.foodCounter / miniFC);
-				// Abs means a count above or below the target both trigger spawns; a gap of 3
-				// spawns 3 units.
-				int itemsToSpawn = Mathf.Abs(remainingCount - items[i].getRemainingCount());
+				// Only a count above the target triggers spawns; a gap of 3 spawns 3 units.
+				int itemsToSpawn = items[i].getRemainingCount() - remainingCount;
                 
 				while(itemsToSpawn-- > 0) {
 					items[i].spawn();//spawns the units
