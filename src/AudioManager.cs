@@ -105,12 +105,14 @@ public class AudioManager : SingletonMono<AudioManager>
         _maxVolume = GlobalsModel.FindByName("SOUND_MAX_VOLUME").NumberValue;
         _sumVolume = 0.0f;
 
+        initAudioConfiguration();
+
 	    SceneManager.Instance.OnBattleMapSceneStartLoading += onBattleMapStart;
     }
 
     void onBattleMapStart(IScene oldScene, IScene newScene)
     {
-        // This unsubscribes first, so the saved volumes are loaded only on the first battle map
+        // This unsubscribes first, so the saved volumes are reloaded only on the first battle map
         // load.
         SceneManager.Instance.OnBattleMapSceneStartLoading -= onBattleMapStart;
         initAudioConfiguration();
