@@ -184,6 +184,12 @@ public class BHUDBarrackProductionUnitImage : BHUD
         }
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
         onRemoveListenersHandler();
+        if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_BARRACK)
+        {
+            Barrack barrack = (Barrack)_bmEntity;
+            barrack.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            barrack.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
         base.OnDestroy();
     }
 }
