@@ -143,6 +143,9 @@ public class BHUDConstruction : BHUD
             return;
         }
         base.OnDestroy();
-        _bmEntity.getListenersInterface().removeCanBuildListener(updateCanBuild);
+        if (_bmEntity != null)
+        {
+            _bmEntity.getListenersInterface().removeCanBuildListener(updateCanBuild);
+        }
     }
 }
