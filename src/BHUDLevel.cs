@@ -260,9 +260,8 @@ public class BHUDLevel : BHUD
             {
                 moveUp();
             }
-            // This lifts whenever production is not paused, even if the building has no production
-            // running.
-            if(!UnitProductionManager.Instance.isProductionPaused(_bmEntity.getID()))
+            // This lifts only when this building has production running that is not paused.
+            if(UnitProductionManager.Instance.isProductionOn(_bmEntity.getID()) && !UnitProductionManager.Instance.isProductionPaused(_bmEntity.getID()))
             {
                 moveUp();
             }
@@ -346,6 +345,7 @@ public class BHUDLevel : BHUD
             return;
         }
         base.OnDestroy();
+        GlobalTimePlanner.Instance.unRegisterPlanner(_invokeIdLevel);
         _bmEntity.getListenersInterface().removeCanBuildListener(new BuildingControllerListeners.CanBuildListener(moveBuilding));
         _bmEntity.getListenersInterface().removeStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(moveUp));
         _bmEntity.getListenersInterface().removeFinishUpgradeListener(new BuildingControllerListeners.FinishUpgradeListener(moveDown));
@@ -380,6 +380,7 @@ public class BHUDLevel : BHUD
         else if(tid == TID.TID_BUILDING_RESEARCH_LAB)
         {
             ResearchLab lab = _bmEntity as ResearchLab;
+            onRemoveListenersHandler();
             lab.OnRegisterListenersHandler -= onRegisterListenersHandler;
             lab.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
 
