@@ -402,6 +402,8 @@ public class BHUDName : BHUD
         {
             base.OnDestroy();
 
+            SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdName);
+
             _bmEntity.getListenersInterface().removeCanBuildListener(moveBuilding);
             _bmEntity.getListenersInterface().removeStartUpgradeListener(this.moveUp);
             _bmEntity.getListenersInterface().removeStartRemoveListener(this.moveUp);
@@ -437,6 +439,7 @@ public class BHUDName : BHUD
             else if (TID == TID.TID_BUILDING_RESEARCH_LAB)
             {
                 ResearchLab researchLab = _bmEntity as ResearchLab;
+                onRemoveListenersHandler();
                 researchLab.OnRegisterListenersHandler -= onRegisterListenersHandler;
                 researchLab.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
             }
