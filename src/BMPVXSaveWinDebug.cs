@@ -239,7 +239,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug
         // and area.
         gameStateNode["pi"]["pid"] = bi.ID;
         gameStateNode["pi"]["pn"] = bi.playerName;
-        gameStateNode["pi"]["l"] = bi.model.Level.ToString();
+        gameStateNode["pi"]["l"] = level.ToString();
         gameStateNode["pi"]["t"] = bi.model.TID.ToStringAsInt();
         gameStateNode["pi"]["m"]["x"] = bi.cell.x.ToString();
         gameStateNode["pi"]["m"]["y"] = bi.cell.y.ToString();
@@ -247,7 +247,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug
 
         string dataToSend = "{" +'"'+ "a" +'"'+ ":" +'"'+ npcModels[mapIndx].Name + ".json," +bi.playerName +
             "," + bi.model.TID.ToStringAsInt() + "," +
-            bi.model.Level +
+            level +
              ","+bi.cell.x.ToString() + "," + bi.cell.y.ToString() + ","+ bi.area.ToString() +'"'+"}";
 
 
