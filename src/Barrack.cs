@@ -79,7 +79,9 @@ public class Barrack : Building
             SingletonMono<UnitProductionManager>.Instance.OnProductionChanged += this.onProductionChanged;
         }
 
-        this.checkCapacity ();
+        if (this._productionCapacity != null) {
+            this.checkCapacity ();
+        }
     }
 
     void onMapSceneStartLoading(IScene oldScene, IScene curScene)
