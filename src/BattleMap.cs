@@ -735,6 +735,7 @@ public class BattleMap : SingletonMono<BattleMap>, ITMemoryStream
 	
 	public void removeDeadCharacter(DeadCharacter dc)
 	{
+		deadCharacters.Remove(dc);
 		deadCharFactory.free(dc);
 	}
 	#endregion
