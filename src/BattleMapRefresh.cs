@@ -133,5 +133,11 @@ public class BattleMapRefresh
 	public void dispose()
     {
         this.OnReqArrived = null;
+        // On quit the scene manager may already be gone.
+        var sceneManager = SingletonMono<SceneManager>.Instance;
+        if (sceneManager != null)
+        {
+            sceneManager.OnPreLoadingScene -= request;
+        }
     }
 }
