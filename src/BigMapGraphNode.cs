@@ -526,6 +526,7 @@ public class BigMapGraphNode : GraphNodeEntity
                 // second time.
                 QuestSys questSys = DataPersistent.Instance.getMainPlayer().getChapterPerArea().getQuestSys();
                 if (qStartReg) questSys.OnQuestStart -= onQuestStart;
+                if (qClaimAndCancelReg) { questSys.OnQuestClaimed -= onQuestClaimed; questSys.OnQuestCancel -= onQuestCancel; }
                 setState(questSys);
                 if (OnShieldTimeChanged != null) {
                     OnShieldTimeChanged(bigMapNodeInfo.shieldCompleteTime);
@@ -538,6 +539,7 @@ public class BigMapGraphNode : GraphNodeEntity
             case MessageType.Msg_BMNodeRepairFinish:
                 QuestSys questSys2 = DataPersistent.Instance.getMainPlayer().getChapterPerArea().getQuestSys();
                 if (qStartReg) questSys2.OnQuestStart -= onQuestStart;
+                if (qClaimAndCancelReg) { questSys2.OnQuestClaimed -= onQuestClaimed; questSys2.OnQuestCancel -= onQuestCancel; }
                 setState(questSys2);
                 if(OnRepairTimeChanged != null)
                 {
