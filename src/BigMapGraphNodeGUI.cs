@@ -475,7 +475,7 @@ public class BigMapGraphNodeGUI : MonoBehaviour
         transform.Search<TextMeshProUGUI>("NextAvaliableTime").text = TimeUtils.getTimeString(remaining, false, 2);
     }
 
-    private void setupHonor()
+    private void setupHonor(bool? isBroken = null)
     {
         var bigMapNodeInfo = node.getBigMapNodeInfo();
         var honorPoints = bigMapNodeInfo.honorPoints;
@@ -483,8 +483,8 @@ public class BigMapGraphNodeGUI : MonoBehaviour
         var nextHonorModel = _lastHonorModel;
         var model = bigMapNodeInfo.model;
         // Reference comparison against the last applied honor tier: if the tier has not changed,
-        // the sprites, title and decorations are left as they are, so repeated life or init calls
-        // cost nothing. init clears lastHonorModel first so a reused view always reapplies them.
+        // the sprites, title and decorations are left as they are, so repeated calls cost nothing.
+        // init and life changes clear lastHonorModel first so they always reapply them.
         if ((object)nextHonorModel == (object)lastHonorModel)
         {
             return;
@@ -496,7 +496,7 @@ public class BigMapGraphNodeGUI : MonoBehaviour
         {
             // Every honor decoration is hidden while a PVP town is below maximum lives; only the
             // title text is still shown.
-            var hasNotBeenDestroyed = !pvpIsDestroyed(bigMapNodeInfo);
+            var hasNotBeenDestroyed = !(isBroken ?? pvpIsDestroyed(bigMapNodeInfo));
             var hasHonorText = !string.IsNullOrEmpty(nextHonorModel.TitleText);
             if (hasHonorText)
             {
@@ -557,7 +557,8 @@ public class BigMapGraphNodeGUI : MonoBehaviour
             var isBroken = curLife < max;
             spriteR.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.spriteFrameByName(isBroken ? bmInfo.model.DestroyedExportName : bmInfo.model.ExportName,
                 bmInfo.model.ExportNameBase);
-            setupHonor();
+            lastHonorModel = null;
+            setupHonor(isBroken);
         }
     }
 
