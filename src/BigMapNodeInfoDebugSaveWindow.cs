@@ -89,7 +89,8 @@ public class BigMapNodeInfoDebugSaveWindow : MonoBehaviour
 		GUILayout.BeginVertical("box");
 
 		GUILayout.BeginHorizontal();
-		GUI.EndScrollView();
+		mainScrollPosition = GUILayout.BeginScrollView(mainScrollPosition);
+		GUILayout.EndScrollView();
     	GUILayout.EndHorizontal();
 		
 		GUILayout.EndVertical();
