@@ -109,6 +109,7 @@ public class BothGUIManager : SingletonMono<BothGUIManager> {
             if (_confirDialog.isVisible())
             {
                 _newData = data;
+                _confirDialog.OnHide -= showConfirmationDialogDelayed;
                 _confirDialog.OnHide += showConfirmationDialogDelayed;
             }
             else
