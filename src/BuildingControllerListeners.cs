@@ -101,7 +101,7 @@ public class BuildingControllerListeners : IListener {
     /// the first listener is always forced to index 0.
     /// </summary>
     public void addSelectedListener(SelectedListener newListener, int priority = 1) {
-        if (_selectedListeners == null) {
+        if (_selectedListeners == null || _selectedListeners.Count == 0) {
             _selectedListeners = new List<SelectedListener>();
             priority = 0;
         }
@@ -218,7 +218,7 @@ public class BuildingControllerListeners : IListener {
 	}
 
 	public void addBuildingLeftInARightPositionListener(BuildingLeftInARightPosition newListener, int priority = 1) {
-        if (_buildingLeftInARightPosition == null) {
+        if (_buildingLeftInARightPosition == null || _buildingLeftInARightPosition.Count == 0) {
             _buildingLeftInARightPosition = new List<BuildingLeftInARightPosition>();
             priority = 0;
         }
