@@ -195,16 +195,17 @@ public class BuildingGraphic : MonoBehaviour {
         if (cristalSpRenderer != null) cristalSpRenderer.sortingLayerName = layer;
     }
     public virtual void setSoringOrder(int order) {
+        int oldOrder = _spriteRender.sortingOrder;
         _spriteRender.sortingOrder = order;
         if (storageSpRenderer != null) {
             storageSpRenderer.sortingOrder = order + 1;
         }
         if (cristalSpRenderer != null) {
-            // Keeps the crystal below the base sprite by the same gap it had before, e.g. order 10
-            // with crystal at 12 gives dif 2 and a new order of 8.
+            // Keeps the crystal at the same gap from the base sprite it had before, e.g. base 10
+            // with crystal at 8 gives dif -2, so a new order of 20 puts the crystal at 18.
             int curResOrder = cristalSpRenderer.sortingOrder;
-            int dif = Mathf.Abs(order - curResOrder);
-            cristalSpRenderer.sortingOrder = order - dif;
+            int dif = curResOrder - oldOrder;
+            cristalSpRenderer.sortingOrder = order + dif;
         }
     }
 
