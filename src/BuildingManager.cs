@@ -527,6 +527,7 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		int num = (_checkSecondaryResources ? _lastCost2 : _lastCost);
 		EResource eResource = (_checkSecondaryResources ? _lastRes2 : _lastRes);
+		_checkSecondaryResources = false;
 		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(eResource, num))
 		{
 			if (SingletonMono<GUIManager>.Instance != null)
