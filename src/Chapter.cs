@@ -264,9 +264,10 @@ public class Chapter {
 					hisCompletePath.Add(doingQuestIndx);
 					doingQuestIndx = -1;
 					loadGraphPath(hisCompletePath);
-					// doingQuestIndx was just set to -1, so this call clears the selection rather
-					// than choosing a new one.
-					selectNodeIndx(doingQuestIndx, doingDailyQuest);
+					// doingQuestIndx was just set to -1, so the next available quest is selected.
+					bool dailyQuestSel;
+					int indx = getNextSelection(out dailyQuestSel);
+					selectNodeIndx(indx, dailyQuestSel);
 				}
 			}
 		}
