@@ -91,7 +91,7 @@ public class ChapterPerArea : Entity {
 
 		// If no chapter matched and the table had no row for the area, idxArea keeps its earlier
 		// value, and stays -1 on first use.
-		if (OnChapterAvailable != null) {
+		if (OnChapterAvailable != null && idxArea >= 0) {
 			OnChapterAvailable(areaChapters[idxArea]);
 		}
 	}
@@ -146,7 +146,7 @@ public class ChapterPerArea : Entity {
 	public bool tryAdvanceChapter() {
 		// Advancing needs every quest on the chapter's last level to be complete; the next chapter
 		// replaces the old one in the same slot.
-		bool advance = idxArea == -1 || areaChapters[idxArea].canAdvanceChapter();
+		bool advance = idxArea != -1 && areaChapters[idxArea].canAdvanceChapter();
 		if (advance) {
 			Chapter chapterNext = areaChapters[idxArea].next();
 			if (chapterNext != null) { //Im asuming all chapter ends at Daily Quest
