@@ -155,6 +155,10 @@ public class ClanSys
         {
             Client.Socket.Off(CLAN_LEAVE_SOCKET, onKickOutMe);
         }
+        if (_clanInfo != null)
+        {
+            Client.Socket.Off(Utils.CMDToString(CMD.LeaveClan) + ":" + _clanInfo.tag, onKickOutMe);
+        }
 	}	
 	
 	public bool belongsToMyClan(string clanId)
