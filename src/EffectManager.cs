@@ -55,8 +55,8 @@ public class EffectManager
             return;
         }
         
-        // A non-positive fade removes the effect at once. A positive fade acts only when the
-        // effect has audio, so an effect without audio stays listed.
+        // A non-positive fade removes the effect at once. A positive fade fades the audio first
+        // when the effect has audio; an effect without audio is removed at once.
         if(timeFade <= 0f)
         {
             Effect foundEffect = _listEffects.Find(effect.Equals);
@@ -77,6 +77,10 @@ public class EffectManager
             if (effect.hasAudio())
             {
                 removeEffectAudio(effect, timeFade);
+            }
+            else
+            {
+                removeEffect(effect);
             }
         }
         
