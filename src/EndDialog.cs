@@ -79,9 +79,9 @@ public class EndDialog : GUIElement
             text.color = Color.red;
 
         }
-        // _loot and _troop are set only when StarCounter exists; without it, these calls fail.
-        _loot.updateData(battleInfo);
-        _troop.updateData(bm);
+        // _loot and _troop are set only when StarCounter exists; without it, these calls are skipped.
+        if (_loot) _loot.updateData(battleInfo);
+        if (_troop) _troop.updateData(bm);
 
         var returnButton = transform.Find("Dialog/Footer/Exit/Text").GetComponent<TMPro.TextMeshProUGUI>();
         returnButton.text = "Return Home";
