@@ -23,7 +23,8 @@ namespace EvtaDor.Sfx
 			init(effectModel, AdminID.getNextValidID());
 			
 			var spCache = SpriteCache<GarnoVikSpriteCache>.Instance;
-			this.spRenderer = gameObject.AddComponent<SpriteRenderer>();
+			var existingRenderer = gameObject.GetComponent<SpriteRenderer>();
+			this.spRenderer = existingRenderer != null ? existingRenderer : gameObject.AddComponent<SpriteRenderer>();
 			this.spRenderer.sprite = spCache.spriteFrameByName("target_cross", "textures/buildings");
 			// Takes the target's sorting order so the cross draws on the same layer as that unit.
 			var order = target.getAnimSys().getSpriteRenderer().sortingOrder;
