@@ -14,7 +14,8 @@ public class GUIArrow : MonoBehaviour
 
     private void Start()
     {
-        init();
+        if (!_isAnimating)
+            init();
     }
 
     public virtual void init()
