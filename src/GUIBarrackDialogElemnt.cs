@@ -41,6 +41,7 @@ public class GUIBarrackDialogElemnt : MonoBehaviour {
 		KeyValuePair <string, string> level = new KeyValuePair<string, string>("<level>", _info.Level.ToString());
 		_level.text = TextModel.findByNameAndReplaceLbs(TID.TID_UNIT_LEVEL_GUI, level );
 		_graphic.sprite = icon;
+		_resourceImage.sprite = ResourceModel.getResourceIcon(_info.TrainingResource);
 		GetComponent<GUIHoldElement>().init(clickInElement, stopClicking);
 	}
 
