@@ -450,8 +450,8 @@ public class GUIBarrackProduction : MonoBehaviour
 
         foreach (Building iter in SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK))
         {
-            // No barrack's queue is counted until this panel has read a production of its own.
-            if (SingletonMono<UnitProductionManager>.Instance.isProductionOn(iter.getID())&&_curProd!=null)
+            // Every barrack's queue is counted, whether or not this panel's barrack is training.
+            if (SingletonMono<UnitProductionManager>.Instance.isProductionOn(iter.getID()))
             {
                 var production = (UnitProduction)SingletonMono<UnitProductionManager>.Instance.getProduction(iter.getID());
                 foreach (var unitP in production.getUnitPrototypes()) 
