@@ -38,6 +38,7 @@ public class GUIChapterInfo : MonoBehaviour
     /// countdown may be running; stopCoAndUnregister checks it.
     /// </summary>
     private int nextQAvaliableCT;
+    private Coroutine nextQAvaliableCo;
 
     public void init(GUIChapterInfoDialog dialog)
     {
@@ -80,7 +81,9 @@ public class GUIChapterInfo : MonoBehaviour
             {
                 // Runs on the BattleMap object, not this one, so the countdown keeps ticking while
                 // this component is inactive.
-                SingletonMono<BattleMap>.Instance.StartCoroutine(updateNextQuestAvailableSecCo());
+                if (nextQAvaliableCo != null)
+                    SingletonMono<BattleMap>.Instance.StopCoroutine(nextQAvaliableCo);
+                nextQAvaliableCo = SingletonMono<BattleMap>.Instance.StartCoroutine(updateNextQuestAvailableSecCo());
             }
         }
         else
@@ -465,13 +468,13 @@ public class GUIChapterInfo : MonoBehaviour
     {
         chapter.OnChapterStatusChanged -= handleOnChapterStatusChanged;
 
-        // StopCoroutine is given a new enumerator and a different host (GUIManager) than the one
-        // that started it. Clearing nextQAvaliableCT to zero does not end a running countdown
-        // loop, because the loop reassigns it each tick.
+        // The running countdown is stopped on the BattleMap host that started it.
         if (nextQAvaliableCT > 0)
         {
             nextQAvaliableCT = 0;
-            SingletonMono<GUIManager>.Instance.StopCoroutine(updateNextQuestAvailableSecCo());
+            if (nextQAvaliableCo != null)
+                SingletonMono<BattleMap>.Instance.StopCoroutine(nextQAvaliableCo);
+            nextQAvaliableCo = null;
         }
     }
 }
