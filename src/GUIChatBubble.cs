@@ -156,7 +156,7 @@ public class GUIChatBubble : MonoBehaviour
 	public void clickInViewInMap()
 	{
 		// Each button acts at most once per show: the flag is cleared even when the click is
-		// ignored, and only show or hide sets it again.
+		// ignored, and only show sets it again.
 		if(_canClick)
 		{
 			_chat.clickInViewInMap(_messageClicked.getMessage().playerId);
@@ -221,9 +221,8 @@ public class GUIChatBubble : MonoBehaviour
 
 	public void hide()
 	{
-		// Clicks are re-armed here as well as in show, so a click during the fade-out still
-		// reaches GUIChat once.
-		_canClick = true;
+		// Clicks are disarmed here, so a click during the fade-out does not reach GUIChat.
+		_canClick = false;
 		_fading = true;
 		SingletonMono<CCActionManager>.Instance.RemoveAllActionsFromTarget(_canvas);
 		SingletonMono<CCActionManager>.Instance.AddAction((new CCActionFadeOutCanvasGroup(_timeAnimation, 1, 0)), _canvas);
