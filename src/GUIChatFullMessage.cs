@@ -220,7 +220,7 @@ public class GUIChatFullMessage : MonoBehaviour {
 		// When there are no valid positions, the text set above stays as it is.
 		if(!hasNoPositions){
 			_tempText += _message.plainText.Substring(_lastIndex, _message.plainText.Length - _lastIndex);
-			_mainText.SetText(_tempText);
+			_mainText.SetText(filter != null ? filter.replaceBadWordsIfNecesary(_tempText) : _tempText);
 		}
 
 		try{
@@ -530,20 +530,20 @@ public class GUIChatFullMessage : MonoBehaviour {
 	private void setClanOnlineMsg(TextFilter filter){
 		setCleanHeaderMsg();
 		
-		if(!_mainText.gameObject.activeSelf)
-			_mainText.gameObject.SetActive(true);
+		if(!_mainTextSimple.gameObject.activeSelf)
+			_mainTextSimple.gameObject.SetActive(true);
 		
-		_mainText.text = _message.plainText;
+		_mainTextSimple.text = _message.plainText;
 		_button.interactable = false;
 	}
 	
 	private void setClanOfflineMsg(TextFilter filter){
 		setCleanHeaderMsg();
 
-		if(!_mainText.gameObject.activeSelf)
-			_mainText.gameObject.SetActive(true);
+		if(!_mainTextSimple.gameObject.activeSelf)
+			_mainTextSimple.gameObject.SetActive(true);
 		
-		_mainText.text = _message.plainText;
+		_mainTextSimple.text = _message.plainText;
 		_button.interactable = false;
 	}
 
