@@ -20,6 +20,7 @@ public class GUICreateClanSelector : MonoBehaviour
 
     private bool _moving;
     private bool _toLeft;
+    private Vector3 _startPosition;
 
     private int _invokeId;
 
@@ -46,6 +47,7 @@ public class GUICreateClanSelector : MonoBehaviour
         }
 
         // The distance is scaled by lossyScale because the move is in world space.
+        _startPosition = _listObjects.position;
         SingletonMono<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * _distanceX * transform.lossyScale.x), _listObjects);
         _moving = true;
         _toLeft = false;
@@ -70,6 +72,7 @@ public class GUICreateClanSelector : MonoBehaviour
             return;
         }
 
+        _startPosition = _listObjects.position;
         SingletonMono<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * -_distanceX * transform.lossyScale.x), _listObjects);
         _moving = true;
         _toLeft = true;
@@ -118,5 +121,10 @@ public class GUICreateClanSelector : MonoBehaviour
         // is hidden.
         SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
         SingletonMono<CCActionManager>.Instance.RemoveAllActionsFromTarget(_listObjects);
+        if (_moving)
+        {
+            _listObjects.position = _startPosition + Vector3.right * (_toLeft ? -_distanceX : _distanceX) * transform.lossyScale.x;
+            finishMove();
+        }
     }
 }
