@@ -29,6 +29,7 @@ public class GUIHoldElement : MonoBehaviour, IPointerDownHandler, IBeginDragHand
 	public bool _clickable;
 
 	public bool _noNextSpawn;
+	private bool _pressed;
 
 	private List<int> _invokeId;
 
@@ -51,6 +52,7 @@ public class GUIHoldElement : MonoBehaviour, IPointerDownHandler, IBeginDragHand
 		if(!_clickable){
 			return;
 		}
+		_pressed = true;
 
 		if(!_holding){
 			_invokeId.Add(SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), _startHold, new InvokeTimeFinish(startToCreateElement), _startHold).id);
@@ -72,7 +74,8 @@ public class GUIHoldElement : MonoBehaviour, IPointerDownHandler, IBeginDragHand
 		}else{
 			if(_noNextSpawn){
 				_noNextSpawn = false;
-			}else{
+			}else if(_pressed){
+				_pressed = false;
 				createElement();
 			}
 		}
@@ -99,6 +102,7 @@ public class GUIHoldElement : MonoBehaviour, IPointerDownHandler, IBeginDragHand
 	private void startToCreateElement(){
 		if(!_holding){
 			_holding = true;
+			_pressed = false;
 			_numTimes = 0;
 			_spawnSpeed = _initialSpeed;
 			createElement();
