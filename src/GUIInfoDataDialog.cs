@@ -89,7 +89,7 @@ public class GUIInfoDataDialog : GUIDialogContent {
     protected void checkIfStorageImage() {
         // Mana and population producers are left out of the fill image even though they are
         // resource buildings. Both images must exist in the layout whenever a resource building
-        // can be shown, because only the additional image is null-checked.
+        // can be shown, because they are only null-checked on the branch that hides them.
         if (_model.getTID().isBuildingResource() 
             && _model.getResourceProduced() != EResource.MANA
             && _model.getResourceProduced() != EResource.POBLATION) {
@@ -110,8 +110,12 @@ public class GUIInfoDataDialog : GUIDialogContent {
                 _collectorImage.gameObject.SetActive(false);
             }
         } else {
-            _storageImage.gameObject.SetActive(false);
-            _collectorImage.gameObject.SetActive(false);
+            if (_storageImage != null) {
+                _storageImage.gameObject.SetActive(false);
+            }
+            if (_collectorImage != null) {
+                _collectorImage.gameObject.SetActive(false);
+            }
         }
     }
 
