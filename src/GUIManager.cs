@@ -532,6 +532,8 @@ public class GUIManager : SingletonMono<GUIManager>
         {
             // Dialogs not registered with the dialog manager are looked up by class name among
             // _GUIElements.
+            setEntity(entity);
+            setModel(model);
             openDialog(dialog.ToString(), model, entity);
         }
     }
@@ -1114,6 +1116,7 @@ public class GUIManager : SingletonMono<GUIManager>
         // During a reload or quit, SceneManager.Instance is not touched and the handlers stay
         // attached.
         if (StartGameFlow.reLoading || GameApplication.quitting) return;
+        SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= finishLoad;
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapWasLoaded;
         SingletonMono<SceneManager>.Instance.OnQuestGuySceneWasLoaded -= onQuestGuySceneWasLoadedHandler;
     }
