@@ -58,7 +58,11 @@ public class GUIOffersDialog : GUIDialogContent
 		}
 
 		// The counter may not be in the scene, in which case getBuilderCounter returns null.
-		getBuilderCounter().checks();
+		GUIBuilderCounter builderCounter = getBuilderCounter();
+		if (builderCounter != null)
+		{
+			builderCounter.checks();
+		}
 	}
 
 	#region Methods: click
