@@ -49,8 +49,8 @@ public class GUIQuestAvaliableHereBtn : GUIQuestBtn {
         bool suscribed = false;
         // In the village the button only shows once QUEST_AREA_FIRST_GET is saved. In any other
         // scene it stays hidden.
-        if (SingletonMono<SceneManager>.Instance.isBigMapScene() ||
-            (SingletonMono<SceneManager>.Instance.isVillage() && !string.IsNullOrEmpty(Singleton<SaveSys>.Instance.getString("QUEST_AREA_FIRST_GET", string.Empty, SaveSys.Mode.Local))))
+        if (chPerArea != null && (SingletonMono<SceneManager>.Instance.isBigMapScene() ||
+            (SingletonMono<SceneManager>.Instance.isVillage() && !string.IsNullOrEmpty(Singleton<SaveSys>.Instance.getString("QUEST_AREA_FIRST_GET", string.Empty, SaveSys.Mode.Local)))))
         {
             QuestSys questSys = chPerArea.getQuestSys();
             bool existingPendingQuest = questSys.isDoingAQuest();
@@ -92,9 +92,11 @@ public class GUIQuestAvaliableHereBtn : GUIQuestBtn {
             CCLocalMoveTo locMoveBack = new CCLocalMoveTo(_durationMove, _originalPos);
             CCSequence seq = new CCSequence(locMoveTo, locMoveBack);
             CCRepeatForever repetitiveMove = new CCRepeatForever(seq); 
-            // The bounce loops forever and is only stopped in OnDisable. Each visible check adds
-            // another action on the arrow.
-            SingletonMono<CCActionManager>.Instance.AddAction(repetitiveMove, _arrow, false);
+            // The bounce loops forever and is only stopped in OnDisable. A visible check adds
+            // the action only when the arrow is not already running one.
+            if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(_arrow) == 0) {
+                SingletonMono<CCActionManager>.Instance.AddAction(repetitiveMove, _arrow, false);
+            }
         }
         else {
             Destroy(_arrow.gameObject);
