@@ -77,9 +77,9 @@ public abstract class GUIQuestBtn : GUISceneActivation {
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoadedHandler;
         SingletonMono<SceneManager>.Instance.OnMapSceneWasLoaded -= onMapSceneWasLoaded;
         SingletonMono<SceneManager>.Instance.OnQuestGuySceneWasLoaded -= onQuestGuySceneWasLoadedHandler;
-        // chPerArea is only set by onPlayerWasLoaded, so this check relies on the main player
-        // having loaded through that event.
-        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null) {
+        // chPerArea is only set by onPlayerWasLoaded, so the quest handlers are subscribed only
+        // when it is set.
+        if (chPerArea != null) {
             QuestSys questSys = chPerArea.getQuestSys();
             questSys.OnQuestProgressChanged -= refreshHandler;
             questSys.OnQuestCompleted -= refreshHandler;
