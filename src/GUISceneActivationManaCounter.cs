@@ -9,6 +9,12 @@ public class GUISceneActivationManaCounter : GUISceneActivation
 		BattleMapGameEntity.BuildingSpawnEvent += this.onBuildingSpawn;
 	}
 
+	private new void OnDestroy()
+	{
+		BattleMapGameEntity.BuildingSpawnEvent -= this.onBuildingSpawn;
+		base.OnDestroy();
+	}
+
 	public override void sceneLoaded()
 	{
 		base.sceneLoaded();
