@@ -50,6 +50,9 @@ public class GUISceneActivationStonesCounter : GUISceneActivation
 	/// </summary>
 	private new void OnDestroy()
 	{
+		if (Singleton<DataPersistent>.Instance != null)
+			Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= this.onPlayerLoaded;
+
 		if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.STONES, onChangeInStones);
 
