@@ -335,6 +335,10 @@ public class GUISettings : GUIDialogContent
 		{
 			SingletonMono<HelpshiftManager>.Instance.OnNumberUnreadMessages -= onChangeUnreadConversationsNumber;
 		}
+		if(SingletonMono<SocialPlatform>.Instance != null)
+		{
+			SingletonMono<SocialPlatform>.Instance.OnStateChanged -= HandleStateChanged;
+		}
 	}
 	#endregion
 }
