@@ -43,7 +43,7 @@ public class GUIShopOfferSignal : MonoBehaviour
 					this.gameObject.SetActive(true);
 				}
 				// If no anim initialize them
-				if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._offersNotification.transform) <= 0) {
+				if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._notificationBadge.transform) <= 0) {
 					initAnim();
 				}
 				// Returns early so the hide branch below does not undo the show.
@@ -54,7 +54,7 @@ public class GUIShopOfferSignal : MonoBehaviour
 				if (this._offersNotification.activeSelf)
 				{
 					this.gameObject.SetActive(false);
-					if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._offersNotification.transform) > 0) {
+					if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._notificationBadge.transform) > 0) {
 						finishAnim();
 					}
 				}
@@ -64,7 +64,7 @@ public class GUIShopOfferSignal : MonoBehaviour
 		// pulse.
 		if (this._offersNotification.activeSelf) {
 			this.gameObject.SetActive(false);
-			if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._offersNotification.transform) > 0) {
+			if (SingletonMono<CCActionManager>.Instance.NumberOfRunningActionsInTarget(this._notificationBadge.transform) > 0) {
 				finishAnim();
 			}
 		}
