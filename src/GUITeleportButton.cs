@@ -68,7 +68,9 @@ public class GUITeleportButton : GUISceneActivation
 
 				CCSequence middleSequence = new CCSequence(moveToLeft, moveToRight);
 				var sequence = new CCRepeatForever(middleSequence);
-				// Each call adds another repeating action; it does not clear earlier ones first.
+				// Each call clears earlier actions and restarts from the saved position before adding a new one.
+				this._arrow.transform.position = this._initialPos;
+				SingletonMono<CCActionManager>.Instance.RemoveAllActionsFromTarget(this._arrow);
 				SingletonMono<CCActionManager>.Instance.AddAction(sequence, this._arrow,false);
 			}
 			else
@@ -146,7 +148,10 @@ public class GUITeleportButton : GUISceneActivation
 
 		base.OnDestroy();
 		Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= this.onPlayerLoad;
-		// Assumes a main player was loaded; _teleport stays null until then.
-		this._teleport.OnStateChanged -= this.handleOnStateChanged;
+		// _teleport stays null until a main player was loaded.
+		if (this._teleport != null)
+		{
+			this._teleport.OnStateChanged -= this.handleOnStateChanged;
+		}
 	}
 }
