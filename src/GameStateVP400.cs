@@ -604,18 +604,21 @@ public class GameStateVP400
 				JSONNode p = arr [j]; 
 				TID tid = (TID)p ["t"].AsInt;
 				int lvl = p ["l"].AsInt;
+				int count = p ["c"].AsInt;
 
-				// Queued units get fresh IDs, since IDs are not saved in the production queue.
-				int idP = AdminID.getNextValidID ();
-				AdminID.lastUsedID (idP);
+				for (int k = 0; k < count; k++) {
+					// Queued units get fresh IDs, since IDs are not saved in the production queue.
+					int idP = AdminID.getNextValidID ();
+					AdminID.lastUsedID (idP);
 
-				if (first) {
-					first = false;
-					int remainingSecPerUnit = aq [i] ["tl"].AsInt;
-					double completeTimeFirstUnit = aq[i]["ct"].AsDouble;
-					UPM.addProduction (buildingID, 1, idP, tid, lvl, remainingSecPerUnit, completeTimeFirstUnit, upgrading);
-				} else {
-					UPM.addProduction (buildingID, 1, idP, tid, lvl, -1, -1, upgrading);
+					if (first) {
+						first = false;
+						int remainingSecPerUnit = aq [i] ["tl"].AsInt;
+						double completeTimeFirstUnit = aq[i]["ct"].AsDouble;
+						UPM.addProduction (buildingID, 1, idP, tid, lvl, remainingSecPerUnit, completeTimeFirstUnit, upgrading);
+					} else {
+						UPM.addProduction (buildingID, 1, idP, tid, lvl, -1, -1, upgrading);
+					}
 				}
 			}
 		}
@@ -764,7 +767,7 @@ public class GameStateVP400
 			pNode ["l"] = (tModel.Level).ToString();
 			pNode ["x"] = t.cell.x.ToString();
 			pNode ["y"] = t.cell.y.ToString();
-			pNode ["tr"] = t.isAlive() ? "0" : "1";
+			pNode ["tr"] = t.isAlive() ? "1" : "0";
 			double upgradeTime = 0;
 			if (beController.isUpgrading()) {
 				upgradeTime = beController.getBarHelper ().getCompletedTimeSec ();
@@ -968,12 +971,13 @@ public class GameStateVP400
 		SimpleJSON.JSONNode prodNode = JSONNode.Parse ("{}").AsObject;
 		JSONArray arrNode = new JSONArray ();
 		JSONNode resourceProd = JSONNode.Parse ("{}").AsObject;
-		// The remaining and complete times are written only for the first unit production across
-		// all buildings. Later building queues have no "tl" or "ct".
+		// The remaining and complete times are written for the unit in progress of each
+		// building's unit production queue.
 		bool first = true;
 		bool f = true;
 		for (int i = 0; i < productions.Count; i++) {
 			Productions.Production p = productions [i];
+			first = true;
 			SimpleJSON.JSONNode node = JSONNode.Parse ("{}").AsObject;
 			node ["i"] = (p.buildingID).ToString ();
 			JSONArray pMProd = new JSONArray ();
@@ -1456,7 +1460,7 @@ public class GameStateVP400
 		playerInfo["ge"] = (rM.getCurrentValue(EResource.GEMS)).ToString();
 		playerInfo["b"] = (rM.getMaxValue(EResource.BUILDER)).ToString();
 		playerInfo["ma"] = (rM.getCurrentValue(EResource.MANA)).ToString();
-		playerInfo["xp"] = (rM.getCurrentValue(EResource.EXPERIENCE)).ToString();
+		playerInfo["xp"] = (rM.getCurrentValue(EResource.EXPERIENCE) - PowerLevelExperienceModel.getAcumXP(playerInfo["l"].AsInt - 1)).ToString();
 
 		JSONNode AttackUnitsV = new JSONArray();
 		JSONNode questInfo = new SimpleJSON.JSONClass (); 
