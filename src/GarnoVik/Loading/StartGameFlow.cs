@@ -371,7 +371,11 @@ namespace GarnoVik.Loading
 
 		public void addTaskDependence(Task t)
 		{
-			// With no dependencies, params gives an empty array, and adding to it throws.
+			// params gives a fixed-size array, so it is copied into a list before adding.
+			if (!(taskDependences is List<Task>))
+			{
+				taskDependences = taskDependences != null ? new List<Task>(taskDependences) : new List<Task>();
+			}
 			taskDependences.Add(t);
 		}
 		
