@@ -54,7 +54,7 @@ namespace GarnoVik.Replay
         }
 
         /// <summary>
-        /// Nothing shown calls this, yet frame replay needs atkItemToIndx filled.
+        /// Frame replay calls this on its first update to fill atkItemToIndx.
         /// </summary>
         private void initAtkItemsToIndx()
         {
@@ -72,6 +72,7 @@ namespace GarnoVik.Replay
             if (MediaReplay.USE_DT_REPLAY_ON)
             {
                 sb.Length = 0;
+                if (atkItemToIndx == null) initAtkItemsToIndx();
                 try
                 {
                     if(memStream.GetPos() < memStream.GetAllocatedSize())
