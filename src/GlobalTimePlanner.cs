@@ -285,8 +285,12 @@ public class GlobalTimePlanner : SingletonMono<GlobalTimePlanner>
             // After a resume, moves the clock forward by the paused seconds and runs one Update so
             // timers catch up at once.
             SingletonMono<GlobalTimePlanner>.Instance.startWithServerTimeSec(nowSec()+e.pausedSec);
-            // That Update sees a single large delta, but each planner loses at most one tick plus
-            // that delta in this frame.
+            for (int i = 0; i < timePlanners.Count; i++)
+            {
+                timePlanners[i].oneSecElapsedSec -= (float)e.pausedSec;
+            }
+            // Each planner's tick counter is lowered by the paused seconds first, so that Update
+            // takes them off the remaining time in one tick.
             SingletonMono<GlobalTimePlanner>.Instance.Update();
         }
     }
