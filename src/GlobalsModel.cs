@@ -263,7 +263,7 @@ public class GlobalsModel : BaseModel<GlobalsModel>
 		float minPrice1 = 0, maxPrice1 = 0, maxValue1 = 0, minValue1 = 0;
 
 		//from 1 to 100
-		if (amount.ToString().Length <= 2)
+		if (!stones && amount.ToString().Length <= 2)
 		{
 			minPrice1 = 1;
 			maxPrice1 = 1;
