@@ -19,8 +19,10 @@ public class ImpactIceBehaviour : Projectile.IProjImpactBehaviour
         Debug.Log("kt check recycle id. Look the code from impactDamageBehavior");
         if (projectile.damageRadius == 0)
         {
-            // Sends without null or alive checks, so a missing target throws.
-            MessageDispatcher.Instance.DispatchMsg(0.0f, projectile.shooter.getID(), projectile.entityTarget.getID(), MessageType.Msg_StartRage, profile, true, true);
+            // Sends only to the same live target, as the other impacts do.
+            if (projectile.entityTarget != null && projectile.entityTarget.getID() == projectile.entityTargetId
+                && (!projectile.entityTarget.isDead() && !projectile.entityTarget.isDisabled()))
+                MessageDispatcher.Instance.DispatchMsg(0.0f, projectile.shooter.getID(), projectile.entityTarget.getID(), MessageType.Msg_StartRage, profile, true, true);
         }
         else
         {
