@@ -68,22 +68,25 @@ public class LoadPoolsAsync : Singleton<LoadPoolsAsync> {
 			// heap.
 			PoolPriority pp = priorityQ.FindMax();
 	
-			if ( !pp.prefPool.isFull() )
+			// The post-decrement means an entry added with numStartObj 3 adds exactly 3
+			// objects: the test sees 3, 2, 1 and the counter ends at 0.
+			if ( !pp.prefPool.isFull() && pp.numStartObj-- > 0 )
 			{
-				// The post-decrement means an entry added with numStartObj 3 adds exactly 3
-				// objects: the test sees 3, 2, 1 and the counter ends at 0.
-				if ( pp.numStartObj-- > 0 ) 
+				pp.prefPool.add();
+				if ( pp.prefPool.isFull() || pp.numStartObj == 0 )	// pool isFull() and numStartObj is not nullified
 				{
-					pp.prefPool.add();
-					if ( pp.prefPool.isFull() || pp.numStartObj == 0 )	// pool isFull() and numStartObj is not nullified
-					{
-						// Removed once its pool is full or its count is used up; an entry whose
-						// pool is already full before any add is never removed here.
-						priorityQ.DeleteMax();
-						if ( priorityQ.Count == 0 ) 
-							_instance = null;
-					}
+					// Removed once its pool is full or its count is used up.
+					priorityQ.DeleteMax();
+					if ( priorityQ.Count == 0 ) 
+						_instance = null;
 				}
+			}
+			else
+			{
+				// Already full or no objects to add: nothing to do for this entry.
+				priorityQ.DeleteMax();
+				if ( priorityQ.Count == 0 ) 
+					_instance = null;
 			}
 			yield return null;
 		}
