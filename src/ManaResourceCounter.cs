@@ -9,6 +9,12 @@ public class ManaResourceCounter : ResourceCounter
 		BattleMapGameEntity.BuildingSpawnEvent += this.onBuildingSpawn;
 	}
 
+	protected override void OnDestroy()
+	{
+		BattleMapGameEntity.BuildingSpawnEvent -= this.onBuildingSpawn;
+		base.OnDestroy();
+	}
+
 	/// <summary>
 	/// Shown only when at least one spell house exists, overriding the base decision.
 	/// </summary>

@@ -107,7 +107,7 @@ public class ResourceCounter : MonoBehaviour
 		}
 	}
 
-	private void OnDestroy()
+	protected virtual void OnDestroy()
 	{
 		if (StartGameFlow.reLoading || GameApplication.quitting)
 			return;
