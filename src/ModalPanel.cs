@@ -150,6 +150,8 @@ public class ModalPanel : SingletonMono<ModalPanel>
         this.iconImage.sprite = iconImage;
         this.iconImage.gameObject.SetActive(true);
         okButton.gameObject.SetActive(true);
+        TwoButtonOk.gameObject.SetActive(false);
+        TwoButtonCancel.gameObject.SetActive(false);
     }
 
     /// <summary>
