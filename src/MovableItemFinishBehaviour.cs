@@ -68,11 +68,13 @@ public class MovableItemFinishBehaviour {
         if(SingletonMono<SceneManager>.Instance.isVillage()){
             switch(moveInfo.moveTID){
             case TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY:
-            case TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT:
                 BigMapUnitMoveInfo unitMoveInfo = (BigMapUnitMoveInfo) moveInfo;
                 // The canceled flag skips the arrived-at-owner-base check so the units come back
                 // at once.
                 updateUnitsForAttackFrom(unitMoveInfo,true);
+                break;
+            case TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT:
+                updateUnitsForCanceledSupport((BigMapUnitMoveInfo) moveInfo);
                 break;
             case TID.TID_BIG_MAP_MOVABLE_BASE:
                 // A cancelled base move only removes whatever node sits on the destination cell.
@@ -87,9 +89,11 @@ public class MovableItemFinishBehaviour {
                 if(SingletonMono<SceneManager>.Instance.isMainPlayerBattleMapSceneCached()){
                     switch(moveInfo.moveTID){
                     case TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY:
-                    case TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT:
                         BigMapUnitMoveInfo unitMoveInfo = (BigMapUnitMoveInfo) moveInfo;
                         updateUnitsForAttackFrom(unitMoveInfo,true);
+                        break;
+                    case TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT:
+                        updateUnitsForCanceledSupport((BigMapUnitMoveInfo) moveInfo);
                         break;
                     case TID.TID_BIG_MAP_MOVABLE_BASE:
                         doCancel();
@@ -252,6 +256,23 @@ public class MovableItemFinishBehaviour {
             if(supportMoveInfo.nodeDestinationID.Equals(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID())){
                 SupportSys supportSys = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys();
                 supportSys.instantiateUnit(supportMoveInfo.supportArmy);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A cancelled support of the main player turns back into attack units at once.
+    /// </summary>
+    void updateUnitsForCanceledSupport(BigMapUnitMoveInfo supportMoveInfo) {
+        if(supportMoveInfo.isMainPlayer() && supportMoveInfo.supportArmy != null){
+            AttackSys attackSys = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
+            IIterator itUnit = supportMoveInfo.supportArmy.getIterator();
+            while(itUnit.hasNext()){
+                UnitProfiles.UnitP unit = (UnitProfiles.UnitP) itUnit.next();
+                int unitCount = (int)unit.count;
+                while(unitCount-->0){
+                    attackSys.instantiateUnit(AdminID.getNextValidID(),unit.tid,unit.level);
+                }
             }
         }
     }
