@@ -30,12 +30,12 @@ public class MoveOffsetTextTest : MonoBehaviour
         if (on && offset <= 0.5f)
         {
             offset = Mathf.Min(0.5f, offset + movement);
-            _material.mainTextureOffset = new Vector2(offset, 0f);
+            _material.mainTextureOffset = new Vector2(offset, _material.mainTextureOffset.y);
         }
         else if (!on && offset > 0f)
         {
             offset = Mathf.Max(0f, offset - movement);
-            _material.mainTextureOffset = new Vector2(offset, 0f);
+            _material.mainTextureOffset = new Vector2(offset, _material.mainTextureOffset.y);
         }
     }
 
