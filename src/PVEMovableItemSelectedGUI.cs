@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Linq;
 using Cocos2D;
 
 
@@ -97,15 +98,15 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour {
 	
 	
 	public bool updateCurrentButtons (MovableItem item) { // fill the buttons of the menu
-		// This copies the reference, not the list, so cachedButtons is cleared along with it and
-		// the != check below is never true.
-		List<TypeButton> cachedButtons = _currentButtons;
+		// Keeps a copy of the previous buttons, so a change can be detected and the old buttons hidden.
+		List<TypeButton> cachedButtons = new List<TypeButton>(_currentButtons);
 		_currentButtons.Clear();
 		
 		BigMapMoveInfo moveInfo = item.getMoveInfo();
 		
 		// Another player's movable gets no buttons; false tells showInfo to skip showing.
 		if(!moveInfo.isMainPlayer()) { // if is not your movable you can only see the info
+			hideStaleButtons(cachedButtons);
 			return false;
 		}
 		
@@ -137,9 +138,17 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour {
 			}
 		}
 		
-		// Because of the shared reference, this is true only when the buttons are not already
-		// shown.
-		return (!_showingButtons || cachedButtons != _currentButtons);
+		// True when the buttons are not shown or the set of buttons changed.
+		hideStaleButtons(cachedButtons);
+		return (!_showingButtons || !cachedButtons.SequenceEqual(_currentButtons));
+	}
+	
+	private void hideStaleButtons(List<TypeButton> oldButtons) { // hides the shown buttons of the previous list when it changed
+		if (!_showingButtons || oldButtons.SequenceEqual(_currentButtons)) return;
+		List<TypeButton> newButtons = _currentButtons;
+		_currentButtons = oldButtons;
+		hideButtons();
+		_currentButtons = newButtons;
 	}
 	
 	public void showButtons(MovableItem item) { // shows all the buttons
