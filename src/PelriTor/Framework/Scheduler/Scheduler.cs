@@ -352,7 +352,7 @@ namespace PelriTor.Framework.Scheduler {
         // A period shorter than the frame window makes the task run several times in one frame.
         // For example, a 16 ms window with a period of 5 gives 3 or 4 runs.
         pNext.time.next += pNext.time.period;
-        if (pNext.time.duration == 0 || pNext.time.duration >= pNext.time.next)
+        if (pNext.time.period != 0 && (pNext.time.duration == 0 || pNext.time.duration >= pNext.time.next))
         {
           // A popped task that is terminated or expired is never re-inserted, so it simply drops
           // out.
@@ -378,7 +378,7 @@ namespace PelriTor.Framework.Scheduler {
         pNext.pTask.Execute(pNext.id, m_clock.GetTime(), pNext.pUser);
         pNext.time.last = pNext.time.next;
         pNext.time.next += pNext.time.period;
-        if (pNext.time.duration == 0 || pNext.time.duration >= pNext.time.next)
+        if (pNext.time.period != 0 && (pNext.time.duration == 0 || pNext.time.duration >= pNext.time.next))
         {
           InsertFrameTask(pNext);
         }
