@@ -106,11 +106,11 @@ public class Player
         }
 
         /// <summary>
-        /// Stores an int, while getPlayerID casts to string, so reading after this call throws.
+        /// Stores the id as a string, the type getPlayerID reads back.
         /// </summary>
         public void setPlayerID(int pid)
         {
-            this.data["pid"] = pid;
+            this.data["pid"] = pid.ToString();
         }
 
         public void setPlayerName(string pn)
