@@ -26,6 +26,7 @@ namespace Productions
 			// then lowers it by dt.
 			remainingSecPerUnit =  (float)SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(completeTimeFirstUnit);
 			createAndAddResourceAndTime(buildingTID, buildingLvl, nResourceUnits);
+			takeProductionRemainingTime((int)secPerUnit - System.Math.Max(0f, (float)remainingSecPerUnit));
 		}
 
 		public override void update(float dt)
