@@ -143,7 +143,7 @@ public class QuestModel : BaseModel<QuestModel>
                     }
                 }
                 // z reaching counterWanted means no earlier pick shares this Action.
-                if (z == counterWanted)
+                if (z == counterWanted && dailyChapterQuests[i].QualityTag.Equals(wantedTag[counterWanted].ToString()))
                     qs.Add(dailyChapterQuests[i]);
             }
             if (qs.Count > 0)
