@@ -38,9 +38,8 @@ public class Teleport
 
     private void handleOnBigMapMoveArrivedAtDest(MovableItem move)
     {
-        // Removes the handler from OnBigMapMoveWaitatDest, while handleOnMoveAdded added it to
-        // OnBigMapMoveArrivedAtDest.
-        move.OnBigMapMoveWaitatDest -= handleOnBigMapMoveArrivedAtDest;
+        // Removes the handler from OnBigMapMoveArrivedAtDest, where handleOnMoveAdded added it.
+        move.OnBigMapMoveArrivedAtDest -= handleOnBigMapMoveArrivedAtDest;
         Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
         checkAndRegisterTeleportTrigger(p);
         triggerTeleport();
