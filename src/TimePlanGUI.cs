@@ -62,6 +62,8 @@ public class TimePlanGUI : MonoBehaviour
 
     void updateGUI(double t)
     {
+        if (this.timePlanner == null)
+            return;
         this.timeText.text = this.textWrapper.getText(this.timePlanner);
 
     }
