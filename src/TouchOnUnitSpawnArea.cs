@@ -77,7 +77,7 @@ public class TouchOnUnitSpawnArea : TouchDelegate {
                 // reports a drag.
                 if (!_anySpawning && SingletonMono<TouchController>.Instance.getState() == TouchController.TouchState.MOVING)
 				{ 
-					finishSpawn(_finger, true); 
+					finishSpawn(touch[_finger].buttonId, true); 
 				} else {
 					_touchPosition[touch[_finger].buttonId] = Camera.main.ScreenToWorldPoint(touch[_finger].position);
 					_touching[touch[_finger].buttonId] = true;
