@@ -254,6 +254,10 @@ public class TutorialBigMap : MonoBehaviour {
     {
         // Looked up again instead of reusing the field, because this runs even when
         // onMapSceneWasLoaded returned early.
+        if (SingletonMono<GUIManager>.Instance == null)
+        {
+            return;
+        }
         _homeButton = SingletonMono<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject;
         _homeButton.SetActive(true);
 
