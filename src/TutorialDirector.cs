@@ -684,17 +684,17 @@ public class TutorialDirector : SingletonMono<TutorialDirector>
 
     public bool tutorialIsBattle()
     {
-        return _battle.gameObject.activeSelf;
+        return _battle.enabled;
     }
 
     public bool tutorialIsBigMap()
     {
-        return _bigMap.gameObject.activeSelf;
+        return _bigMap.enabled;
     }
 
 	public bool isTutorialVillageTrainArmy()
 	{
-		return _villageTrainArmy.gameObject.activeSelf;
+		return _villageTrainArmy.enabled;
 	}
 
     public TutorialBattle getTutorialBattle()
@@ -1101,6 +1101,8 @@ public class TutorialDirector : SingletonMono<TutorialDirector>
 	/// </summary>
 	void OnDestroy()
 	{
+        if (!GameApplication.quitting)
+            SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onStartTutorial;
         // Is not a manual quit
         if (GarnoVik.Loading.StartGameFlow.reLoading
             || GameApplication.quitting)
