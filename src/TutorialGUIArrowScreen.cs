@@ -40,6 +40,8 @@ public class TutorialGUIArrowScreen : TutorialGUI
 			delay += _animationDuration;
 			base.show (show, delay, force);
 			if (!force) {
+				// Cancel the pending bob callback so it cannot unregister the finish planner
+				GlobalTimePlanner.Instance.unRegisterPlanner (_invokeId);
 				// Register a delay for finishing the animation
 				_invokeId = GlobalTimePlanner.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (),
 				                                                                       delay - _animationDuration, 
