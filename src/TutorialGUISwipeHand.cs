@@ -62,10 +62,10 @@ public class TutorialGUISwipeHand : TutorialGUI
         SingletonMono<CCActionManager>.Instance.AddAction(new CCFadeIn(_animationDuration*.1f), GetComponent<SpriteRenderer>());
         SingletonMono<CCActionManager>.Instance.AddAction(new CCMoveBy(_animationDuration, _movement), transform);
         _invokeId = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(
-                AdminID.getNextValidID(), _animationDuration * 0.9f - _animationDuration, onComplete: delegate ()
+                AdminID.getNextValidID(), _animationDuration * 0.9f, onComplete: delegate ()
                 {
                     fadeOut();
-                }, _animationDuration * 0.9f - _animationDuration).id;
+                }, _animationDuration * 0.9f).id;
         // finishAnimation schedules the next run after _delay, so the swipe loops on its own.
         _invokeId = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(
                 AdminID.getNextValidID(), _animationDuration, onComplete: delegate ()
