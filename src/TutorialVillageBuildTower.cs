@@ -174,8 +174,9 @@ public class TutorialVillageBuildTower : MonoBehaviour
         // Check if a building is selected
         // Find Building Archer Tower
         BattleMapGameEntity tempArcherTower = Singleton<BuildingManager>.Instance.getCurrentBuilding();
-        if (tempArcherTower == null)
+        if (!(tempArcherTower is DefenseBuilding))
         {
+            tempArcherTower = null;
             // Find in all the buildings
             List<Building> ats = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER);
             // If we find some
