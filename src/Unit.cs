@@ -947,8 +947,11 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                     //same one?
                     if (unitModel.TID == newUnitModel.TID)
                     {
-                        Telegram old = MessageDispatcher.Instance.DeleteMsg(telegramHandler[0]);
-                        telegramHandler[0] = MessageDispatcher.Instance.DispatchMsg(transUnitModel.getTransfDuration(), old.sender, old.receiver, old.msg, old.extraInfo);
+                        if (isSubStateActive(SubState.transform))
+                        {
+                            Telegram old = MessageDispatcher.Instance.DeleteMsg(telegramHandler[0]);
+                            telegramHandler[0] = MessageDispatcher.Instance.DispatchMsg(transUnitModel.getTransfDuration(), old.sender, old.receiver, old.msg, old.extraInfo);
+                        }
                         return true;
                     }
 
