@@ -63,7 +63,10 @@ namespace Warlanders.Networking
                         sendCMDOfBuilding = new List<SendCmd>(1);
                         cmdPerObjectQueue.Add(keyOfBuilding, sendCMDOfBuilding);
                     }
-                    sendCMDOfBuilding.Add(sendCmd);
+                    if (firstInTheQueue)
+                        sendCMDOfBuilding.Insert(0, sendCmd);
+                    else
+                        sendCMDOfBuilding.Add(sendCmd);
                 }
             }
             return needToEnqueue;
