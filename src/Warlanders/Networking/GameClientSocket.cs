@@ -185,6 +185,7 @@ namespace Warlanders.Networking
             turnServerNotificationsOn(false);
 
             Close();
+            opened = false;
         }
 
         public override void OnDestroy()
