@@ -48,8 +48,8 @@ namespace Warlanders.Networking
 
         public virtual WWW POST(string url, Dictionary<string, string> headers, string dataStr, RequestComplete onRequestComplete)
         {
-            // Characters outside ASCII are encoded as '?'.
-            byte[] data = Encoding.ASCII.GetBytes(dataStr);
+            // The body is encoded as UTF-8.
+            byte[] data = Encoding.UTF8.GetBytes(dataStr);
 
             www = new WWW(url, data, headers);
             CoroutineManager.StartRoutine(WaitForRequest(www, onRequestComplete));
@@ -80,7 +80,9 @@ namespace Warlanders.Networking
             }
             else
             {
-                if (onRequestComplete != null) onRequestComplete(GetStatus(www), www.text, GetContentType(www));
+                // A failure with no response reports 417, which callers read as a receive failure.
+                HttpStatusCode errorStatus = www.responseHeaders.ContainsKey("STATUS") ? GetStatus(www) : HttpStatusCode.ExpectationFailed;
+                if (onRequestComplete != null) onRequestComplete(errorStatus, www.text, GetContentType(www));
             }
         }
 
