@@ -78,6 +78,12 @@ public class BHUDManaProductionProduce : BHUD
             return;
         }
         onRemoveListenersHandler();
+        if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
+        {
+            SpellHouse spell = (SpellHouse)_bmEntity;
+            spell.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            spell.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
         GlobalTimePlanner.Instance.unRegisterPlanner(_invokeIdProducotion);
     }
 

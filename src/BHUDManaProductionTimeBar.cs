@@ -143,6 +143,12 @@ public class BHUDManaProductionTimeBar : BHUD
             return;
         }
         onRemoveListenersHandler();
+        if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
+        {
+            SpellHouse spell = (SpellHouse)_bmEntity;
+            spell.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            spell.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
     }
     private void handleOnAppPauseEvent(object sender, GameApplication.GameAppEventArgs e)
     {

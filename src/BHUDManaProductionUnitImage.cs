@@ -173,6 +173,12 @@ public class BHUDManaProductionUnitImage : BHUD
         if (!StartGameFlow.reLoading && !GameApplication.quitting)
         {
             onRemoveListenersHandler();
+            if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
+            {
+                SpellHouse spellHouse = (SpellHouse)_bmEntity;
+                spellHouse.OnRegisterListenersHandler -= onRegisterListenersHandler;
+                spellHouse.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+            }
             base.OnDestroy();
         }
     }
