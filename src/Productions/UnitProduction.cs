@@ -154,6 +154,8 @@ namespace Productions
 			float reaminingSec = reaminingSecPerUnit == -1 ? removeOrDecUnitPrototypetime : reaminingSecPerUnit;
 			timePrototypeHelper.createAndAddTimePrototype(timeGroup, removeOrDecUnitPrototypetime, reaminingSec, completeTimeFirstUnit);
 			addProductionTime(timeGroup);
+			// A restored first unit has already used part of its time.
+			takeProductionRemainingTime(removeOrDecUnitPrototypetime - System.Math.Max(0f, reaminingSec));
 		}
 
 		private int calculateTime(TID tid, int level, int numUnits)
