@@ -77,6 +77,7 @@ public abstract class GUIQuestBtn : GUISceneActivation {
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoadedHandler;
         SingletonMono<SceneManager>.Instance.OnMapSceneWasLoaded -= onMapSceneWasLoaded;
         SingletonMono<SceneManager>.Instance.OnQuestGuySceneWasLoaded -= onQuestGuySceneWasLoadedHandler;
+        Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerWasLoaded;
         // chPerArea is only set by onPlayerWasLoaded, so the quest handlers are subscribed only
         // when it is set.
         if (chPerArea != null) {

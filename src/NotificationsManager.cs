@@ -474,6 +474,7 @@ public class NotificationsManager : MonoBehaviour {
 			SingletonMono<GameApplication>.Instance.OnAppPauseEvent -= handleOnAppPauseEvent;
 			SingletonMono<GameApplication>.Instance.OnAppQuitEvent -= handleOnAppQuitEvent;
 		}
+		Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoaded;
 	}
 
 }
