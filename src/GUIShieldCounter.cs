@@ -79,7 +79,8 @@ public class GUIShieldCounter : MonoBehaviour
 		if (StartGameFlow.reLoading || GameApplication.quitting)
 			return;
 
-		Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnShieldTimeChanged -= this.handleOnShieldTimeChanged;
+		if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+			Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnShieldTimeChanged -= this.handleOnShieldTimeChanged;
 		Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= this.handlePlayerLoaded;
 	}
 }

@@ -92,7 +92,8 @@ public class PlayerExpCircleCounter : ResourceCounter
 			return;
 
 		this.CancelInvoke("updateValue");
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(this._resource, this.changeValues);
+		if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(this._resource, this.changeValues);
 	}
 
     public void clickInExp()
