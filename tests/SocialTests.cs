@@ -65,6 +65,10 @@ public class SocialTests
 		game.run("press " + CHAT + "SendButton", "run 1");
 		Assert.Contains("hello clan", texts(CHAT + "ChatContentFull"));
 		Assert.Contains(SingletonMono<GUIManager>.Instance.getChat().getChatSys().getAllClanMessages(), m => m.plainText == "hello clan");
+		// A map coordinate in a message becomes a link, and the message's bad words stay filtered.
+		game.run("type " + CHAT + "InputField meet at 100,100 you idiot");
+		game.run("press " + CHAT + "SendButton", "run 1");
+		Assert.Contains("100,100</color></u> you *****", texts(CHAT + "ChatContentFull"));
 		game.run("press " + CHAT + "ChatBg/ReduceChat", "run 1", "press " + CHAT + "ChatBg/ReduceChat", "run 1");
 	}
 

@@ -41,24 +41,26 @@ public class TutorialTests
 
 		// The log-in resumes at the tower: shop, defense, archer tower, accept, the tower (68,108; the first tap
 		// drops the placement's selection), finish now. Then the name: a tap on the old guy's words, a too short
-		// name, a good one.
+		// name, a good one with a letter outside ASCII.
 		const string NAME = "Tutorial/GUI/TutorialSetNameDialog/Dialog/";
 		output = runHost(root, address, new List<string> { "run 3", "texts Tutorial", "press GUIManager/HUD/Buttons/ShopButton",
 			"press " + CONTENTS + "GUIShop/CategoriesAdjust/Categories/DefenseCategory", "press " + CONTENTS + "GUIShopDialog/Categories/List/Archer Tower",
 			"press GUIManager/WorldGUI/ConstructionButtons/ConstructionAcceptSprite", "run 1", "touch 74 114", "touch 74 114",
 			"press GUIManager/BuildingsButtons/FinishNowButton", "press " + GameFixture.ACCEPT, "run 2", "texts Tutorial", "press Tutorial/GUI/Images/TextBoxRight",
 			"type " + NAME + "Content/InputField ab", "press " + NAME + "Footer/Accept", "texts BothGUIManager/AlertMessages",
-			"type " + NAME + "Content/InputField Chief", "press " + NAME + "Footer/Accept", "run 1", "texts Tutorial", "quit" });
+			"type " + NAME + "Content/InputField Chéf", "press " + NAME + "Footer/Accept", "run 1", "texts Tutorial", "quit" });
 		Assert.Contains("start-up task done: LoginTask", output);
 		Assert.Contains("Tutorial/GUI/Images/TextBox/Text: Build a tower to defend the village.", output);
 		Assert.Contains(TEXT + "What is your name, chief?", output);
 		Assert.Contains("The name needs at least 3 letters.", output);
 		Assert.Contains(TEXT + "Complete achievements to earn gems.", output);
 
-		// The log-in resumes at the achievements: their button, the dialog's exit; the tutorial ends and goes.
-		output = runHost(root, address, new List<string> { "run 3", "texts Tutorial", "press GUIManager/HUD/Counters/LefttTopCounters/AchievementsButton",
+		// The log-in resumes at the achievements, with the name as typed: their button, the dialog's exit; the
+		// tutorial ends and goes.
+		output = runHost(root, address, new List<string> { "run 3", "texts GUIManager/HUD/Counters/LefttTopCounters/ExpCounter/Name", "texts Tutorial", "press GUIManager/HUD/Counters/LefttTopCounters/AchievementsButton",
 			"run 1", "press " + EXIT, "run 3", "texts Tutorial", "objects GUIManager/HUD/Buttons/MapButton", "quit" });
 		Assert.Contains(TEXT + "Complete achievements to earn gems.", output);
+		Assert.Contains("ExpCounter/Name: Chéf", output);
 		string after = output.Substring(output.IndexOf("tutorial_step07_achievement"));
 		Assert.DoesNotContain("Tutorial/", after);
 		Assert.Contains("GUIManager/HUD/Buttons/MapButton", after);
