@@ -69,9 +69,9 @@ public class GameStateVP400
 					if(!string.IsNullOrEmpty(dqJson.ToString())){
 						JSONArray dqArr = dqJson ["ar"].AsArray;
 
-						int nextAvailableials = dqJson ["ct"].AsInt;
+						int nextAvailable = dqJson ["ct"].AsInt;
 						isDailyQuest = (dqJson ["dd"].AsInt == 1);
-						dailyQuests = new DailyQuests(nextAvailableials, 3);
+						dailyQuests = new DailyQuests(nextAvailable, 3);
 
 						for(int k = 0; k < 3; k++){ 
 							// Exactly three daily quests are read. A shorter "ar" array fails
