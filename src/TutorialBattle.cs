@@ -486,7 +486,7 @@ public class TutorialBattle : MonoBehaviour
         Vector2 v1 = towersTrees[0].getCenter();
         List<Building> buildings = BattleMap.Instance.getAllBuidingsByType(TID.TID_BUILDING_PVE_DEFENSE_ARMY);
 
-        Vector2 v20 = Vector2.zero;
+        Vector2 nearestDefenseCenter = Vector2.zero;
 
         float dist = float.MaxValue;
         float dist_id = 0;
@@ -496,13 +496,13 @@ public class TutorialBattle : MonoBehaviour
             if (!buildings[i].isDisabled())
             {
                 dist_id = (v1 - buildings[i].getCenter()).sqrMagnitude;
-                if (dist_id < dist) { dist = dist_id; v20 = buildings[i].getCenter(); }
+                if (dist_id < dist) { dist = dist_id; nearestDefenseCenter = buildings[i].getCenter(); }
             }
         }
 
-        // If no defense building is enabled, v20 stays at zero and the midpoint is taken with the
+        // If no defense building is enabled, nearestDefenseCenter stays at zero and the midpoint is taken with the
         // origin.
-        Vector2 position = v20 + v1;
+        Vector2 position = nearestDefenseCenter + v1;
 
         
         position *= 0.5f;

@@ -125,9 +125,9 @@ public class TutorialGUIHandScreenHoldBarbarianButton : TutorialGUI
 				Cocos2D.CCFiniteTimeAction scaleUp = new Cocos2D.CCScaleBy (_scaleTime, _scaleRate);
 				Cocos2D.CCFiniteTimeAction scaleDown = new Cocos2D.CCScaleTo (_scaleTime, 1.0f);
 
-				Cocos2D.CCSequence muchneed = new Cocos2D.CCSequence (scaleUp, scaleDown);
+				Cocos2D.CCSequence pulse = new Cocos2D.CCSequence (scaleUp, scaleDown);
 
-				Cocos2D.CCActionManager.Instance.AddAction (new Cocos2D.CCRepeatForever (muchneed), _text.transform, false);
+				Cocos2D.CCActionManager.Instance.AddAction (new Cocos2D.CCRepeatForever (pulse), _text.transform, false);
 
 				Cocos2D.CCActionManager.Instance.AddAction (new Cocos2D.CCFadeIn (_fadeInTime), _text, false);
 				_text.text = TextModel.findByNameAndReplaceLbs (TID.TID_TUTORIAL_HOLD_TO_TRAIN);

@@ -110,8 +110,8 @@ public class TutorialGUIHandSpawnUnitsNew : TutorialGUI
             CCScaleTo sTo = new CCScaleTo(_scaleTime, 1);
             CCSequence sequenceScale = new CCSequence(sBy, sTo);
             // Runs until finishAnimation removes the actions from the text transform.
-            CCRepeatForever sfrever = new CCRepeatForever(sequenceScale);
-            SingletonMono<CCActionManager>.Instance.AddAction(sfrever, _text.transform);
+            CCRepeatForever pulseForever = new CCRepeatForever(sequenceScale);
+            SingletonMono<CCActionManager>.Instance.AddAction(pulseForever, _text.transform);
             CCFadeIn fadeInText = new CCFadeIn(_fadeInTime);
             SingletonMono<CCActionManager>.Instance.AddAction(fadeInText, _text);
             _text.text = TextModel.findByNameAndReplaceLbs(TID.TID_TUTORIAL_HOLD_TO_SPAWN);

@@ -172,7 +172,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour
         bool enoughRoomForTroops = true;
         bool buildingSelected = false;
         bool barrackDialogOpen = false;
-        bool enoughtCashToBuyARoop = false;
+        bool queueFillsHousing = false;
         bool slotOccupied = false;
         // Controll state
         if (_event10)
@@ -204,7 +204,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour
             }
             // True when queued units plus current population already fill the maximum. Example: 3
             // queued + 17 housed with a max of 20 gives true, which moves from EVENT14 to EVENT15.
-            enoughtCashToBuyARoop = (unitsInProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION)) >= Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION);
+            queueFillsHousing = (unitsInProduction + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION)) >= Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION);
         }
         else
         {
@@ -288,11 +288,11 @@ public class TutorialVillageTrainArmy : MonoBehaviour
         {
             _currentEvent = Events.EVENT13;
         }
-        else if (_event14 && barrackDialogOpen && !enoughtCashToBuyARoop)
+        else if (_event14 && barrackDialogOpen && !queueFillsHousing)
         {
             _currentEvent = Events.EVENT14;
         }
-        else if (_event15 && barrackDialogOpen && enoughtCashToBuyARoop)
+        else if (_event15 && barrackDialogOpen && queueFillsHousing)
         {
             _currentEvent = Events.EVENT15;
         }
@@ -440,8 +440,8 @@ public class TutorialVillageTrainArmy : MonoBehaviour
             _currentEvent = Events.NONE;
             return;
         }
-        var morgueNameList = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK);
-        if (morgueNameList.Count == 0)
+        var barracks = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK);
+        if (barracks.Count == 0)
         {
             _currentEvent = Events.NONE;
             return;
@@ -611,8 +611,8 @@ public class TutorialVillageTrainArmy : MonoBehaviour
             _noProductionText.SetActive(false);
             _objectsToEnable.Add(_noProductionText);
         }
-        RectTransform spell = GameObject.Find(unitNameBtn).GetComponent<RectTransform>();
-        Vector3 posBtn = spell.position;
+        RectTransform unitButton = GameObject.Find(unitNameBtn).GetComponent<RectTransform>();
+        Vector3 posBtn = unitButton.position;
         Vector3 offset = _arrowPosOnBarbarianButton;
 
         // This scaling is undone by the division in finishEvent14, so the two must stay paired,
@@ -639,8 +639,8 @@ public class TutorialVillageTrainArmy : MonoBehaviour
 
         Vector3 handScreenOffsetOnBarrackOffset = _handScreenOffsetOnBarrackOffset;
 
-        Transform spell = GameObject.Find(unitNameBtn).transform;
-        Vector3 handScreenPos = spell.position;
+        Transform unitButton = GameObject.Find(unitNameBtn).transform;
+        Vector3 handScreenPos = unitButton.position;
         handScreenPos += handScreenOffsetOnBarrackOffset;
 
         _tutDir.showHandScreen(false);

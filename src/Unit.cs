@@ -1021,19 +1021,19 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
                         // extraInfo must be a boxed float. It is both the possession delay in
                         // seconds and the duration of the beam effect.
-                        float posId = (float)msg.extraInfo;
+                        float possessDuration = (float)msg.extraInfo;
 
                         entityPosessorId = msg.sender;
                         typAns = MessageType.Msg_YouStartedPossessingMe;
 
-                        telegramHandler[5] = MessageDispatcher.Instance.DispatchMsg(posId, 0, id, MessageType.Msg_YouGotPossed, null);
+                        telegramHandler[5] = MessageDispatcher.Instance.DispatchMsg(possessDuration, 0, id, MessageType.Msg_YouGotPossed, null);
                         animSys.addAction(AnimatorSystem.ActionFlags.GettingPosses, 0f);
 
                         setAnimAndOr("idle", orientation);
 
                         setSubStateActive(true, SubState.gettingPossesed);
 
-                        _____debugEffectBeam = EffectManager.Instance.addEffectAndPlay("ray", posId, 0, 0, 0, 0);
+                        _____debugEffectBeam = EffectManager.Instance.addEffectAndPlay("ray", possessDuration, 0, 0, 0, 0);
 
                         // Center.
                         Transform cTr = _____debugEffectBeam.getEffectImage().transform;
@@ -1928,7 +1928,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
     public bool loadAnimations()
     {
         string expName;
-        bool atLeastOne1024;
+        bool eastAnimLoaded;
 
         SpriteInfo sInfo = SpriteCache<GarnoVikSpriteCache>.Instance.spriteInfo(unitModel.ExportNameBaseTarget);
 
@@ -1988,7 +1988,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
                 //this is east of iso map
                 expName = animModel.ExportName + "_e_lvl" + unitModel.Level;
-                atLeastOne1024 = animSys.loadAnimation(expName, unitAnims[i], sInfo, animModel.Looping, Orientation.Or_E, NUM_ORIENTATIONS);
+                eastAnimLoaded = animSys.loadAnimation(expName, unitAnims[i], sInfo, animModel.Looping, Orientation.Or_E, NUM_ORIENTATIONS);
 
                 //this is south  east of iso map
                 expName = animModel.ExportName + "_s_lvl" + unitModel.Level;
@@ -2002,7 +2002,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
 
                 // Only the east walk load result decides whether the initial animation is set.
-                if (i == 0 && atLeastOne1024)
+                if (i == 0 && eastAnimLoaded)
                 {
                     animSys.setAnim(unitAnims[0], Orientation.Or_E);
                 }

@@ -147,8 +147,8 @@ public class UnitFactory {
         // weapon system first.
         if (!string.IsNullOrEmpty(unitModel.Projectile2))
         {
-            Weapon spell = createWeapon(unit, unitModel, isDefender, unitModel.Projectile2Damage, criticalProbTotal, attackSpeedTotal, unitModel.Projectile2,unitModel.Projectile2MaxShots);
-            unit.getWeaponSys().addWeapon(spell);
+            Weapon secondWeapon = createWeapon(unit, unitModel, isDefender, unitModel.Projectile2Damage, criticalProbTotal, attackSpeedTotal, unitModel.Projectile2,unitModel.Projectile2MaxShots);
+            unit.getWeaponSys().addWeapon(secondWeapon);
         }
 
         return unit;

@@ -40,9 +40,9 @@ public class UnitSpawnerSpell : Spell {
 	}
 
 	private void spawnUnitsAndScheduleNext() {
-		bool isTS90PC = SingletonMono<GlobalTimePlanner>.Instance.isComplete( destroyTS );
+		bool activeTimeOver = SingletonMono<GlobalTimePlanner>.Instance.isComplete( destroyTS );
 		// A changed ID means the escort slot was reused by another unit, so it is treated as dead.
-		if ( isTS90PC || ( spellModel.DestroyWhenSpawnUnitDies && ( !unitOnSpawn.isAlive() || unitOnSpawnId != unitOnSpawn.getID() ) ) ) {
+		if ( activeTimeOver || ( spellModel.DestroyWhenSpawnUnitDies && ( !unitOnSpawn.isAlive() || unitOnSpawnId != unitOnSpawn.getID() ) ) ) {
 			battleMap.removeSpell( this );
 			return; //stop spawing units
 		}

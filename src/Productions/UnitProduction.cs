@@ -148,14 +148,14 @@ namespace Productions
 		private void createAndAddUnitAndTimePrototype(TID TID, int level, int numUnits, int unitID, float reaminingSecPerUnit = -1, double completeTimeFirstUnit = -1)
 		{
 			unitProfiles.createAndAddUnitPrototype(TID, level, numUnits);
-			int removeOrDecUnitPrototypetime = calculateTime(TID, level, 1);
-			int timeGroup = removeOrDecUnitPrototypetime * numUnits;
+			int secPerUnit = calculateTime(TID, level, 1);
+			int timeGroup = secPerUnit * numUnits;
 			// -1 means no saved progress, so the full per-unit time is used.
-			float reaminingSec = reaminingSecPerUnit == -1 ? removeOrDecUnitPrototypetime : reaminingSecPerUnit;
-			timePrototypeHelper.createAndAddTimePrototype(timeGroup, removeOrDecUnitPrototypetime, reaminingSec, completeTimeFirstUnit);
+			float reaminingSec = reaminingSecPerUnit == -1 ? secPerUnit : reaminingSecPerUnit;
+			timePrototypeHelper.createAndAddTimePrototype(timeGroup, secPerUnit, reaminingSec, completeTimeFirstUnit);
 			addProductionTime(timeGroup);
 			// A restored first unit has already used part of its time.
-			takeProductionRemainingTime(removeOrDecUnitPrototypetime - System.Math.Max(0f, reaminingSec));
+			takeProductionRemainingTime(secPerUnit - System.Math.Max(0f, reaminingSec));
 		}
 
 		private int calculateTime(TID tid, int level, int numUnits)
