@@ -432,9 +432,8 @@ public class GUIBarrackProduction : MonoBehaviour
             }
         }
         _remainingTotalTime.text = TimeUtils.getTimeString(totalTime);
-        // The gem cost comes from the player's resource manager for the total remaining seconds
-        // and is truncated to an int.
-        _gemsToFinish = (int)DataPersistent.Instance.getMainPlayer().getResourceM().gemsForTime(totalTime);
+        // The gem cost comes from the player's resource manager for the total remaining seconds.
+        _gemsToFinish = DataPersistent.Instance.getMainPlayer().getResourceM().gemsForTime(totalTime);
 
         _costToFinish.text = string.Empty + _gemsToFinish;
     }

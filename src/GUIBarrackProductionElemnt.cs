@@ -51,7 +51,7 @@ public class GUIBarrackProductionElemnt : MonoBehaviour
     {
         // A negative amount is not clamped here; the caller checks for a positive amount before
         // decrementing.
-        _amount = (ObscuredInt)_amount + amountToAdd;
+        _amount = _amount + amountToAdd;
         updateData(_amount);
     }
     public int getAmount()

@@ -60,7 +60,7 @@ public class GUIDefenseArmyElemnt : MonoBehaviour
         // Level models are looked up by the building level as a string, so a level with no entry
         // has no model to read max units from.
         var defArmyLevelModel = BaseModel<DefenseArmyLevelModel>.FindByName(entity.getCommonModel().getLevel().ToString(), 1);
-        int maxunits = (int)defArmyLevelModel.getMaxUnits(_unitInfo.Name);
+        int maxunits = defArmyLevelModel.getMaxUnits(_unitInfo.Name);
         _poblation.text = "" + maxunits;
         int level = _unitInfo.Level;
         var replacement = new[]{

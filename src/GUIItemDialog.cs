@@ -234,10 +234,6 @@ public class GUIItemDialog : GUIElement
         Item prize = BattleMap.Instance.createItemAtPosition(AdminID.getNextValidID(), this._indexSelected, item.TID, item.Level, false);
         Warlanders.Networking.Client.sendCmd(Warlanders.Networking.CMD.OpenItem, chest.getID().ToString(), prize.getID().ToString(), ((int)item.TID).ToString(), item.Level.ToString());
 
-
-        int aux = _indexSelected;
-
-        this._indexSelected = aux;
         // Reselects the slot without refreshing the panel; openRouletteInfo refreshes it once the
         // spin has been shown.
         this.selectItemPos(this._indexSelected, false);

@@ -38,15 +38,15 @@ public class GUIOffersDialog : GUIDialogContent
 		int builderMax = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue( EResource.BUILDER );
 		if (builderMax < 3)
 		{
-			_cost = (int)BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_3").NumberValue;
+			_cost = BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_3").NumberValue;
 		}
 		else if (builderMax < 4)
 		{
-			_cost = (int)BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_4").NumberValue;
+			_cost = BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_4").NumberValue;
 		}
 		else if (builderMax < 5)
 		{
-			_cost = (int)BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_5").NumberValue;
+			_cost = BaseModel<GlobalsModel>.FindByName("BUILDER_PACKAGE_COST_5").NumberValue;
 		}
 
 		_costAmount.text = _cost.ToString();

@@ -985,8 +985,8 @@ public class GameStateVP400
 				Productions.UnitProduction uProd = (Productions.UnitProduction)p;
 				IIterator iter = uProd.getUnitProfiles ().getIterator ();
 				if (first) {
-					node ["tl"] = ((int)((float)uProd.getTimeProtoypeInProgress ().remainingSecPerUnit)).ToString ();
-					node ["ct"] = ((int)((double)uProd.getTimeProtoypeInProgress ().completeTimeFirstUnit)).ToString ();
+					node ["tl"] = ((int)uProd.getTimeProtoypeInProgress ().remainingSecPerUnit).ToString ();
+					node ["ct"] = ((int)uProd.getTimeProtoypeInProgress ().completeTimeFirstUnit).ToString ();
 					first = false;
 				}
 				while (iter.hasNext()) {
@@ -1265,24 +1265,24 @@ public class GameStateVP400
 		// The player-info keys mirror getPlayerInfoAsJson, so each key read here must also be
 		// written there.
 		Dictionary<string, object> data = new Dictionary<string, object>(18);
-	    data["t"] = (int)playerInfoNode ["t"].AsInt;
-		data["l"] = (int)playerInfoNode ["l"].AsInt;
-		data["m"] = (Point)new Point(playerInfoNode["m"]["x"].AsInt, playerInfoNode["m"]["y"].AsInt);
-		data["sct"] = (double)playerInfoNode["sct"].AsDouble;
-		data["ai"] = (string)playerInfoNode["ai"].Value;
-		data["mi"] = (string)playerInfoNode["mi"].Value;
+	    data["t"] = playerInfoNode ["t"].AsInt;
+		data["l"] = playerInfoNode ["l"].AsInt;
+		data["m"] = new Point(playerInfoNode["m"]["x"].AsInt, playerInfoNode["m"]["y"].AsInt);
+		data["sct"] = playerInfoNode["sct"].AsDouble;
+		data["ai"] = playerInfoNode["ai"].Value;
+		data["mi"] = playerInfoNode["mi"].Value;
 		data["xp"] = playerInfoNode ["xp"].AsInt;
-		data["ma"] = (int)playerInfoNode ["ma"].AsInt;
-		data["b"] = (int)playerInfoNode ["b"].AsInt;
-		data["ge"] = (int)playerInfoNode ["ge"].AsInt;
-		data["f"] = (int)playerInfoNode ["f"].AsInt;
-		data["g"] = (int)playerInfoNode ["g"].AsInt;
-		data["s"] = (int)playerInfoNode ["s"].AsInt;
-		data["pn"] = (string)playerInfoNode ["pn"].Value;
-		data["pid"] = (string)playerInfoNode["pid"].Value;
-		data["h"] = (int)playerInfoNode["h"].AsInt;
-		data["hc"] = (int)playerInfoNode["hc"].AsInt;
-		data ["cr"] = (int)playerInfoNode ["cr"].AsInt;
+		data["ma"] = playerInfoNode ["ma"].AsInt;
+		data["b"] = playerInfoNode ["b"].AsInt;
+		data["ge"] = playerInfoNode ["ge"].AsInt;
+		data["f"] = playerInfoNode ["f"].AsInt;
+		data["g"] = playerInfoNode ["g"].AsInt;
+		data["s"] = playerInfoNode ["s"].AsInt;
+		data["pn"] = playerInfoNode ["pn"].Value;
+		data["pid"] = playerInfoNode["pid"].Value;
+		data["h"] = playerInfoNode["h"].AsInt;
+		data["hc"] = playerInfoNode["hc"].AsInt;
+		data ["cr"] = playerInfoNode ["cr"].AsInt;
 		return new Player.PlayerInfo(data);
 	}
 	//get a JsonNode with all the player data

@@ -459,7 +459,7 @@ public class GlobalsModel : BaseModel<GlobalsModel>
 		// branches below read that value.
 		int housingSpace = (bigMapUnitMoveInfo == null) ? 0 : bigMapUnitMoveInfo.getHousingSpace();
 
-		return getGemsPerMarchFinisNow(moveInfo.moveTID, (float)moveInfo.durationMove, housingSpace);
+		return getGemsPerMarchFinisNow(moveInfo.moveTID, moveInfo.durationMove, housingSpace);
 	}
 
 	/// <summary>

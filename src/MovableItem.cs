@@ -60,7 +60,7 @@ public class MovableItem : BaseGameEntity {
 
         // Items created mid-route start at their current fraction of the path. Example: elapsed 30
         // of 120 s gives t = 0.25, a quarter of the way from startP to endPos.
-        float t = ((float)moveInfo.elapsedMove) / moveInfo.durationMove;
+        float t = moveInfo.elapsedMove / moveInfo.durationMove;
         Vector2 currPos = startP + (endPos - startP) * t;
 
 		this.setPos(currPos);
@@ -109,12 +109,12 @@ public class MovableItem : BaseGameEntity {
 					// the travel end is completeTime minus BIG_MAP_MOVE_WAIT_SEC. Example:
 					// completeTime 1000, wait 30, duration 120, 50 s left until 970 gives
 					// elapsedMove 70.
-					this.moveInfo.elapsedMove = (float)this.moveInfo.durationMove - ((float)SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(this.moveInfo.completeTime - waitAtDestTime));
+					this.moveInfo.elapsedMove = this.moveInfo.durationMove - ((float)SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(this.moveInfo.completeTime - waitAtDestTime));
 				} else {
 					// elapsedMove is rebuilt from the time planner every frame rather than
 					// accumulated from dt, so pauses or a closed map never make the position drift
 					// from the planned arrival.
-					this.moveInfo.elapsedMove = (float)this.moveInfo.durationMove - ((float)SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(this.moveInfo.completeTime));
+					this.moveInfo.elapsedMove = this.moveInfo.durationMove - ((float)SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(this.moveInfo.completeTime));
 				}
 
 				this.checkDorDest(destDontGiveup);
@@ -159,7 +159,7 @@ public class MovableItem : BaseGameEntity {
 	/// Only acts once elapsedMove reaches durationMove; before that, nothing changes.
 	/// </summary>
 	private void checkDorDest(bool waitThenReturn) {
-		if (((float)this.moveInfo.elapsedMove) >= this.moveInfo.durationMove) {
+		if (this.moveInfo.elapsedMove >= this.moveInfo.durationMove) {
 			if (waitThenReturn) {
 				this.waitAtDest();
 
@@ -242,7 +242,7 @@ public class MovableItem : BaseGameEntity {
 
 				if (this.bigMap.bigMapOpen) {
 					// Compute cur pos
-					float t = ((float)this.moveInfo.elapsedMove) / moveInfo.durationMove;
+					float t = this.moveInfo.elapsedMove / moveInfo.durationMove;
 					Vector2 currPos = startP + (endPos - startP) * t;
 					this.setPos(currPos);
 
@@ -265,7 +265,7 @@ public class MovableItem : BaseGameEntity {
 				this.secElapsed -= dt;
 				if (this.secElapsed < 0) {
 					this.secElapsed = 1.0f;
-					float timeToWait = ((float)this.moveInfo.durationMove - this.moveInfo.elapsedMove);
+					float timeToWait = (this.moveInfo.durationMove - this.moveInfo.elapsedMove);
 					// Assumes a subscriber to OnTimeChanged exists; it is invoked without a null
 					// check.
 					this.OnTimeChanged(TimeUtils.getTimeString(timeToWait));
@@ -316,7 +316,7 @@ public class MovableItem : BaseGameEntity {
         {
 			case BigMapMoveInfo.MoveState.GoToDest: 
 			case BigMapMoveInfo.MoveState.GoToOrigin: {
-				timeToWait = ((float)this.moveInfo.durationMove - this.moveInfo.elapsedMove);
+				timeToWait = (this.moveInfo.durationMove - this.moveInfo.elapsedMove);
 				break;
 			}
 			case BigMapMoveInfo.MoveState.WaitAtDest: {

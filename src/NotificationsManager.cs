@@ -385,7 +385,7 @@ public class NotificationsManager : MonoBehaviour {
 						for(int unitCount = 0; unitCount < unitPrototypes[j].count; unitCount++) {
 							//Currently in training: RemainingTime.
 							//Next elements: total unitTime.
-							queueRemainingTime = queueRemainingTime + (unitCount == 0 ? (int)(float)timePrototypes[j].remainingSecPerUnit : (int)timePrototypes[j].totalSecPerUnit);
+							queueRemainingTime = queueRemainingTime + (unitCount == 0 ? (int)timePrototypes[j].remainingSecPerUnit : (int)timePrototypes[j].totalSecPerUnit);
 							queueNeededHousing += unitHousing;
 							unitTrainingInfos.Add(new UnitTrainingInfo(queueNeededHousing, queueRemainingTime));
 						}	

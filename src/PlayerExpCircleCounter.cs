@@ -66,7 +66,7 @@ public class PlayerExpCircleCounter : ResourceCounter
 		{
 			// Step per tick spreads the change over _timeToUpgrade, scaled by the 0.05 s repeat;
 			// e.g. 100 XP over 1 s adds 5 per tick.
-			this._step = (this._destinyAmount - this._currentAmount) / (float) this._timeToUpgrade;
+			this._step = (this._destinyAmount - this._currentAmount) / this._timeToUpgrade;
 			this._step *= 0.05f;
 			this.InvokeRepeating("updateValue", 0.02f,
 			                      0.05f);

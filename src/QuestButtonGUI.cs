@@ -87,8 +87,7 @@ public class QuestButtonGUI : MonoBehaviour
         {
             Quest q = questGraphNode.getQuest();
             QuestModel qm = q.getQuestModel();
-            bool dq = qm.IsDailyChapterQuest;
-            if (dq)
+            if (qm.IsDailyChapterQuest)
             {
                 // Daily quests take their label from the chapter's daily list at this node's
                 // index, not from this node's own quest; an unparsable tag falls back to normal.

@@ -48,7 +48,7 @@ public class RateApp {
 			// Each refusal pushes the next prompt one more day away (1 day, then 2); from the
 			// third on, no new time is stored.
 			double nextTimeShown = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + (60 * 60 * 24) * timesGeneralShown;        
-			Singleton<SaveSys>.Instance.setString("RATE_APP_NEXT_TIME", "" + (double)nextTimeShown, SaveSys.Mode.LocalAndServer);
+			Singleton<SaveSys>.Instance.setString("RATE_APP_NEXT_TIME", "" + nextTimeShown, SaveSys.Mode.LocalAndServer);
 		}
 	}
 

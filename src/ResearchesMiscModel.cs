@@ -250,15 +250,13 @@ public class ResearchesMiscModel : BaseModel<ResearchesMiscModel>, ICommonModel
 
     public Sprite getUIBigSprite()
     {
-        string spriteName = IconExportName;
         // Big and small sprites are the same icon.
-        return GarnoVikSpriteCache.Instance.spriteFrameByName(IconSWF, spriteName);
+        return GarnoVikSpriteCache.Instance.spriteFrameByName(IconSWF, IconExportName);
     }
 
     public Sprite getUISprite()
     {
-        string spriteName = IconExportName;
-        return GarnoVikSpriteCache.Instance.spriteFrameByName(IconSWF, spriteName);
+        return GarnoVikSpriteCache.Instance.spriteFrameByName(IconSWF, IconExportName);
     }
 
     public int getResearchLevelReq()

@@ -115,7 +115,7 @@ public class TutorialBattle : MonoBehaviour
         // army's housing space.
         MovableItem move = BigMap.Instance.getMoveController().createAndRegisterUnitMove(AdminID.getNextValidID(), TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, (int)DataPersistent.Instance.getMainPlayer().getReserachInfo().getLevel(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY),
             DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerName(), playerId, playerId, tutorialPlayerID, mainPlayerCell, enemyBaseCell, BigMapMoveInfo.Action.SendInmediate, BigMapMoveInfo.Action.WaitThenReturn, 
-            GlobalTimePlanner.Instance.nowSec() + BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC", 1).FloatValue + BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, (int)level, mainPlayerCell, enemyBaseCell, unitsOnBase.getHousingSpace()),
+            GlobalTimePlanner.Instance.nowSec() + BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC", 1).FloatValue + BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, level, mainPlayerCell, enemyBaseCell, unitsOnBase.getHousingSpace()),
             unitsOnBase, null, true, null);
 
         BigMapUnitMoveInfo unitMoveInfo = (BigMapUnitMoveInfo) move.getMoveInfo();

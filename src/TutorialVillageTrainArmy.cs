@@ -133,7 +133,7 @@ public class TutorialVillageTrainArmy : MonoBehaviour
         for (int i = 0; i < allUnits.Count; ++i)
         {
             UnitModel unit = allUnits[i];
-            if (!string.IsNullOrEmpty((string)unit.UnitType) && unit.UnitType.CompareTo("Attack") == 0)
+            if (!string.IsNullOrEmpty(unit.UnitType) && unit.UnitType.CompareTo("Attack") == 0)
             {
                 unitNameBtn = "Unit " + unit.Name;
                 break;

@@ -34,8 +34,7 @@ namespace EvtaDor.Sfx
 			// Sorting order comes from the grid cell under the start position, which setPos has
 			// already set.
 			var cell = GridExtensions.worldSpaceToGridSpace(position, Constants.BATTLE_MAP_GRID_SPACE);
-			var order = TileUtils.calculateLayerSortingOrder(cell.x, cell.y, Constants.BATTLE_MAP_GRID_SPACE.numCols);
-			return order;
+			return TileUtils.calculateLayerSortingOrder(cell.x, cell.y, Constants.BATTLE_MAP_GRID_SPACE.numCols);
 		}
 		
 		private void loadAnimation(bool destroyWhenAnimFinish)

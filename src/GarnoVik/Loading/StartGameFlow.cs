@@ -254,8 +254,7 @@ namespace GarnoVik.Loading
 
 		public bool needsToReloadOnUnpause()
 		{
-			bool reloadOnUnpause = isStartingTheGame();
-			return reloadOnUnpause;
+			return isStartingTheGame();
 		}
 
 		public void reload()

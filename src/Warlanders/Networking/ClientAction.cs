@@ -257,7 +257,7 @@ namespace Warlanders.Networking
         {
             // Elapsed seconds times 1000, floored. For example 0.2374 s gives 237 ms. The response
             // body and status are never stored here.
-            latency = (int)UnityEngine.Mathf.FloorToInt((float)(SingletonMono<GlobalTimePlanner>.Instance.nowSec() - sentReqTS) * 1000f);
+            latency = UnityEngine.Mathf.FloorToInt((float)(SingletonMono<GlobalTimePlanner>.Instance.nowSec() - sentReqTS) * 1000f);
             onCmdComplete();
         }
         public int getLatencyMS()

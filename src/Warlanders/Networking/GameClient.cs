@@ -70,7 +70,7 @@ namespace Warlanders.Networking
 		public void setSessionID(string sessionID)
 		{
 			if (!string.IsNullOrEmpty(sessionID))
-				this.headers["session"] = sessionID.ToString();
+				this.headers["session"] = sessionID;
 			else
 				Debug.Log("Client Login  , Fail");
 		}
@@ -95,8 +95,8 @@ namespace Warlanders.Networking
 
 			if (hasCredentialsSet)
             {
-                this.headers["uid"] = userID.ToString();
-                this.headers["token"] = fbToken.ToString();
+                this.headers["uid"] = userID;
+                this.headers["token"] = fbToken;
 
                 Singleton<SaveSys>.Instance.setString("LOGIN_FB_TOKEN", fbToken, SaveSys.Mode.Local);
                 Singleton<SaveSys>.Instance.setString("LOGIN_USER_ID", userID, SaveSys.Mode.Local);

@@ -137,8 +137,7 @@ namespace Warlanders.Networking
                     setState(State.waitUserAnswerHere);
                     break;
                 case GameClientStatus.State.waitUserAnswerHere:
-                    bool isCT_Complete_2 = SingletonMono<GlobalTimePlanner>.Instance.isComplete(this.timerCT);
-                    if (isCT_Complete_2)
+                    if (SingletonMono<GlobalTimePlanner>.Instance.isComplete(this.timerCT))
                     {
                         setState(State.disconected);
                     }

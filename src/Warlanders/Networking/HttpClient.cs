@@ -115,8 +115,7 @@ namespace Warlanders.Networking
             // Worked example: "HTTP/1.1 404 Not Found" splits to "404", which Enum.Parse maps to
             // NotFound.
             string statusLine = www.responseHeaders["STATUS"].Split(' ')[1];
-            HttpStatusCode status = (HttpStatusCode)Enum.Parse(typeof(HttpStatusCode), statusLine);
-            return status;
+            return (HttpStatusCode)Enum.Parse(typeof(HttpStatusCode), statusLine);
         }
     }
 }

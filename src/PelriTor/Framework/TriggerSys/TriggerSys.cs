@@ -94,9 +94,7 @@ namespace PelriTor.Framework.TriggerSys
             int count = this.triggers.Count;
             while (count-- > 0)
             {
-                Trigger x = triggers[count];
-                string s = x.ToString();
-                sb.AppendLine(s);
+                sb.AppendLine(triggers[count].ToString());
             }
         }
 
