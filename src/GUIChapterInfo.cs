@@ -194,8 +194,8 @@ public class GUIChapterInfo : MonoBehaviour
 
         // Only graph levels 0 to 3 are read. Empty levels take no row, so verLevel moves forward
         // only for filled levels.
-        IList<QuestGraphNode>[] nodesAtEachLevel = new IList<QuestGraphNode>[4];
-        for (int level = 0; level < 4; level++)
+        IList<QuestGraphNode>[] nodesAtEachLevel = new IList<QuestGraphNode>[Chapter.MAX_LEVELS];
+        for (int level = 0; level < Chapter.MAX_LEVELS; level++)
         {
             nodesAtEachLevel[level] = chapter.getNodesAtLevel(level);
             int numberOfElementsAtLevel = nodesAtEachLevel[level].Count;
@@ -304,7 +304,7 @@ public class GUIChapterInfo : MonoBehaviour
         bool hasDailyQuests = chapter.getChModel().hasDailyQuests();
 
         // Daily buttons, in slots 0 to 2, get no edges.
-        for (int i = hasDailyQuests ? 3 : 0; i < nextBtnAvalible; i++)
+        for (int i = hasDailyQuests ? Chapter.MAX_DAILY_QUESTS : 0; i < nextBtnAvalible; i++)
         {
             QuestButtonGUI btn = avaliableBtns[i];
             QuestGraphNode graphNode = btn.getQuestGraphNode();
@@ -343,7 +343,7 @@ public class GUIChapterInfo : MonoBehaviour
                 foreach (GraphEdge edgeFrom in edgesFrom)
                 {
                     int idxNodeTo = edgeFrom.getTo();
-                    for (int j = hasDailyQuests ? 3 : 0; j < nextBtnAvalible; j++)
+                    for (int j = hasDailyQuests ? Chapter.MAX_DAILY_QUESTS : 0; j < nextBtnAvalible; j++)
                     {
                         if (!avaliableBtns[j].getQuestGraphNode().getQuest().getQuestModel().IsDailyChapterQuest)
                         {

@@ -71,9 +71,9 @@ public class GameStateVP400
 
 						int nextAvailable = dqJson ["ct"].AsInt;
 						isDailyQuest = (dqJson ["dd"].AsInt == 1);
-						dailyQuests = new DailyQuests(nextAvailable, 3);
+						dailyQuests = new DailyQuests(nextAvailable, Chapter.MAX_DAILY_QUESTS);
 
-						for(int k = 0; k < 3; k++){ 
+						for(int k = 0; k < Chapter.MAX_DAILY_QUESTS; k++){ 
 							// Exactly three daily quests are read. A shorter "ar" array fails
 							// here.
 							JSONNode node = dqArr [k];
@@ -908,7 +908,7 @@ public class GameStateVP400
 				dNode ["dd"] = (c.isDailyQuest () ? "1" : "0");
 				DailyQuests dq = c.getDailyQuests ();
 				JSONArray dqArr = new JSONArray ();
-				for (int k = 0; k < 3; k++) {
+				for (int k = 0; k < Chapter.MAX_DAILY_QUESTS; k++) {
 					DailyQuests.DQ currentDQ = dq.arr [k];
 					SimpleJSON.JSONNode curDQNode = new SimpleJSON.JSONClass ();
 					curDQNode ["rt"] = currentDQ.rewardTID.ToStringAsInt ();

@@ -326,7 +326,7 @@ public class MovableItemFinishBehaviour {
 				originNodeInfo.model = BaseModel<BigMapNodeModel>.getByTID(toInfo.getType(),toInfo.getPlayerLevel());
 				originNodeInfo.crowns = toInfo.getCrowns();
 				// The node is marked online for 120 seconds from now.
-				originNodeInfo.online = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 120;
+				originNodeInfo.online = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Constants.ONLINE_TIME_REFRESH;
 				originNodeInfo.shieldCompleteTime = toInfo.getShieldCT();
 			} else{
 				return;
@@ -343,7 +343,7 @@ public class MovableItemFinishBehaviour {
 				originNodeInfo.playerName = moveInfo.name;
 				originNodeInfo.model = BaseModel<BigMapNodeModel>.getByTID(nodeI.getType(),nodeI.getPlayerLevel());
 				originNodeInfo.crowns = nodeI.getCrowns();
-				originNodeInfo.online = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 120;
+				originNodeInfo.online = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Constants.ONLINE_TIME_REFRESH;
 				originNodeInfo.shieldCompleteTime = nodeI.getShieldCT();
 			}
 

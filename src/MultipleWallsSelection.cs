@@ -94,7 +94,7 @@ public class MultipleWallsSelection
 	/// </summary>
 	public bool moveWalls(Point gridDelta)
 	{
-		moveBy(gridDelta * 4);
+		moveBy(gridDelta * Constants.SMALL_TILE_PER_BIG_TILE);
 		return checkCanBuild();
 	}
 

@@ -29,7 +29,7 @@ public class QuestGuy : MonoBehaviour
 
     {
         Point p = bmCell.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);
-        Point clossestCell = new Point(p.x * 37, p.y * 37);
+        Point clossestCell = new Point(p.x * Constants.BIG_MAP_SECTOR_NUM_BIG_TILES_ROW, p.y * Constants.BIG_MAP_SECTOR_NUM_BIG_TILES_COL);
         clossestCell.set(clossestCell.x + 18f, clossestCell.y + 18f);
         return clossestCell;
     }

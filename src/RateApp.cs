@@ -44,7 +44,7 @@ public class RateApp {
 		int timesGeneralShown = increaseTimesShown();
 		// This saves the value that increaseTimesShown has already written.
 		Singleton<SaveSys>.Instance.setString("RATE_APP_CURRENT_LATER", "" + timesGeneralShown, SaveSys.Mode.LocalAndServer);
-		if (timesGeneralShown < 3) {
+		if (timesGeneralShown < RateAppLogic.MaxTimes) {
 			// Each refusal pushes the next prompt one more day away (1 day, then 2); from the
 			// third on, no new time is stored.
 			double nextTimeShown = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + (60 * 60 * 24) * timesGeneralShown;        

@@ -155,7 +155,7 @@ public class TouchOnBattleMapEntity : TouchDelegate {
                 } else {
                     // One hierarchy grid step is four cells of the map grid: a delta of (1, -2)
                     // moves the cell by (4, -8).
-                    setGridPosition (_battleMapEntitySelected.getCell () + gridDelta * 4);
+                    setGridPosition (_battleMapEntitySelected.getCell () + gridDelta * Constants.SMALL_TILE_PER_BIG_TILE);
 
                     _canBuild = _buildingManager.checkIfCanBuild (_battleMapEntitySelected);
                     _battleMapEntitySelected.getController ().setCanBuild (_canBuild);

@@ -132,7 +132,7 @@ public class TutorialBigMap : MonoBehaviour {
             // above the player (0, 2) is removed first, so the tutorial node can replace it.
             if (cellId == cell)
             {
-                Point nodePosition = playerPosition + new Point(0, 2);
+                Point nodePosition = playerPosition + new Point(TutorialBattle.TUT_BASE_OFFSET_FROM_MP_X, TutorialBattle.TUT_BASE_OFFSET_FROM_MP_Y);
                 
                 BigMapNodeInfo validNode = SingletonMono<BigMap>.Instance.getGraph().getNodeInfo(nodePosition);
                 if (validNode != null)
@@ -330,7 +330,7 @@ public class TutorialBigMap : MonoBehaviour {
         Point playerPosition = mainPlayer.getPlayerInfo().getMapCell();
         // Same position as the tutorial node in onCellLoaded, so whatever node is there gets
         // removed.
-        Point nodePosition = playerPosition + new Point(0, 2);
+        Point nodePosition = playerPosition + new Point(TutorialBattle.TUT_BASE_OFFSET_FROM_MP_X, TutorialBattle.TUT_BASE_OFFSET_FROM_MP_Y);
         
         BigMapNodeInfo nextPlayerNode = SingletonMono<BigMap>.Instance.getGraph().getNodeInfo(nodePosition);
         if (nextPlayerNode != null)

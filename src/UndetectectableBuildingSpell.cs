@@ -36,8 +36,8 @@ public class UndetectectableBuildingSpell : Spell {
         Point p = GridExtensions.gridSpaceToGridSpace(target.cell, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
 		int x = p.x;
 		int y = p.y;
-        int wmax = target.buildingModel.Width / 4;
-        int hmax = target.buildingModel.Height / 4;
+        int wmax = target.buildingModel.Width / Constants.SMALL_TILE_PER_BIG_TILE;
+        int hmax = target.buildingModel.Height / Constants.SMALL_TILE_PER_BIG_TILE;
 
 		if ( !recoverPreviousTID ) {
             // Saves the old values of the footprint plus a one-cell border so they can be

@@ -2066,7 +2066,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
     public override Vector2 getCenter()
     {
         //NOTE: Be aware that entities that override this method will alter the pos2cell calculations.
-        return position + ((TileUtils.convertCellInUnitDist(cellsCollH, cellsCollW) / 2) - (new Vector2(0.275f, 0.16375f) / 2));
+        return position + ((TileUtils.convertCellInUnitDist(cellsCollH, cellsCollW) / 2) - (new Vector2(Constants.BATTLE_MAP_TILE_SIZE_X, Constants.BATTLE_MAP_TILE_SIZE_Y) / 2));
     }
 
     public override Point getBlockingCenterCell()

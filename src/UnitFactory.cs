@@ -101,8 +101,8 @@ public class UnitFactory {
     /// </summary>
     public Vector3 getSpriteLocalPosition(int cellWidth, int cellHeight, Sprite sprite, UnitModel unitModel)
     {
-		float x = (float)cellWidth / 2f*0.275f - 0.1375f;
-		float yOffset = (float)cellWidth / 2f * 0.16375f;
+		float x = (float)cellWidth / 2f*Constants.BATTLE_MAP_TILE_SIZE_X - Constants.HALF_TILE_SIZE_X;
+		float yOffset = (float)cellWidth / 2f * Constants.BATTLE_MAP_TILE_SIZE_Y;
 		return new Vector3(x, -yOffset, 0);
     }
 

@@ -29,7 +29,7 @@ public class GetServerStatusTask : DownloadTask {
 			SemanticVersion serverVer = new SemanticVersion(gss.getGameVersion());
 			// The client version is fixed here; any difference from the server, newer or older,
 			// forces an update.
-			int verCompare = serverVer.CompareTo(new SemanticVersion("0.1.82"));
+			int verCompare = serverVer.CompareTo(new SemanticVersion(Constants.gameVersion));
 			// The clock starts before the maintenance check because remainingTimeSec depends on
 			// it.
 			SingletonMono<GlobalTimePlanner>.Instance.startWithServerTimeSec(gss.getServerTimeSec());

@@ -450,7 +450,7 @@ namespace Warlanders.Networking
 		public static string REMOTE_SERVER_SELECTOR =
 			"http://" 
 		+HOST + "/url?v="
-			+ "0.1.82"
+			+ Constants.gameVersion
 		;
 
 		//List of Uri

@@ -60,7 +60,7 @@ namespace Warlanders.Networking
             double timeNowSec = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
             this.timerCT = timeNowSec;
             // The first presence update goes out 110 s after setup.
-            setOnlineCt = timeNowSec + 110;
+            setOnlineCt = timeNowSec + Constants.ONLINE_TIME_REFRESH_INTERVAL;
             StartCoroutine(updatePerSecCo());
             this.enabled = true;
         }
@@ -95,7 +95,7 @@ namespace Warlanders.Networking
                     double lastGameTouchTS = SingletonMono<TouchController>.Instance.getLastGameTouchTS();
                     // The question is due 180 s after the last game touch, or 180 s after setup if
                     // no touch has been recorded (timestamp 0).
-                    double questionStartTS = (lastGameTouchTS > 0 ? lastGameTouchTS : timerCT) + 180;
+                    double questionStartTS = (lastGameTouchTS > 0 ? lastGameTouchTS : timerCT) + Constants.AUTO_ARE_YOU_HERE_SEC;
                     if (SingletonMono<GlobalTimePlanner>.Instance.isComplete(questionStartTS))
                     {
                         setState(State.questionUserHere);
@@ -106,8 +106,8 @@ namespace Warlanders.Networking
                     // session end of 1120, so each update reaches 10 s past the next one.
                     if (timeleftOnline < 0)
                     {
-                        setOnlineCt = (int) SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 110f;
-                        double sessionEndTime = (int) SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 120;
+                        setOnlineCt = (int) SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Constants.ONLINE_TIME_REFRESH_INTERVAL;
+                        double sessionEndTime = (int) SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Constants.ONLINE_TIME_REFRESH;
                         Point pos = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell();
                         // SimpleJSON creates the nested "m" and "n" objects on assignment.
                         // Coordinates and the end time are sent as strings.
@@ -133,7 +133,7 @@ namespace Warlanders.Networking
 
                     }, false);
                     // timerCT is reused here as the 30 s answer deadline.
-                    timerCT = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 30;
+                    timerCT = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Constants.AUTO_DISCONECT_SEC;
                     setState(State.waitUserAnswerHere);
                     break;
                 case GameClientStatus.State.waitUserAnswerHere:

@@ -30,7 +30,7 @@ namespace PelriTor.Framework.Scheduler {
 	}
 	public class Scheduler {
 		public const int FPS = 60;
-		public const int m_fixedFrameDuration = 1000/60; //trying to run game logic at 60fps, so have frames of 16ms
+		public const int m_fixedFrameDuration = 1000/FPS; //trying to run game logic at 60fps, so have frames of 16ms
 	public const int RENDER_TASK_ID = 1;
     public Scheduler(UnityEngine.Logger logger)
     {
