@@ -112,9 +112,9 @@ public class BHUDLevel : BHUD
         }
         else if(tid == TID.TID_BUILDING_RESEARCH_LAB)
         {
-            ResearchLab spell = _bmEntity as ResearchLab;
-            spell.OnRegisterListenersHandler += onRegisterListenersHandler;
-            spell.OnUnRegisterListenersHandler += onRemoveListenersHandler;
+            ResearchLab lab = _bmEntity as ResearchLab;
+            lab.OnRegisterListenersHandler += onRegisterListenersHandler;
+            lab.OnUnRegisterListenersHandler += onRemoveListenersHandler;
             onRegisterListenersHandler();
         }
 
@@ -165,12 +165,12 @@ public class BHUDLevel : BHUD
     {
         if(_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_RESEARCH_LAB)
         {
-            ResearchLab spell = _bmEntity as ResearchLab;
-            spell.OnResearchStart += onResearchStart;
-            spell.OnResearchFinish += onResearchFinish;
+            ResearchLab lab = _bmEntity as ResearchLab;
+            lab.OnResearchStart += onResearchStart;
+            lab.OnResearchFinish += onResearchFinish;
             // Sets the state from the current research status so the label matches it right after
             // subscribing.
-            if(spell.isResearchingOn())
+            if(lab.isResearchingOn())
             {
                 onResearchStart(TID.TID_BUILDING_RESEARCH_LAB,null);
             }
@@ -189,12 +189,12 @@ public class BHUDLevel : BHUD
     {
         if(_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_RESEARCH_LAB)
         {
-            ResearchLab spell = _bmEntity as ResearchLab;
-            spell.OnResearchStart -= onResearchStart;
+            ResearchLab lab = _bmEntity as ResearchLab;
+            lab.OnResearchStart -= onResearchStart;
             // onResearchPause is removed here but never added in this file, so this removal has no
             // effect unless it is added somewhere else.
-            spell.OnResearchPause -= onResearchPause;
-            spell.OnResearchFinish -= onResearchFinish;
+            lab.OnResearchPause -= onResearchPause;
+            lab.OnResearchFinish -= onResearchFinish;
         }
         else if(UnitProductionManager.Instance != null)
         {

@@ -316,8 +316,8 @@ public class BHUDName : BHUD
         }
         else
         {
-            ResearchLab TID = _bmEntity as ResearchLab;
-            if (TID != null && TID.isResearchingOn())
+            ResearchLab researchLab = _bmEntity as ResearchLab;
+            if (researchLab != null && researchLab.isResearchingOn())
             {
                 moveUp();
             }
@@ -362,8 +362,8 @@ public class BHUDName : BHUD
         // lower a label that production still needs raised.
         if (TID != TID.TID_BUILDING_RESEARCH_LAB)
         {
-            var isProductionNotOn = SingletonMono<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
-            if (isProductionNotOn)
+            var isProductionOn = SingletonMono<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
+            if (isProductionOn)
             {
                 return;
             }

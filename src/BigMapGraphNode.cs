@@ -499,11 +499,11 @@ public class BigMapGraphNode : GraphNodeEntity
         // Animation timing is scaled by 1/30, so 30 units of source timing make up one second.
         const float TIMING_SCALE = 1 / 30.0f;
         const short FPS = 60;
-        const short playId = -1;
+        const short actionFrame = -1;
 
         try
         {
-            if(animSys.loadAnimation(buildingName_anim, buildingAnim, spInfo, looping, TIMING_SCALE, FPS, playId))
+            if(animSys.loadAnimation(buildingName_anim, buildingAnim, spInfo, looping, TIMING_SCALE, FPS, actionFrame))
             {
                 Log.i("Building Animation Loaded" + buildingName_anim);
             }

@@ -479,8 +479,7 @@ public class BigMapGraphNodeGUI : MonoBehaviour
     {
         var bigMapNodeInfo = node.getBigMapNodeInfo();
         var honorPoints = bigMapNodeInfo.honorPoints;
-        HonorModel _lastHonorModel = HonorModel.getHonorModel(honorPoints);
-        var nextHonorModel = _lastHonorModel;
+        var nextHonorModel = HonorModel.getHonorModel(honorPoints);
         var model = bigMapNodeInfo.model;
         // Reference comparison against the last applied honor tier: if the tier has not changed,
         // the sprites, title and decorations are left as they are, so repeated calls cost nothing.

@@ -150,8 +150,8 @@ public class Building : BattleMapGameEntity {
 	/// an already destroyed building are ignored.
 	/// </summary>
 	protected override void takeHitPoints(int val) {
-		bool wasDestroyed = this.hitPoints > 0;
-		if (wasDestroyed) {
+		bool wasAlive = this.hitPoints > 0;
+		if (wasAlive) {
 			base.takeHitPoints(val);
 
 			BattleMapGameEntity.onBuildingTakeHitPoints(this);
@@ -185,9 +185,9 @@ public class Building : BattleMapGameEntity {
 		case MessageType.Msg_TakeHitPoints:
 			// Checked before the hit so Msg_YouKillMe is sent only to the sender of the killing
 			// blow.
-			bool wasDestroyed = this.hitPoints > 0;
+			bool wasAlive = this.hitPoints > 0;
 			takeHitPoints((int)msg.extraInfo);
-			if (wasDestroyed && this.hitPoints <= 0) {
+			if (wasAlive && this.hitPoints <= 0) {
 				MessageDispatcher.Instance.DispatchMsg(0, this.getID(), msg.sender, MessageType.Msg_YouKillMe, null, true, true);
 			}
 			return true;
@@ -273,12 +273,12 @@ public class Building : BattleMapGameEntity {
 	 * Return's true if animation and transform exists and can be loaded
 	 */
 	public bool loadAnimation(string buildingName_anim, string buildingAnim, SpriteInfo spInfo, bool looping) {
-		float frame_rate = 0.5f;
-		short firstFrame = 60;
-		short frames = -1;
+		float speed = 0.5f;
+		short fps = 60;
+		short actionFrame = -1;
 
 		try {
-			if (this.animSys.loadAnimation(buildingName_anim, buildingAnim, spInfo, looping, frame_rate, firstFrame, frames)) {
+			if (this.animSys.loadAnimation(buildingName_anim, buildingAnim, spInfo, looping, speed, fps, actionFrame)) {
 			}
 		} catch (UnityException e) {
 			Debug.LogError(e);

@@ -34,12 +34,12 @@ public class BuildingGraphic : MonoBehaviour {
         var TID = bmEntity.getCommonModel().getTID();
         // Only buildings and traps get upgrade, placement and can-build hooks; other entities in
         // the village or scout scene get only selection.
-        bool isBRTrapbatory = TIDExtensions.isBuilding(TID) || TIDExtensions.isTrap(TID);
+        bool isBuildingOrTrap = TIDExtensions.isBuilding(TID) || TIDExtensions.isTrap(TID);
         // Village and scout scenes allow selecting and moving; attack and replay only need upgrade
         // visuals and the storage image.
         if (SingletonMono<SceneManager>.Instance.isVillage() || SingletonMono<SceneManager>.Instance.isScout()) {
             bmEntity.getListenersInterface().addSelectedListener(setSelected, 1);
-            if (isBRTrapbatory) {
+            if (isBuildingOrTrap) {
                 bmEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
                 bmEntity.getListenersInterface().addBuildingLeftInARightPositionListener(checkLayer, 1);
                 bmEntity.getListenersInterface().addCanBuildListener(canBuildHandler, 1);
@@ -61,7 +61,7 @@ public class BuildingGraphic : MonoBehaviour {
             }
         }
         else if (SingletonMono<SceneManager>.Instance.isAttackOrReplay()) {
-            if (isBRTrapbatory) {
+            if (isBuildingOrTrap) {
                 bmEntity.getListenersInterface().addStartUpgradeListener(startUpgrade);
                 bmEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
             }

@@ -34,15 +34,15 @@ public class EndBattleButton : MonoBehaviour
         {
             _confirmation = false;
             GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "End battle";
-            var greenSprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite("gui_long_red_button");
-            GetComponent<UnityEngine.UI.Image>().sprite = greenSprite;
+            var redSprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite("gui_long_red_button");
+            GetComponent<UnityEngine.UI.Image>().sprite = redSprite;
         }
         else
         {
             _confirmation = true;
             GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "Are You Sure?";
-            var orangeSprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite("gui_long_green_button");
-            GetComponent<UnityEngine.UI.Image>().sprite = orangeSprite;
+            var greenSprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite("gui_long_green_button");
+            GetComponent<UnityEngine.UI.Image>().sprite = greenSprite;
 
         }
     }

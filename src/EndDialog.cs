@@ -56,19 +56,19 @@ public class EndDialog : GUIElement
         {
             EffectManager.Instance.addEffectAndPlay("LostBattle", 0f, 0f, 0f, 0f, 0f, null);
         }
-        int curPercentageStars = battleInfo.getCurStars();
+        int curStars = battleInfo.getCurStars();
         float curPercentageDestroy = battleInfo.getCurPercentageDestroyed();
 
         // Uses Unity's object bool check, so the star counter is skipped when the dialog has no
         // StarCounter child.
         if (_damageAndStars)
         {
-            _damageAndStars.updateData(curPercentageStars, curPercentageDestroy);
+            _damageAndStars.updateData(curStars, curPercentageDestroy);
         }
 
         
         var text = transform.Find("Dialog/Header/Text").GetComponent<TextMeshProUGUI>();
-        if (curPercentageStars > 0)
+        if (curStars > 0)
         {
             text.text = TextModel.findByNameAndReplaceLbs(TID.TID_WORD_VICTORY);
             text.color = new Vector4(115f / 255, 225 / 255f, 88 / 255f, 1f);
