@@ -23,11 +23,11 @@ public class AreaQuestSys : QuestSys
     {
         // The default is "0". A saved value that is blank once trimmed also gives 0.
         // Convert.ToInt32 throws FormatException on any other non-numeric text.
-        string @string = Singleton<SaveSys>.Instance.getString("TOTAL_AREA_QUEST_COMPLETED", "0", SaveSys.Mode.Local);
-        @string = @string.Trim();
-        if (!string.IsNullOrEmpty(@string))
+        string savedCount = Singleton<SaveSys>.Instance.getString("TOTAL_AREA_QUEST_COMPLETED", "0", SaveSys.Mode.Local);
+        savedCount = savedCount.Trim();
+        if (!string.IsNullOrEmpty(savedCount))
         {
-            questCompleteCount = Convert.ToInt32(@string);
+            questCompleteCount = Convert.ToInt32(savedCount);
         }
         else
         {
@@ -73,10 +73,10 @@ public class AreaQuestSys : QuestSys
     public override void progressQuest()
     {
         base.progressQuest();
-        bool flag = SingletonMono<SceneManager>.Instance.isAttack();
+        bool isAttack = SingletonMono<SceneManager>.Instance.isAttack();
         // During an attack, progress is sent to the server only after the battle has ended.
         // Outside an attack it is sent every time.
-        if (!flag || (flag && SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().isBattleEnded()))
+        if (!isAttack || (isAttack && SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().isBattleEnded()))
         {
             sendCmd();
         }
@@ -103,26 +103,26 @@ public class AreaQuestSys : QuestSys
         List<TID> list = new List<TID>(rewards.Keys);
         for (int i = 0; i < list.Count; i++)
         {
-            TID tID = list[i];
-            EResource resource = ResourceManager.TIDToEResource(tID);
-            int num = rewards[tID];
-            int num2 = mainPlayer.getResourceM().modifyCurrentValue(resource, num, null);
+            TID rewardTID = list[i];
+            EResource resource = ResourceManager.TIDToEResource(rewardTID);
+            int amount = rewards[rewardTID];
+            int leftOver = mainPlayer.getResourceM().modifyCurrentValue(resource, amount, null);
             // The amount left over is taken off what gets reported. For example, a reward of 100
             // with 30 left over is reported as 70.
-            if (num2 > 0)
+            if (leftOver > 0)
             {
-                rewards[tID] = num - num2;
+                rewards[rewardTID] = amount - leftOver;
             }
         }
         // There are four fixed slots, all starting at "0". If resourceRewardsAsArr returned more
         // than 4 values, the copy would throw IndexOutOfRangeException.
-        string[] array = new string[4] { "0", "0", "0", "0" };
-        int[] array2 = ResourceManager.resourceRewardsAsArr(rewards);
-        for (int j = 0; j < array2.Length; j++)
+        string[] resourceArgs = new string[4] { "0", "0", "0", "0" };
+        int[] rewardAmounts = ResourceManager.resourceRewardsAsArr(rewards);
+        for (int j = 0; j < rewardAmounts.Length; j++)
         {
-            array[j] = array2[j].ToString();
+            resourceArgs[j] = rewardAmounts[j].ToString();
         }
-        Client.sendCmd(CMD.AddResource, array);
+        Client.sendCmd(CMD.AddResource, resourceArgs);
         // The counter goes up and the trigger fires only after AddResource has been sent.
         incQuestCompleteCounter();
         Singleton<DataPersistent>.Instance.getMainPlayer().getTriggerSys()
