@@ -94,19 +94,19 @@ public class BuildingManager : Singleton<BuildingManager>
 
 	public void addCurrentEntity()
 	{
-		bool flag = false;
+		bool isFromItem = false;
 		DefenseBuilding defenseBuilding = _currentEntity as DefenseBuilding;
 		if (defenseBuilding != null)
 		{
-			flag = defenseBuilding.isFromItem();
+			isFromItem = defenseBuilding.isFromItem();
 		}
 		// Buildings that come from an item skip the cost and builder checks and start building
 		// directly. Any other building is placed only if checkUpgradeEntity accepts it.
-		if (!flag && !checkUpgradeEntity(_currentEntity, true))
+		if (!isFromItem && !checkUpgradeEntity(_currentEntity, true))
 		{
 			return;
 		}
-		if (flag)
+		if (isFromItem)
 		{
 			startUpgrade(_currentEntity, true);
 		}
@@ -122,12 +122,12 @@ public class BuildingManager : Singleton<BuildingManager>
 		SingletonMono<GUIManager>.Instance.updateShopData();
 		// Read before _currentEntity is cleared, because both the wall test and the cell it uses
 		// depend on that field.
-		bool flag2 = _currentEntity.getCommonModel().getTID() == TID.TID_BUILDING_WALL;
+		bool isWall = _currentEntity.getCommonModel().getTID() == TID.TID_BUILDING_WALL;
 		Point cell = _currentEntity.cell;
 		SingletonMono<GUIManager>.Instance.showSharedConfirmationButtons(_currentEntity, false);
 		_currentEntity = null;
 		_newEntity = false;
-		if (!flag2)
+		if (!isWall)
 		{
 			return;
 		}
@@ -272,9 +272,9 @@ public class BuildingManager : Singleton<BuildingManager>
 			// Assumes the entity is an environment entity. The cast throws for any other type that
 			// fails this check.
 			int townHallLevel = ((EnvironmentEntity)entity).envModel.TownHallLevel;
-			KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>("<level>", townHallLevel.ToString());
-			string text2 = TextModel.findByNameAndReplaceLbs(TID.TID_CANT_REMOVE_REQUIRES_TOWNHALL_LEVEL, keyValuePair);
-			SingletonMono<BothGUIManager>.Instance.showMessage(text2, Color.red);
+			KeyValuePair<string, string> levelLabel = new KeyValuePair<string, string>("<level>", townHallLevel.ToString());
+			string message = TextModel.findByNameAndReplaceLbs(TID.TID_CANT_REMOVE_REQUIRES_TOWNHALL_LEVEL, levelLabel);
+			SingletonMono<BothGUIManager>.Instance.showMessage(message, Color.red);
 			return false;
 		}
 		if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, cost))
@@ -295,18 +295,18 @@ public class BuildingManager : Singleton<BuildingManager>
 	{
 		// The gem price is worked out once, here, and stored in a field. Whichever accept callback
 		// runs later spends this stored price, not a recalculated one.
-		int num = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(res);
-		_gems = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForResource(res, num);
-		GUIConfirmationDialogInfo gUIConfirmationDialogInfo = new GUIConfirmationDialogInfo();
-		gUIConfirmationDialogInfo.oneButton = true;
-		gUIConfirmationDialogInfo.headerText = TID.TID_BUY_MISSING_RESOURCE_HEADER;
-		gUIConfirmationDialogInfo.headerParameters.Add(new KeyValuePair<string, string>("<resource>", res.ToString()));
-		gUIConfirmationDialogInfo.mainText = TID.TID_BUY_MISSING_RESOURCE;
-		gUIConfirmationDialogInfo.mainTextParameters.Add(new KeyValuePair<string, string>("<resource>", res.ToString()));
-		gUIConfirmationDialogInfo.acceptMethod = onAccept;
-		gUIConfirmationDialogInfo.buttonAmountMethod = getGemsByCost;
-		gUIConfirmationDialogInfo.cancelMethod = deleteBuildingIfCreating;
-		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(gUIConfirmationDialogInfo);
+		int missingAmount = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(res);
+		_gems = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForResource(res, missingAmount);
+		GUIConfirmationDialogInfo dialogInfo = new GUIConfirmationDialogInfo();
+		dialogInfo.oneButton = true;
+		dialogInfo.headerText = TID.TID_BUY_MISSING_RESOURCE_HEADER;
+		dialogInfo.headerParameters.Add(new KeyValuePair<string, string>("<resource>", res.ToString()));
+		dialogInfo.mainText = TID.TID_BUY_MISSING_RESOURCE;
+		dialogInfo.mainTextParameters.Add(new KeyValuePair<string, string>("<resource>", res.ToString()));
+		dialogInfo.acceptMethod = onAccept;
+		dialogInfo.buttonAmountMethod = getGemsByCost;
+		dialogInfo.cancelMethod = deleteBuildingIfCreating;
+		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(dialogInfo);
 	}
 
 	public int getGemsByCost()
@@ -326,17 +326,17 @@ public class BuildingManager : Singleton<BuildingManager>
 			SingletonMono<GUIManager>.Instance.hideDialog();
 		}
 		EResource entityLevelResources;
-		int num;
+		int cost;
 		if (!_checkSecondaryResources)
 		{
 			entityLevelResources = _currentEntity.getCommonModel().getResourceCost();
 			if (_state == BuildingMState.creating)
 			{
-				num = _currentEntity.getCommonModel().getCost();
+				cost = _currentEntity.getCommonModel().getCost();
 			}
 			else
 			{
-				num = _currentEntity.getCommonModel().getUpgradeCost();
+				cost = _currentEntity.getCommonModel().getUpgradeCost();
 			}
 		}
 		else
@@ -344,18 +344,18 @@ public class BuildingManager : Singleton<BuildingManager>
 			entityLevelResources = _currentEntity.getCommonModel().getResourceCost2();
 			if (_state == BuildingMState.creating)
 			{
-				num = _currentEntity.getCommonModel().getCost2();
+				cost = _currentEntity.getCommonModel().getCost2();
 			}
 			else
 			{
-				num = _currentEntity.getCommonModel().getUpgradeCost2();
+				cost = _currentEntity.getCommonModel().getUpgradeCost2();
 			}
 			_checkSecondaryResources = false;
 		}
 		// Buying is refused if the full cost would exceed what the storage can hold at most,
 		// because the purchased amount could not be kept. A building that was being placed is
 		// discarded in that case.
-		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(entityLevelResources, num))
+		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(entityLevelResources, cost))
 		{
 			if (_state == BuildingMState.creating)
 			{
@@ -375,13 +375,13 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			// Only the missing difference is bought. Example: a cost of 500 with 320 in stock buys
 			// 180.
-			int num2 = num - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(entityLevelResources);
-			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(entityLevelResources).ToStringAsInt(), num2.ToString());
-			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(entityLevelResources, num2, null);
-			bool flag = _currentEntity.getController().isPreCreating();
+			int missingAmount = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(entityLevelResources);
+			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(entityLevelResources).ToStringAsInt(), missingAmount.ToString());
+			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(entityLevelResources, missingAmount, null);
+			bool isPreCreating = _currentEntity.getController().isPreCreating();
 			// A building still waiting to be placed must go back through addCurrentEntity, which
 			// charges for it and adds it to the map. Otherwise the original check is repeated.
-			if (!flag && (_state == BuildingMState.creating || _state == BuildingMState.upgrading))
+			if (!isPreCreating && (_state == BuildingMState.creating || _state == BuildingMState.upgrading))
 			{
 				checkUpgradeEntity(_currentEntity, (_state == BuildingMState.creating) ? true : false);
 			}
@@ -389,7 +389,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			{
 				checkRemoveEntity(_currentEntity);
 			}
-			else if (flag)
+			else if (isPreCreating)
 			{
 				addCurrentEntity();
 			}
@@ -414,18 +414,18 @@ public class BuildingManager : Singleton<BuildingManager>
 		_lastCost = 0;
 		_lastCost2 = 0;
 		int mainBaseLevel = Singleton<BuildingManager>.Instance.getMainBaseLevel();
-		for (int num = wallsSelected.Count - 1; num >= 0; num--)
+		for (int i = wallsSelected.Count - 1; i >= 0; i--)
 		{
 			// A wall counts only if it is below its last level and the town hall level its next
 			// level requires has been reached. Walls that are not eligible add nothing to the
 			// totals.
-			if (wallsSelected[num].getCommonModel().getLastLevel().getLevel() != wallsSelected[num].getCommonModel().getLevel() && wallsSelected[num].getCommonModel().getNextLevel().getTHLevel() <= mainBaseLevel)
+			if (wallsSelected[i].getCommonModel().getLastLevel().getLevel() != wallsSelected[i].getCommonModel().getLevel() && wallsSelected[i].getCommonModel().getNextLevel().getTHLevel() <= mainBaseLevel)
 			{
-				_lastCost += wallsSelected[num].getCommonModel().getUpgradeCost();
-				_lastCost2 += wallsSelected[num].getCommonModel().getUpgradeCost2();
-				if (wallsSelected[num].getCommonModel().getUpgradeCost2() > 0)
+				_lastCost += wallsSelected[i].getCommonModel().getUpgradeCost();
+				_lastCost2 += wallsSelected[i].getCommonModel().getUpgradeCost2();
+				if (wallsSelected[i].getCommonModel().getUpgradeCost2() > 0)
 				{
-					_lastRes2 = wallsSelected[num].getCommonModel().getResourceCost2();
+					_lastRes2 = wallsSelected[i].getCommonModel().getResourceCost2();
 				}
 			}
 		}
@@ -450,25 +450,25 @@ public class BuildingManager : Singleton<BuildingManager>
 			notFreeBuilder(null);
 			return false;
 		}
-		GUIConfirmationDialogInfo gUIConfirmationDialogInfo = new GUIConfirmationDialogInfo();
-		gUIConfirmationDialogInfo.headerText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_HEADER;
+		GUIConfirmationDialogInfo dialogInfo = new GUIConfirmationDialogInfo();
+		dialogInfo.headerText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_HEADER;
 		List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
 		list.Add(new KeyValuePair<string, string>("<current>", _lastCost.ToString()));
 		list.Add(new KeyValuePair<string, string>("<name>", ResourceManager.EresourceToString(_lastRes)));
 		if (_lastCost2 <= 0)
 		{
-			gUIConfirmationDialogInfo.mainText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_ONE_RESOURCE;
+			dialogInfo.mainText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_ONE_RESOURCE;
 		}
 		else
 		{
 			list.Add(new KeyValuePair<string, string>("<count>", _lastCost2.ToString()));
 			list.Add(new KeyValuePair<string, string>("<name1>", ResourceManager.EresourceToString(_lastRes2)));
-			gUIConfirmationDialogInfo.mainText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_TWO_RESOURCE;
+			dialogInfo.mainText = TID.TID_UPGRADE_MULTIPLE_WALLS_CONFIRM_TWO_RESOURCE;
 		}
-		gUIConfirmationDialogInfo.mainTextParameters = list;
-		gUIConfirmationDialogInfo.oneButton = false;
-		gUIConfirmationDialogInfo.acceptMethod = acceptUpgradeMultipleWalls;
-		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(gUIConfirmationDialogInfo);
+		dialogInfo.mainTextParameters = list;
+		dialogInfo.oneButton = false;
+		dialogInfo.acceptMethod = acceptUpgradeMultipleWalls;
+		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(dialogInfo);
 		return true;
 	}
 
@@ -478,16 +478,16 @@ public class BuildingManager : Singleton<BuildingManager>
 		// that was priced and the list that gets upgraded can therefore differ if the selection
 		// changed in between.
 		List<Wall> wallsSelectedCanBeUpgraded = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getWallsSelection().getWallsSelectedCanBeUpgraded();
-		JSONArray jSONArray = new JSONArray();
-		for (int num = wallsSelectedCanBeUpgraded.Count - 1; num >= 0; num--)
+		JSONArray wallIDs = new JSONArray();
+		for (int i = wallsSelectedCanBeUpgraded.Count - 1; i >= 0; i--)
 		{
-			upgradeSingleWall(wallsSelectedCanBeUpgraded[num]);
-			jSONArray.Add(wallsSelectedCanBeUpgraded[num].getID().ToString());
+			upgradeSingleWall(wallsSelectedCanBeUpgraded[i]);
+			wallIDs.Add(wallsSelectedCanBeUpgraded[i].getID().ToString());
 		}
 		CMD commandNameCode = CMD.UpgradeMultipleBuildings;
 		// All the walls upgraded by this accept go to the server as one command holding a JSON
 		// array of their IDs.
-		Client.sendCmd(commandNameCode, jSONArray.ToString());
+		Client.sendCmd(commandNameCode, wallIDs.ToString());
 		SingletonMono<GUIManager>.Instance.resetButtons(true);
 		SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getWallsSelection().updateWallsCanBeUpgraded();
 	}
@@ -525,10 +525,10 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			SingletonMono<GUIManager>.Instance.hideDialog();
 		}
-		int num = (_checkSecondaryResources ? _lastCost2 : _lastCost);
-		EResource eResource = (_checkSecondaryResources ? _lastRes2 : _lastRes);
+		int cost = (_checkSecondaryResources ? _lastCost2 : _lastCost);
+		EResource resource = (_checkSecondaryResources ? _lastRes2 : _lastRes);
 		_checkSecondaryResources = false;
-		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(eResource, num))
+		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, cost))
 		{
 			if (SingletonMono<GUIManager>.Instance != null)
 			{
@@ -542,9 +542,9 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		else
 		{
-			int num2 = num - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(eResource);
-			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(eResource).ToStringAsInt(), num2.ToString());
-			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(eResource, num2, null);
+			int missingAmount = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resource);
+			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(resource).ToStringAsInt(), missingAmount.ToString());
+			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resource, missingAmount, null);
 			checkUpgradeWalls();
 		}
 	}
@@ -572,9 +572,9 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		else
 		{
-			int num = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
-			Client.sendCmd(CMD.BuyResources, this, ((int)resourceModel.TID).ToString(), num.ToString());
-			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, num, null);
+			int missingAmount = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
+			Client.sendCmd(CMD.BuyResources, this, ((int)resourceModel.TID).ToString(), missingAmount.ToString());
+			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, missingAmount, null);
 			checkRemoveEntity(_currentEntity);
 			SingletonMono<GUIManager>.Instance.showButtons(_currentEntity, false);
 		}
@@ -587,17 +587,17 @@ public class BuildingManager : Singleton<BuildingManager>
 	public void notFreeBuilder(BattleMapGameEntity entity)
 	{
 		_lastEntity = getWorkersManager().getEntityWithMinCompleteTime();
-		GUIConfirmationDialogInfo gUIConfirmationDialogInfo = new GUIConfirmationDialogInfo();
-		gUIConfirmationDialogInfo.headerText = TID.TID_BUILDER_BUSY_HEADER;
+		GUIConfirmationDialogInfo dialogInfo = new GUIConfirmationDialogInfo();
+		dialogInfo.headerText = TID.TID_BUILDER_BUSY_HEADER;
 		int costToFinishNow = _lastEntity.getController().getCostToFinishNow();
-		gUIConfirmationDialogInfo.mainText = TID.TID_BUILDER_BUSY;
-		gUIConfirmationDialogInfo.mainTextParameters.Add(new KeyValuePair<string, string>("<numberToUpdate>", costToFinishNow.ToString()));
-		gUIConfirmationDialogInfo.updateText = true;
-		gUIConfirmationDialogInfo.methodUpdateText = _lastEntity.getController().getCostToFinishNow;
-		gUIConfirmationDialogInfo.buttonAmountMethod = _lastEntity.getController().getCostToFinishNow;
-		gUIConfirmationDialogInfo.acceptMethod = freeBuilderAndContinue;
-		gUIConfirmationDialogInfo.cancelMethod = cancelInfoDialog;
-		SingletonMono<GUIManager>.Instance.showConfirmationDialog(gUIConfirmationDialogInfo);
+		dialogInfo.mainText = TID.TID_BUILDER_BUSY;
+		dialogInfo.mainTextParameters.Add(new KeyValuePair<string, string>("<numberToUpdate>", costToFinishNow.ToString()));
+		dialogInfo.updateText = true;
+		dialogInfo.methodUpdateText = _lastEntity.getController().getCostToFinishNow;
+		dialogInfo.buttonAmountMethod = _lastEntity.getController().getCostToFinishNow;
+		dialogInfo.acceptMethod = freeBuilderAndContinue;
+		dialogInfo.cancelMethod = cancelInfoDialog;
+		SingletonMono<GUIManager>.Instance.showConfirmationDialog(dialogInfo);
 	}
 
 	private void cancelInfoDialog()
@@ -610,8 +610,8 @@ public class BuildingManager : Singleton<BuildingManager>
 	{
 		// The price is worked out again from the remaining time at the moment the player accepts.
 		// It can differ from the amount the dialog showed earlier.
-		int num = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime(_lastEntity.getController().getRemainingTime());
-		if (SingletonMono<GUIManager>.Instance.spendGems(num, null))
+		int gems = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime(_lastEntity.getController().getRemainingTime());
+		if (SingletonMono<GUIManager>.Instance.spendGems(gems, null))
 		{
 			_lastEntity.getController().finishNow();
 			// The wall flow is checked first, because _currentEntity may not belong to the wall
@@ -621,8 +621,8 @@ public class BuildingManager : Singleton<BuildingManager>
 				checkUpgradeWalls();
 				return;
 			}
-			bool flag = _currentEntity.getController().isPreCreating();
-			if (!flag && (_state == BuildingMState.creating || _state == BuildingMState.upgrading))
+			bool isPreCreating = _currentEntity.getController().isPreCreating();
+			if (!isPreCreating && (_state == BuildingMState.creating || _state == BuildingMState.upgrading))
 			{
 				checkUpgradeEntity(_currentEntity, (_state == BuildingMState.creating) ? true : false);
 			}
@@ -630,7 +630,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			{
 				checkRemoveEntity(_currentEntity);
 			}
-			else if (flag)
+			else if (isPreCreating)
 			{
 				addCurrentEntity();
 			}
@@ -700,9 +700,9 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		else
 		{
-			int num = repairCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
-			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(resourceCost).ToStringAsInt(), num.ToString());
-			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, num, null);
+			int missingAmount = repairCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
+			Client.sendCmd(CMD.BuyResources, this, ResourceManager.EResourceToTID(resourceCost).ToStringAsInt(), missingAmount.ToString());
+			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, missingAmount, null);
 			checkRepairEntity(_currentEntity);
 		}
 	}
@@ -716,18 +716,18 @@ public class BuildingManager : Singleton<BuildingManager>
 		if (SingletonMono<SceneManager>.Instance.isVillage())
 		{
 			_amountUnitByTID.Clear();
-			foreach (Building allBuiding in SingletonMono<BattleMap>.Instance.getAllBuidings())
+			foreach (Building building in SingletonMono<BattleMap>.Instance.getAllBuidings())
 			{
-				TID tID = allBuiding.getCommonModel().getTID();
-				if (!ItemModel.isBuildingFromItem(tID))
+				TID tid = building.getCommonModel().getTID();
+				if (!ItemModel.isBuildingFromItem(tid))
 				{
-					incrementEntityCounter(tID);
+					incrementEntityCounter(tid);
 				}
 			}
-			foreach (Trap allTrap in SingletonMono<BattleMap>.Instance.getAllTraps())
+			foreach (Trap trap in SingletonMono<BattleMap>.Instance.getAllTraps())
 			{
-				TID tID2 = allTrap.getCommonModel().getTID();
-				incrementEntityCounter(tID2);
+				TID trapTid = trap.getCommonModel().getTID();
+				incrementEntityCounter(trapTid);
 			}
 		}
 	}
@@ -786,34 +786,34 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			return;
 		}
-		IList<Building> allBuidingsByType = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(tidBuildingStorageByResource);
+		IList<Building> storages = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(tidBuildingStorageByResource);
 		// Mana is also stored in the first town hall, so that building is added to the mana
 		// storages that share the amount.
 		if (resource == EResource.MANA)
 		{
-			IList<Building> allBuidingsByType2 = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL);
-			if (allBuidingsByType2.Count > 0)
+			IList<Building> townHalls = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL);
+			if (townHalls.Count > 0)
 			{
-				allBuidingsByType.Add(allBuidingsByType2[0]);
+				storages.Add(townHalls[0]);
 			}
 		}
-		if (allBuidingsByType.Count == 0)
+		if (storages.Count == 0)
 		{
 			return;
 		}
-		List<BuildingResource> list = new List<BuildingResource>(allBuidingsByType.Count);
-		int num = int.MaxValue;
-		for (int i = 0; i < allBuidingsByType.Count; i++)
+		List<BuildingResource> list = new List<BuildingResource>(storages.Count);
+		int minCapacity = int.MaxValue;
+		for (int i = 0; i < storages.Count; i++)
 		{
-			BuildingResource buildingResource = (BuildingResource)allBuidingsByType[i];
+			BuildingResource buildingResource = (BuildingResource)storages[i];
 			Collector collector = buildingResource.getCollector();
 			int maxCapacity = collector.getMaxCapacity();
 			// Every collector is emptied before the amount is spread, so this call replaces the
 			// stored totals rather than adding to them.
 			collector.setAmount(0);
-			if (maxCapacity < num)
+			if (maxCapacity < minCapacity)
 			{
-				num = maxCapacity;
+				minCapacity = maxCapacity;
 			}
 			list.Add(buildingResource);
 		}
@@ -823,34 +823,34 @@ public class BuildingManager : Singleton<BuildingManager>
 		// Every storage gets an equal floor share first. Example: 1000 split over 3 storages gives
 		// 333 each, and the remainder of 1 is handed out one unit per storage by the loop at the
 		// end.
-		int num2 = Mathf.FloorToInt((float)amount / (float)list.Count);
+		int share = Mathf.FloorToInt((float)amount / (float)list.Count);
 		// Caps the number of passes through the loop so the distribution cannot spin forever. If
 		// the cap runs out, an error is logged and whatever amount is left falls through to the
 		// one-by-one remainder loop.
-		int num3 = 80;
+		int guard = 80;
 		int j = 0;
 		while (j < list.Count)
 		{
-			Collector collector2 = list[j].getCollector();
-			if (collector2.canAdd(num2))
+			Collector slotCollector = list[j].getCollector();
+			if (slotCollector.canAdd(share))
 			{
-				list[j].addToCollector(num2, false);
-				amount -= num2;
+				list[j].addToCollector(share, false);
+				amount -= share;
 				j++;
 			}
 			else
 			{
-				list[j].addToCollector(collector2.getMaxCapacity(), false);
-				amount -= collector2.getMaxCapacity();
+				list[j].addToCollector(slotCollector.getMaxCapacity(), false);
+				amount -= slotCollector.getMaxCapacity();
 				list.RemoveAt(j);
-				num2 = Mathf.FloorToInt((float)amount / (float)list.Count);
+				share = Mathf.FloorToInt((float)amount / (float)list.Count);
 			}
-			if (num3-- < 0)
+			if (guard-- < 0)
 			{
 				break;
 			}
 		}
-		if (num3 < 0)
+		if (guard < 0)
 		{
 			Debug.LogError("error at distritube items");
 		}
@@ -937,13 +937,13 @@ public class BuildingManager : Singleton<BuildingManager>
 		IList<BattleMapGameEntity> allEntities = BattleMapGameEntity.getAllEntities();
 		for (int i = 0; i < allEntities.Count; i++)
 		{
-			BattleMapGameEntity battleMapGameEntity = allEntities[i];
+			BattleMapGameEntity other = allEntities[i];
 			// The entity being checked is skipped so it does not collide with its own footprint.
-			if (!(entityToCheck == battleMapGameEntity))
+			if (!(entityToCheck == other))
 			{
-				Point cell = battleMapGameEntity.getCell();
-				Point point = new Point(battleMapGameEntity.getWidth(), battleMapGameEntity.getHeight());
-				if (TileUtils.cellGroupInCellGroup(cellBuildSel.x, cellBuildSel.y, buildSelecSize.x, buildSelecSize.y, cell.x, cell.y, point.x, point.y))
+				Point cell = other.getCell();
+				Point otherSize = new Point(other.getWidth(), other.getHeight());
+				if (TileUtils.cellGroupInCellGroup(cellBuildSel.x, cellBuildSel.y, buildSelecSize.x, buildSelecSize.y, cell.x, cell.y, otherSize.x, otherSize.y))
 				{
 					return false;
 				}
@@ -993,9 +993,9 @@ public class BuildingManager : Singleton<BuildingManager>
 		if (SingletonMono<GUIManager>.Instance)
 		{
 			BHUDUpgradeBarParent[] allSharedUpgradeBar = SingletonMono<GUIManager>.Instance.getAllSharedUpgradeBar();
-			foreach (BHUDUpgradeBarParent bHUDUpgradeBarParent in allSharedUpgradeBar)
+			foreach (BHUDUpgradeBarParent bar in allSharedUpgradeBar)
 			{
-				bHUDUpgradeBarParent.setupWith(null, false);
+				bar.setupWith(null, false);
 			}
 			BHUDRemoveBarParent[] allSharedRemoveBar = SingletonMono<GUIManager>.Instance.getAllSharedRemoveBar();
 			for (int i = 0; i < allSharedRemoveBar.Length; i++)
