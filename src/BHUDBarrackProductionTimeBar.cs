@@ -188,7 +188,7 @@ public class BHUDBarrackProductionTimeBar : BHUD
             // The time prototype is fetched fresh each frame because the unit in progress changes
             // as the queue advances.
             _time = (_prodM.getProduction(_bmEntity.getID()) as UnitProduction).getTimeProtoypeInProgress();
-            float remaingSec = (float)_time.remainingSecPerUnit;
+            float remaingSec = _time.remainingSecPerUnit;
 
             int totalSecs = (int)_time.totalSecPerUnit;
             onRemainingSecChanged(remaingSec, totalSecs);

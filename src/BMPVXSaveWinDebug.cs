@@ -288,7 +288,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug
         SingletonMono<BigMap>.Instance.getGraph().removeRepresentationOrDestroyNode(bigMapGraphNode.getBigMapNodeInfo().ID, true);
         oldNode.ID = playerID;
 
-        bigMapGraphNode = SingletonMono<BigMap>.Instance.createAndAddBigMapNode(oldNode) as BigMapGraphNode;
+        bigMapGraphNode = SingletonMono<BigMap>.Instance.createAndAddBigMapNode(oldNode);
 
         var gp = bigMapGraphNode.getPos().worldSpaceToGridSpace(Constants.BIG_MAP_SECTOR_GRID_SPACE);
         int indx = gp.cellToIndx(Constants.BIG_MAP_SECTOR_GRID_SPACE);
@@ -337,7 +337,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug
         BigMapNodeInfo nodeInfo = bigMapGraphNode.getBigMapNodeInfo();
         SingletonMono<BigMap>.Instance.getGraph().removeRepresentationOrDestroyNode(nodeInfo.ID, true);
         // The node is rebuilt from its info and then given the name and level from the controls.
-        bigMapGraphNode = SingletonMono<BigMap>.Instance.createAndAddBigMapNode(nodeInfo) as BigMapGraphNode;
+        bigMapGraphNode = SingletonMono<BigMap>.Instance.createAndAddBigMapNode(nodeInfo);
 
         //set name and level from controls in gui
         bigMapGraphNode.setLevel(int.Parse(levelXPStr));

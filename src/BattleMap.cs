@@ -302,7 +302,7 @@ public class BattleMap : SingletonMono<BattleMap>, ITMemoryStream
 		battleBatchUpdate.update(dt);
 		updateTeams(dt);
 		// Always 250 path search iterations per frame; this is not scaled by dt.
-		int iterations= Mathf.FloorToInt(250f);
+		int iterations= 250;
 		pathManager.updateSearches( iterations);
 		updateDamageFloatingNumbers(dt);
 	}

@@ -28,7 +28,7 @@ public class BattleResourceCounter : MonoBehaviour
             {
                 // Hides the counter if any of the listed building types is missing from the battle
                 // map.
-                if (SingletonMono<BattleMap>.Instance.getAllBuidingsByType((TID)_disableIfNotBuildings[i]).Count <= 0)
+                if (SingletonMono<BattleMap>.Instance.getAllBuidingsByType(_disableIfNotBuildings[i]).Count <= 0)
                 {
                     gameObject.SetActive(false);
                     return;

@@ -329,7 +329,7 @@ public static class BigMapExtensions
     /// </summary>
     public static float getNormalizedDone( BigMapMoveInfo moveInfo )
     {
-        return (float)moveInfo.elapsedMove / (float)moveInfo.durationMove;
+        return moveInfo.elapsedMove / moveInfo.durationMove;
     }
 
     /// <summary>
@@ -445,7 +445,7 @@ public static class BigMapExtensions
         Point sp = bmCell.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);
         // 37 cells per sector side. Adding 18 gives the middle cell, e.g. sector (2,1) gives cell
         // (92,55).
-        Point sectGridSpace = new Point(sp.x * 37, sp.y * 37);  
+        Point sectGridSpace = new Point(sp.x * Constants.BIG_MAP_SECTOR_NUM_BIG_TILES_ROW, sp.y * Constants.BIG_MAP_SECTOR_NUM_BIG_TILES_COL);  
         //The center of the sector is in floating point
         sectGridSpace.set(  sectGridSpace.x + 18f,
                             sectGridSpace.y + 18f);

@@ -303,7 +303,7 @@ public class BigMapGraphNode : GraphNodeEntity
         // its own model.
         if(bigMapNodeInfo.model.IsGenericNode)
         {
-            QuestModel qm = qSys.getCurQuest().getQuestModel() as QuestModel;
+            QuestModel qm = qSys.getCurQuest().getQuestModel();
             if(qm.UsesGenericNode && qm.ActionData.Equals(bigMapNodeInfo.model.Name))
             {
                 BigMapNodeInfo newCell = new BigMapNodeInfo(bigMapNodeInfo);

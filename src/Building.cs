@@ -44,7 +44,7 @@ public class Building : BattleMapGameEntity {
 
 	public override void onGUI() {
 		if (!this.isDead()) {
-			Vector2 pos = (Vector3)getPos();
+			Vector2 pos = getPos();
 			var pixelPos = Camera.main.WorldToScreenPoint(pos);
 			var pixelPosInVec2 = (Vector2)pixelPos;
 			pixelPosInVec2.y += 15;

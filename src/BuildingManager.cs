@@ -484,10 +484,9 @@ public class BuildingManager : Singleton<BuildingManager>
 			upgradeSingleWall(wallsSelectedCanBeUpgraded[i]);
 			wallIDs.Add(wallsSelectedCanBeUpgraded[i].getID().ToString());
 		}
-		CMD commandNameCode = CMD.UpgradeMultipleBuildings;
 		// All the walls upgraded by this accept go to the server as one command holding a JSON
 		// array of their IDs.
-		Client.sendCmd(commandNameCode, wallIDs.ToString());
+		Client.sendCmd(CMD.UpgradeMultipleBuildings, wallIDs.ToString());
 		SingletonMono<GUIManager>.Instance.resetButtons(true);
 		SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getWallsSelection().updateWallsCanBeUpgraded();
 	}

@@ -257,7 +257,7 @@ public class BuildingResource : Building, HousingSpaceHolder
 		
         // The stealable loot only grows, keeping pace with the stored amount. It never drops below
         // a previous peak here.
-        if(_lootCanBeStolen <= (int)_collector.getAmount())//if the collector was empty
+        if(_lootCanBeStolen <= _collector.getAmount())//if the collector was empty
             _lootCanBeStolen = _collector.getAmount();
 
         if (OnAddCapacity != null)
@@ -522,7 +522,7 @@ public class BuildingResource : Building, HousingSpaceHolder
 		
         // The same rule as in addToCollector: the stealable loot only rises to match the stored
         // amount.
-        if(_lootCanBeStolen <= (int)_collector.getAmount())//if the collector was empty
+        if(_lootCanBeStolen <= _collector.getAmount())//if the collector was empty
             _lootCanBeStolen = _collector.getAmount();
 
         if (OnAddCapacity != null)

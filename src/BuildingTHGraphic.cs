@@ -19,9 +19,9 @@ public class BuildingTHGraphic : BuildingGraphic {
     public override void init(BattleMapGameEntity entity) {
         // The decorations are looked up before base.init, because base.init may call the
         // overridden setSelected, which reads them.
-        _honorTHDecMiddleSprite = ((Transform)entity.transform).Search<SpriteRenderer>("HonorTHDecMiddleSprite");
-        _honorTHDecBackSprite = ((Transform)entity.transform).Search<SpriteRenderer>("HonorTHDecBackSprite");
-        _honorTHDecTopSprite = ((Transform)entity.transform).Search<SpriteRenderer>("HonorTHDecTopSprite");
+        _honorTHDecMiddleSprite = entity.transform.Search<SpriteRenderer>("HonorTHDecMiddleSprite");
+        _honorTHDecBackSprite = entity.transform.Search<SpriteRenderer>("HonorTHDecBackSprite");
+        _honorTHDecTopSprite = entity.transform.Search<SpriteRenderer>("HonorTHDecTopSprite");
         base.init(entity);
 
         // Decoration positions are saved so setOriginalPos can undo select-animation movement on

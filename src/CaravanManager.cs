@@ -180,12 +180,12 @@ public class CaravanManager
 			CaravanSlot s 	= _listCaravansSlots[slot];
 						
 			string path = "items/caravan/Caravan";		
-			c = (Caravan)Resources.Load<GameObject>(path).GetComponent<Caravan>();
+			c = Resources.Load<GameObject>(path).GetComponent<Caravan>();
 		
 			// Instantiates a copy of the loaded prefab; the prefab asset itself is never placed or
 			// changed.
 			GameObject go = (GameObject)MonoBehaviour.Instantiate(c.gameObject);
-			c = (Caravan)go.GetComponent<Caravan>();
+			c = go.GetComponent<Caravan>();
 		
 			c.init(slot, SingletonMono<BattleMap>.Instance, caravanID);
 						
