@@ -46,7 +46,7 @@ public class BigMapTests
 
 		// At level 10 the map offers the teleport: the village moves to another cell.
 		player.getPlayerInfo().setPlayerLevel(10);
-		game.run("run 1", "press GUIManager/HUD/Buttons/TeleportButton", "press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "run 6");
+		game.run("run 1", "press GUIManager/HUD/Buttons/TeleportButton", "press " + GameFixture.ACCEPT, "run 6");
 		Point moved = player.getPlayerInfo().getMapCell();
 		Assert.NotEqual(home, moved);
 		Assert.True(SingletonMono<SceneManager>.Instance.isBigMapScene());

@@ -72,7 +72,7 @@ public class MetaTests
 		resources.modifyCurrentValue(EResource.GOLD, -Mathf.Max(0, resources.getCurrentValue(EResource.GOLD) + 250 - resources.getMaxValue(EResource.GOLD)));
 		int gold = resources.getCurrentValue(EResource.GOLD), price = GlobalsModel.getGemsForResource(250, false);
 		game.run("run 1", "press " + HUD + "ShopButton", "press " + treasure, "press " + LIST + "Gold pack",
-			"press BothGUIManager/ConfirmationDialog/Dialog/Footer/Accept", "run 1");
+			"press " + GameFixture.ACCEPT, "run 1");
 		Assert.Equal(gold + 250, resources.getCurrentValue(EResource.GOLD));
 		Assert.Equal(before + 500 - price, gems());
 	}
