@@ -243,12 +243,7 @@ public class GUIAlertBattleLog : GUIDialogContent
 	private void generateList()
 	{
         // Recreated on every update; elements already under _list are cleared first.
-        for (int i = _list.transform.childCount - 1; i >= 0; i--)
-        {
-            Transform child = _list.transform.GetChild(i);
-            child.SetParent(null);
-            Destroy(child.gameObject);
-        }
+        _list.transform.DestroyAllChildren(true);
         _elementShowing = new List<IShortReplayLog>();
         IList<IShortReplayLog> logList = null;
         logList = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getDefenderReplaysLog();

@@ -239,18 +239,10 @@ public class MovableItemFinishBehaviour {
     /// </summary>
     void updateUnitsForSupportFrom(BigMapUnitMoveInfo supportMoveInfo) {
         if(supportMoveInfo.isMainPlayer()){
-            AttackSys attackSys = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
             if(supportMoveInfo.arrivedAtOwnerBase()){
-                IIterator itUnit = supportMoveInfo.supportArmy.getIterator();
-                while(itUnit.hasNext()){
-                    UnitProfiles.UnitP unit = (UnitProfiles.UnitP) itUnit.next();
-                    int unitCount = (int)unit.count;
-                    while(unitCount-->0){
-                        attackSys.instantiateUnit(AdminID.getNextValidID(),unit.tid,unit.level);
-                    }
-                }
+                instantiateSupportArmyAsAttackUnits(supportMoveInfo);
             }else{
-                attackSys.updatePoblation();
+                Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().updatePoblation();
             }
         }else{
             if(supportMoveInfo.nodeDestinationID.Equals(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID())){
@@ -265,14 +257,18 @@ public class MovableItemFinishBehaviour {
     /// </summary>
     void updateUnitsForCanceledSupport(BigMapUnitMoveInfo supportMoveInfo) {
         if(supportMoveInfo.isMainPlayer() && supportMoveInfo.supportArmy != null){
-            AttackSys attackSys = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
-            IIterator itUnit = supportMoveInfo.supportArmy.getIterator();
-            while(itUnit.hasNext()){
-                UnitProfiles.UnitP unit = (UnitProfiles.UnitP) itUnit.next();
-                int unitCount = (int)unit.count;
-                while(unitCount-->0){
-                    attackSys.instantiateUnit(AdminID.getNextValidID(),unit.tid,unit.level);
-                }
+            instantiateSupportArmyAsAttackUnits(supportMoveInfo);
+        }
+    }
+
+    void instantiateSupportArmyAsAttackUnits(BigMapUnitMoveInfo supportMoveInfo) {
+        AttackSys attackSys = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys();
+        IIterator itUnit = supportMoveInfo.supportArmy.getIterator();
+        while(itUnit.hasNext()){
+            UnitProfiles.UnitP unit = (UnitProfiles.UnitP) itUnit.next();
+            int unitCount = (int)unit.count;
+            while(unitCount-->0){
+                attackSys.instantiateUnit(AdminID.getNextValidID(),unit.tid,unit.level);
             }
         }
     }
