@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading;
 /// <summary>
 /// Holds per-building listener lists for one entity controller; each list is created lazily on
 /// first add, so a null list means no listener was ever added and execute calls return early.
@@ -85,11 +84,8 @@ public class BuildingControllerListeners : IListener {
     /// is re-read from the controller and passed to the listeners.
     /// </summary>
     public void executeCanBuildListenerInXSeconds(bool canBuild, float time) {
-        // System.Threading.Timer fires on a thread-pool thread, not Unity's main thread; the timer
-        // is only held in a local, and a period of -1 makes it fire once.
-        Timer thread = new Timer(obj => {
-            executeCBL();
-        }, null, 1000, -1);//1000ms = 1s
+        // The global time planner holds the one-second wait and fires it on the main thread.
+        SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), 1, executeCBL);
     }
 
     private void executeCBL() {
@@ -130,14 +126,12 @@ public class BuildingControllerListeners : IListener {
     }
 
     /// <summary>
-    /// Selection state is set on the controller right away; listeners run a second later, on a
-    /// timer thread, using whatever isSelected() returns at that moment.
+    /// Selection state is set on the controller right away; listeners run a second later, on the
+    /// main thread, using whatever isSelected() returns at that moment.
     /// </summary>
     public void executeSelectedListenerInXSeconds(bool selected, float time) {
         _battleMapEntityController.setSelected(selected);
-        Timer thread = new Timer(obj => {
-            executeSL();
-        }, null, 1000, -1);//1000ms = 1s
+        SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), 1, executeSL);
     }
 
     private void executeSL() {
