@@ -146,9 +146,10 @@ public class NotificationsManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shared by all instances and never reset, so each scheduled reminder gets a new ID.
+	/// Shared by all instances and never reset, so each scheduled reminder gets a new ID; it starts
+	/// past the come-back reminders' IDs.
 	/// </summary>
-	private static int notificationId = 0;
+	private static int notificationId = _idComeBackLarge + 1;
 
 	void handleOnAppPauseEvent(object sender, GameApplication.GameAppEventArgs e) { 
 		isPausing(e.pause); 
@@ -371,8 +372,8 @@ public class NotificationsManager : MonoBehaviour {
 		int queueNeededHousing = 0;
 		Productions.UnitProduction uProd = null;
 
-		// Each unit production keeps its own time total, reset below, while housing keeps adding
-		// up across all productions.
+		// Each unit production keeps its own time total, reset below; housing is added up once the
+		// units of all productions are in the order they finish.
 		for (int i = productions.Count - 1; i >= 0; i--) { 
 			if (productions[i].isUnitProdution()) {
 				uProd = productions[i] as Productions.UnitProduction;
@@ -386,8 +387,7 @@ public class NotificationsManager : MonoBehaviour {
 							//Currently in training: RemainingTime.
 							//Next elements: total unitTime.
 							queueRemainingTime = queueRemainingTime + (unitCount == 0 ? (int)timePrototypes[j].remainingSecPerUnit : (int)timePrototypes[j].totalSecPerUnit);
-							queueNeededHousing += unitHousing;
-							unitTrainingInfos.Add(new UnitTrainingInfo(queueNeededHousing, queueRemainingTime));
+							unitTrainingInfos.Add(new UnitTrainingInfo(unitHousing, queueRemainingTime));
 						}	
 					}	
 				}
@@ -400,6 +400,10 @@ public class NotificationsManager : MonoBehaviour {
 		}
 		//Order you queue by time
 		unitTrainingInfos.Sort(orderByTime);
+		for (int i = 0; i < unitTrainingInfos.Count; i++) {
+			queueNeededHousing += unitTrainingInfos[i].relativeHousing;
+			unitTrainingInfos[i].relativeHousing = queueNeededHousing;
+		}
 
 		//Select just the trainings that completes the space disponible (Housing with extra)
 		int relativeRemainingTime = 0;

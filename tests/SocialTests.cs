@@ -121,7 +121,8 @@ public class SocialTests
 		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 		GameObject app = SingletonMono<GameApplication>.Instance.gameObject;
 		app.SendMessage("OnApplicationPause", true);
-		Assert.Contains(UTNotifications.Manager.Instance.notifications, n => n.id == NotificationsManager._idComeBackSmall);
+		foreach (TID comeBack in new[] { TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_SMALL, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_MEDIUM, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_LARGE })
+			Assert.Contains(UTNotifications.Manager.Instance.notifications, n => n.text == TextModel.findByNameAndReplaceLbs(comeBack));
 		app.SendMessage("OnApplicationPause", false);
 		game.run("run 0.5");
 		Assert.Empty(UTNotifications.Manager.Instance.notifications);
@@ -144,6 +145,8 @@ public class SocialTests
 		NotificationsManager reminders = Object.FindObjectOfType<NotificationsManager>();
 		var scheduled = UTNotifications.Manager.Instance.notifications;
 		double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
+		// The come-back reminders, as a pause schedules them first, stay beside all that follow.
+		reminders.setComeBackNotifications();
 
 		// What the barrack's unit buttons queue: a footman (20 s), then nine archers (25 s each), with room for all ten.
 		Building barrack = SingletonMono<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
@@ -163,6 +166,21 @@ public class SocialTests
 		var army = scheduled.Find(n => n.text == "Your army is ready for battle!");
 		Assert.InRange((army.triggerAt - System.DateTime.UtcNow).TotalSeconds, 243, 245);
 
+		// Two barracks train at once, each on its own clock: a footman in one, two in the other, with room for two: the
+		// army is full when the first footman of each is done.
+		int other = AdminID.getNextValidID();
+		productions.addProduction(id, level, AdminID.getNextValidID(), TID.TID_FOOTMAN, 1, -1, -1, false);
+		for (int i = 0; i < 2; i++)
+			productions.addProduction(other, level, AdminID.getNextValidID(), TID.TID_FOOTMAN, 1, -1, -1, false);
+		resources.setMaxValue(EResource.POBLATION, resources.getCurrentValue(EResource.POBLATION) + 2);
+		reminders.setArmyReadyNotification();
+		resources.setMaxValue(EResource.POBLATION, max);
+		productions.removePartOfTheProduction(id, level, TID.TID_FOOTMAN, 1);
+		for (int i = 0; i < 2; i++)
+			productions.removePartOfTheProduction(other, level, TID.TID_FOOTMAN, 1);
+		army = scheduled.FindLast(n => n.text == "Your army is ready for battle!");
+		Assert.InRange((army.triggerAt - System.DateTime.UtcNow).TotalSeconds, 18, 20);
+
 		// The next bounty's time, as the server's game state carries it (a server time).
 		DailyQuests bounties = me.getChapterPerArea().getChapter().getDailyQuests();
 		int next = bounties.nextAvailable;
@@ -171,6 +189,8 @@ public class SocialTests
 		bounties.nextAvailable = next;
 		var bounty = scheduled.Find(n => n.text == "A new bandit bounty is waiting.");
 		Assert.InRange((bounty.triggerAt - System.DateTime.UtcNow).TotalSeconds, 3590, 3600);
+		foreach (TID comeBack in new[] { TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_SMALL, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_MEDIUM, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_LARGE })
+			Assert.Contains(scheduled, n => n.text == TextModel.findByNameAndReplaceLbs(comeBack));
 		UTNotifications.Manager.Instance.CancelAllNotifications();
 	}
 
