@@ -279,9 +279,8 @@ public class GUIItemDialog : GUIElement
         Vector3 pos = this._elemnts[index].transform.position;
         elem.transform.position = pos;
 
-        // This destroys the GUIItemElement component, not its GameObject, and it is not returned
-        // to the pool.
-        GameObject.Destroy(this._elemnts[index]);
+        // The old element goes back to the pool, as the filtered ones do in clearFilter.
+        PoolSystem.guiInventoryItemPrefabPool.free(this._elemnts[index].gameObject);
 
         this._elemnts[index] = elem;
 

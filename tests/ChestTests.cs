@@ -70,9 +70,11 @@ public class ChestTests
 		Assert.Contains(SELECTION + "Name: Buildings Chest", output);
 		Assert.DoesNotContain("GUIArrowScreen", output);
 
-		// The other chest is thrown away.
-		game.run("press GUIManager/HUD/Buttons/InventoryButton", "run 1", "press " + SELECTION + "DestroyButton", "press " + GameFixture.ACCEPT, "run 1",
-			"press " + ITEMS + "Dialog/Exit", "run 1");
+		// The other chest is thrown away; the list shows one element a slot, the emptied slot's old one gone.
+		game.run("press GUIManager/HUD/Buttons/InventoryButton", "run 1", "press " + SELECTION + "DestroyButton", "press " + GameFixture.ACCEPT, "run 1");
+		Transform list = GameObject.Find(ITEMS + "Dialog/Content/BotPanel/Scroll/List").transform;
+		Assert.Equal(inventory.getMaxNumStorages(), Enumerable.Range(0, list.childCount).Count(i => list.GetChild(i).gameObject.activeSelf));
+		game.run("press " + ITEMS + "Dialog/Exit", "run 1");
 		Assert.Empty(inventory.getAllItemsByCategory(EItemCategory.BUILDINGS));
 
 		// A troops chest in the first slot and a buildings chest after it, as a caravan adds them: the Defense filter lists
