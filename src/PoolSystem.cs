@@ -104,6 +104,8 @@ public static class PoolSystem
 
     public static PrefabPool movableItemLinePrefabPool;
 
+    public static PrefabPool animSysPrefabPool;
+
     public static PrefabPool audioSourcePrefabPool;
 
     public static PrefabPool buildingCellPrefabPool;
@@ -208,14 +210,10 @@ public static class PoolSystem
         Singleton<LoadPoolsAsync>.Instance.addPool(movableItemLinePrefabPool, 5, 1);
     }
 
-    /// <summary>
-    /// This writes movableItemLinePrefabPool, the same field initMovableItemLinesPrefabPool sets,
-    /// and replaces whatever pool that field held before.
-    /// </summary>
     public static void initAnimSysPool(GameObject refPrefab, Transform container)
     {
-        movableItemLinePrefabPool = createPrefabPool(refPrefab, 20, 0, container);
-        Singleton<LoadPoolsAsync>.Instance.addPool(movableItemLinePrefabPool, 5, 0);
+        animSysPrefabPool = createPrefabPool(refPrefab, 20, 0, container);
+        Singleton<LoadPoolsAsync>.Instance.addPool(animSysPrefabPool, 5, 0);
     }
 
     public static void initAudioSourcePrefabPool(GameObject refPrefab, Transform container)
