@@ -77,13 +77,13 @@ namespace GarnoVik.Ai.TPS
 				}
 				Point hrchCell = GridExtensions.gridSpaceToGridSpace (positionCell, Constants.BATTLE_MAP_GRID_SPACE,
 					Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
-				// Every hierarchical cell reached is recorded, including ones later found
-				// off-grid, so it stays in the package's candidate cells.
-				if (!completedHrchCellToRangePackage.Contains (hrchCell)) {
-					completedHrchCellToRangePackage.Add (hrchCell);
-				}
 				if (!GridExtensions.validCell (hrchCell.x, hrchCell.y, rangeGrid.nCols, rangeGrid.nRows)) {
 					continue;
+				}
+				// Every hierarchical cell reached on the grid is recorded as one of the package's
+				// candidate cells.
+				if (!completedHrchCellToRangePackage.Contains (hrchCell)) {
+					completedHrchCellToRangePackage.Add (hrchCell);
 				}
 				int rangeValue = rangeGrid.getValue (hrchCell.x, hrchCell.y);
 				int rangeValueRange = TIDExtensions.getRangeOfRangeCode (rangeValue);
