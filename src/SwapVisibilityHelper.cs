@@ -20,17 +20,17 @@ public class SwapVisibilityHelper
     
     public void setVisible(Transform target, bool visible)
     {
-        // Hiding starts a fresh memory, so only components found disabled during this hide stay
-        // off on the next show.
-        if(!visible)
-        {
-            nonVisibleMem.Clear();
-        }
         // Repeated calls with the same state do nothing, so the memory is not rebuilt from
         // components this helper itself disabled.
         if(this.visible == visible)
         {
             return;
+        }
+        // Hiding starts a fresh memory, so only components found disabled during this hide stay
+        // off on the next show.
+        if(!visible)
+        {
+            nonVisibleMem.Clear();
         }
         this.visible = visible;
         setVisibleRecurisveMemorizing(target, visible);
