@@ -152,8 +152,8 @@ public class BuildingTHGraphic : BuildingGraphic {
         if (_oldSelected) {
             if (_honorTHDecMiddleSprite.enabled) removeActionFrom(_honorTHDecMiddleSprite); if (_honorTHDecBackSprite.enabled) removeActionFrom(_honorTHDecBackSprite);
             if (_honorTHDecTopSprite.enabled) removeActionFrom(_honorTHDecTopSprite);
-            ((TownHall)_battleMapEntity).onChangeLifes -= onChangeLifes;
         }
+        ((TownHall)_battleMapEntity).onChangeLifes -= onChangeLifes;
 		base.OnDestroy();
     }
 
