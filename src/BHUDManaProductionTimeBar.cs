@@ -26,21 +26,22 @@ public class BHUDManaProductionTimeBar : BHUD
         _text.color = Color.white;
         _text.text = TextModel.findByNameAndReplaceLbs(_bmEntity.getCommonModel().getNameTID());
         _bar = transform.Find("ProductionBarSprite").GetComponent<Image>();
+        // The component starts disabled so Update cannot read _manaProduction before a production
+        // start has set it.
+        enabled = false;        
         if(_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
         {
             bool productiononthisbuilding = UnitProductionManager.Instance.isProductionOn(_bmEntity.getID());
             if(productiononthisbuilding)
             {
-                show();
+                // A production already running is taken up as if it had just started.
+                onOnProductionStart(_bmEntity.getID(), UnitProductionManager.Instance.getProduction(_bmEntity.getID()));
             }
             else
             {
                 hide();
             }
         }
-        // The component starts disabled so Update cannot read _manaProduction before a production
-        // start has set it.
-        enabled = false;        
     }
     protected override void registerAllListeners()
     {
