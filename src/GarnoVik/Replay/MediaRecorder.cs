@@ -109,6 +109,12 @@ namespace GarnoVik.Replay
                 record.timeStamp = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
                 battleCmds.Add(record);
             }
+            else
+            {
+                // Frame mode records the spawned item by its TID, which the replay maps back to
+                // its index.
+                spawnInfos.Add(new SpawnInfo(SingletonMono<BattleMap>.Instance.getAttackManager().getAttackItems().getItems()[selected].getTID(), cell));
+            }
         }
 
         public void createReplayLog(JSONNode replayN)
