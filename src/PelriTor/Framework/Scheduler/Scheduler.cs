@@ -175,7 +175,8 @@ namespace PelriTor.Framework.Scheduler {
 
   public int Schedule(TaskType type, long start, int period, int duration, ITask pTask, object pUser, ref int pID)
   {
-    // A start of -1 means now: the frame count for frame tasks, or system milliseconds otherwise.
+    // A start of -1 means now: the frame count for frame tasks, or the clock's simulated
+    // milliseconds otherwise, the time that due checks read.
     if (start == -1)
     {
       if (type == TaskType.TASK_FRAME)
@@ -184,7 +185,7 @@ namespace PelriTor.Framework.Scheduler {
       }
       else
       {
-        start = m_clock.GetSystemTime();
+        start = m_clock.GetTime();
       }
     }
 	// The render slot holds a single task outside both lists. Scheduling again replaces it, and
