@@ -138,9 +138,11 @@ public class BigMapNodeInfoDebugSaveWindow : MonoBehaviour
 
 		nodeInfo.playerName = nodeName;
 		
-		// Non-numeric or out-of-range level text makes int.Parse throw, and then nothing is saved.
+		// Non-numeric or out-of-range level text makes int.Parse throw, as does a level that the
+		// node type has no model for, and then nothing is saved.
 		int level = int.Parse(levelStr);
 		if(nodeInfo.model.isPVE() && level == 0) level = 1;
+		nodeInfo.model = BaseModel<BigMapNodeModel>.getByTID(nodeInfo.model.TID, level) ?? throw new ArgumentOutOfRangeException("levelStr");
 
 		SaveLoadBigMapGraphNodeHelper.addGraphNode(bigMapGraphNode.getID(), bigMapGraphNode.getCell().x, bigMapGraphNode.getCell().y, nodeInfo);
 		Debug.Log("Node Saved! Press stop/play when finish creating nodes");
