@@ -12,6 +12,8 @@ public class SocialTests
 	const string EXP = "GUIManager/HUD/Counters/LefttTopCounters/ExpCounter/";
 	const string SETTINGS = DIALOGS + "Contents/SettingsDialog/";
 	const string RANK = DIALOGS + "Contents/RankDialog/";
+	// The texts of the come-back reminders that a pause schedules.
+	static readonly TID[] COME_BACK = { TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_SMALL, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_MEDIUM, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_LARGE };
 
 	readonly GameFixture game;
 
@@ -121,7 +123,7 @@ public class SocialTests
 		game.run("press " + DIALOGS + "ImageBg/Headers/Exit", "run 1");
 		GameObject app = SingletonMono<GameApplication>.Instance.gameObject;
 		app.SendMessage("OnApplicationPause", true);
-		foreach (TID comeBack in new[] { TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_SMALL, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_MEDIUM, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_LARGE })
+		foreach (TID comeBack in COME_BACK)
 			Assert.Contains(UTNotifications.Manager.Instance.notifications, n => n.text == TextModel.findByNameAndReplaceLbs(comeBack));
 		app.SendMessage("OnApplicationPause", false);
 		game.run("run 0.5");
@@ -189,7 +191,7 @@ public class SocialTests
 		bounties.nextAvailable = next;
 		var bounty = scheduled.Find(n => n.text == "A new bandit bounty is waiting.");
 		Assert.InRange((bounty.triggerAt - System.DateTime.UtcNow).TotalSeconds, 3590, 3600);
-		foreach (TID comeBack in new[] { TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_SMALL, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_MEDIUM, TID.TID_COME_BACK_NOTIFICATION_DELAY_HOURS_LARGE })
+		foreach (TID comeBack in COME_BACK)
 			Assert.Contains(scheduled, n => n.text == TextModel.findByNameAndReplaceLbs(comeBack));
 		UTNotifications.Manager.Instance.CancelAllNotifications();
 	}
